@@ -1,0 +1,10 @@
+namespace NORTALIX.Crosses
+{
+    /// <summary>
+    /// Platform hook that clears stored web cookies.
+    /// </summary>
+    public interface ICookiesManager
+    {
+        void Clear();
+    }
+}

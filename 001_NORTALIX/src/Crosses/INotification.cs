@@ -1,0 +1,10 @@
+namespace NORTALIX.Crosses
+{
+    /// <summary>
+    /// Returns this device's push-notification token.
+    /// </summary>
+    public interface INotification
+    {
+        string GetDeviceToken();
+    }
+}

@@ -1,0 +1,105 @@
+using System;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using Newtonsoft.Json;
+using Xamarin.Essentials;
+using Xamarin.Forms.Maps;
+using Rg.Plugins.Popup.Services;
+using Rg.Plugins.Popup.Pages;
+
+namespace NORTALIX.Views
+{
+  using Xamarin.Forms.Xaml;
+
+  [XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class DeliveryConfirm : TabbedPage
+	{
+        private sealed partial class bc
+        {
+            internal sealed class bd
+            {
+                internal object[] parentValues;
+                internal DeliveryConfirm root;
+                public bd()
+                {
+                }
+                /// <summary>
+                /// Builds one list row per order line: the description on top, then a fixed-width
+                /// column holding the quantity and its unit. Every call returns a new ViewCell, so
+                /// rows never share controls.
+                /// </summary>
+                internal object LoadDataTemplate()
+                {
+                    var bindingBase2 = default(global::Xamarin.Forms.BindingBase);
+                    var quantityLabel = new global::Xamarin.Forms.Label();
+                    var stackPOUnitQty = new global::Xamarin.Forms.StackLayout();
+                    var stackOriginalQuantity = new global::Xamarin.Forms.StackLayout();
+                    var grdQuantity = new global::Xamarin.Forms.StackLayout();
+                    var cellQuantity = new global::Xamarin.Forms.ViewCell();
+                    var nameScope = new global::Xamarin.Forms.Internals.NameScope();
+                    // The name scope is attached to the cell, so "stackOriginalQuantity" resolves
+                    // within this row only, and each row can register the same name without
+                    // clashing.
+                    global::Xamarin.Forms.Internals.NameScope.SetNameScope(cellQuantity, nameScope);
+                    ((global::Xamarin.Forms.Internals.INameScope)nameScope).RegisterName("stackOriginalQuantity", stackOriginalQuantity);
+                    // A StyleId that is already set is kept; only an empty one takes the
+                    // registered name.
+                    stackOriginalQuantity.StyleId = stackOriginalQuantity.StyleId ?? "stackOriginalQuantity";
+                    grdQuantity.Orientation = global::Xamarin.Forms.StackOrientation.Horizontal;
+					grdQuantity.Margin = new global::Xamarin.Forms.Thickness(0, 5);
+                    stackPOUnitQty.Orientation = global::Xamarin.Forms.StackOrientation.Vertical;
+                    // bindingBase2 is reused for each binding in turn, so each SetBinding must run
+                    // before the variable gets its next value.
+                    bindingBase2 = new global::Xamarin.Forms.Binding("ItemText");
+                    quantityLabel.SetBinding(global::Xamarin.Forms.Label.TextProperty, bindingBase2);
+					quantityLabel.FontSize = 15;
+                    quantityLabel.HorizontalOptions = global::Xamarin.Forms.LayoutOptions.Start;
+                    quantityLabel.LineBreakMode = global::Xamarin.Forms.LineBreakMode.WordWrap;
+                    stackPOUnitQty.Children.Add(quantityLabel);
+                    global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo(quantityLabel, new global::System.Uri("Views\\DeliveryConfirm.xaml" + ";assembly=" + "NORTALIX", global::System.UriKind.RelativeOrAbsolute), (int)160, (int)78);
+                    // The fixed width of 180 keeps the quantity column aligned from row to row,
+                    // whatever the length of the description.
+                    stackOriginalQuantity.WidthRequest = 180;
+                    stackOriginalQuantity.ClassId = "OrnQty";
+                    stackOriginalQuantity.Orientation = global::Xamarin.Forms.StackOrientation.Vertical;
+                    stackOriginalQuantity.HorizontalOptions = global::Xamarin.Forms.LayoutOptions.EndAndExpand;
+                    // "0.###" keeps at most three decimals and drops trailing zeros, so 2.5 shows
+                    // as "2.5", 3 as "3" and 1.23456 as "1.235".
+                    bindingBase2 = new global::Xamarin.Forms.Binding("UnitQuantity", stringFormat: "{0:0.###}");
+					var poQtyLabel = new Label();
+                    poQtyLabel.SetBinding(global::Xamarin.Forms.Label.TextProperty, bindingBase2);
+                    poQtyLabel.FontSize = 15;
+					poQtyLabel.HorizontalOptions = LayoutOptions.EndAndExpand;
+                    stackOriginalQuantity.Children.Add(poQtyLabel);
+                    global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo(poQtyLabel, new global::System.Uri("Views\\DeliveryConfirm.xaml" + ";assembly=" + "NORTALIX", global::System.UriKind.RelativeOrAbsolute), (int)162, (int)82);
+                    // The unit sits under the quantity in the same vertical stack, and is
+                    // end-aligned so it lines up with the quantity above it.
+                    bindingBase2 = new global::Xamarin.Forms.Binding("QuantityUnit");
+                    var label = new global::Xamarin.Forms.Label();
+                    label.SetBinding(global::Xamarin.Forms.Label.TextProperty, bindingBase2);
+                    label.FontSize = 14;
+                    label.HorizontalOptions = global::Xamarin.Forms.LayoutOptions.End;
+                    stackOriginalQuantity.Children.Add(label);
+                    global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo(label, new global::System.Uri("Views\\DeliveryConfirm.xaml" + ";assembly=" + "NORTALIX", global::System.UriKind.RelativeOrAbsolute), (int)163, (int)82);
+                    stackPOUnitQty.Children.Add(stackOriginalQuantity);
+                    global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo(stackOriginalQuantity, new global::System.Uri("Views\\DeliveryConfirm.xaml" + ";assembly=" + "NORTALIX", global::System.UriKind.RelativeOrAbsolute), (int)161, (int)78);
+                    grdQuantity.Children.Add(stackPOUnitQty);
+                    global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo(stackPOUnitQty, new global::System.Uri("Views\\DeliveryConfirm.xaml" + ";assembly=" + "NORTALIX", global::System.UriKind.RelativeOrAbsolute), (int)159, (int)74);
+                    // The outer horizontal stack becomes the cell's content. Its margin of 0, 5
+                    // puts 5 units above and below each row and none at the sides.
+                    cellQuantity.View = grdQuantity;
+                    global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo(grdQuantity, new global::System.Uri("Views\\DeliveryConfirm.xaml" + ";assembly=" + "NORTALIX", global::System.UriKind.RelativeOrAbsolute), (int)158, (int)70);
+                    return cellQuantity;
+                }
+            }
+        }
+        private sealed partial class be
+        {
+            internal object[] parentValues;
+            internal DeliveryConfirm root;
+            public be()
+            {
+            }
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace NORTALIX.Models
+{
+    /// <summary>
+    /// Empty type with no members.
+    /// </summary>
+    public class ServiceMessageModel
+    {
+    }
+}

@@ -1,0 +1,66 @@
+using Android.App;
+using Android.Content;
+using Android.OS;
+using NORTALIX.Crosses;
+using Plugin.CurrentActivity;
+using System;
+using System.Linq;
+using Xamarin.Forms;
+
+namespace NORTALIX.Droid.Natives
+{
+    /// <summary>
+    /// Reads the installed package's version data once, when constructed.
+    /// </summary>
+    public class AppBuildVersion : IBuildVersion
+    {
+        private Android.Content.PM.PackageInfo _appInfo;
+        private string _appContries;
+
+        public AppBuildVersion()
+        {
+            Context context = global::Android.App.Application.Context;
+            this._appInfo = context.PackageManager.GetPackageInfo(context.PackageName, 0);
+            // Last dot-separated segment of the package name, e.g. "a.b.c" gives "c". It is
+            // appended to the store id below.
+            this._appContries = _appInfo.PackageName.Split('.').Last();
+        }
+
+        public string GetVersionNumber()
+        {
+            return _appInfo.VersionName;
+        }
+
+        public string GetBuildNumber()
+        {
+            return _appInfo.VersionCode.ToString();
+        }
+
+        public string GetAppContries()
+        {
+            return _appContries;
+        }
+
+        public void CloseApplication()
+        {
+            try
+            {
+                Device.OpenUri(new Uri("market://details?id=com.torrelix.drivel." + _appContries));
+            }
+            catch (global::Android.Content.ActivityNotFoundException ex)
+            {
+                Device.OpenUri(new Uri("https://play.google.com/store/apps/details?id=com.torrelix.drivel." + _appContries));
+            }
+            // Runs after either branch, so the process always ends once the store page has been
+            // requested.
+            global::Android.OS.Process.KillProcess(global::Android.OS.Process.MyPid());
+        }
+
+        public void LocationSourceSettings()
+        {
+            MainActivity eViewRenderer = (MainActivity)Forms.Context;
+            
+            eViewRenderer.LocationSourceSettings();
+        }
+    }
+}
