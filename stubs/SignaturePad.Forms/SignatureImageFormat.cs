@@ -1,0 +1,8 @@
+// Stands in for SignaturePad.Forms.SignatureImageFormat of the SignaturePad.Forms package.
+namespace SignaturePad.Forms
+{
+    public enum SignatureImageFormat
+    {
+        Png
+    }
+}
