@@ -71,13 +71,13 @@ namespace NORTALIX.Server
 
         static void Map(WebApplication app, Store store)
         {
-            app.MapGet("/admin/state", () => { lock (store) { return Json(store); } });
+            app.MapGet("/admin/state", () => { lock (store) { return Results.Content(JsonConvert.SerializeObject(store, Formatting.Indented), "application/json"); } });
             app.MapGet("/admin/state/{part}", (string part) =>
             {
                 lock (store)
                 {
                     var value = JObject.FromObject(store).GetValue(part, StringComparison.OrdinalIgnoreCase);
-                    return value == null ? Results.NotFound($"No part {part}") : Results.Content(value.ToString(), "application/json");
+                    return value == null ? Results.NotFound($"No part {part}") : Results.Content(value.ToString(Formatting.Indented), "application/json");
                 }
             });
 
@@ -449,7 +449,7 @@ namespace NORTALIX.Server
                         ShipmentNo = store.Shipments.First(s => s.DeliveryNotes.Contains(note)).ShipmentNo,
                         DeliveryNo = note.DeliveryNo,
                         ReturnRemark = posted.ReturnRemark,
-                        Items = returned,
+                        Items = Clone(note.Returns.Where(i => returned.Any(r => r.DeliveryItem == i.DeliveryItem)).ToList()),
                         Images = posted.imageStores,
                         ReturnedDate = DateTime.Now
                     });
