@@ -8,13 +8,10 @@ using Plugin.Media;
 using Plugin.Media.Abstractions;
 using Rg.Plugins.Popup.Animations;
 using DRIVEL.Resources;
-using NORTALIX.Dto;
 using NORTALIX.Services;
-using static NORTALIX.Enums;
 using ZXing;
 using ZXing.Net.Mobile.Forms;
 using Xamarin.Forms;
-using Xamarin.Forms.Markup;
 using Xamarin.Essentials;
 
 namespace NORTALIX

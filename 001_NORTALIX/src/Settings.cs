@@ -1,7 +1,6 @@
 using Plugin.Settings.Abstractions;
 using System;
 using System.Collections.Generic;
-using static NORTALIX.Enums;
 
 namespace NORTALIX
 {

@@ -1,6 +1,7 @@
 using System;
 using Xamarin.Forms;
 
+[assembly: Xamarin.Forms.Dependency(typeof(NORTALIX.Droid.AndroidBrightnessService))]
 namespace NORTALIX.Droid
 {
     public class AndroidBrightnessService : IBrightnessService

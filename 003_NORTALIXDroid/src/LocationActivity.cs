@@ -5,13 +5,13 @@ using Android.Locations;
 using NORTALIX.Droid.Natives;
 using NORTALIX.Models;
 using NORTALIX.Views.Popups;
-using NORTALIX.Views.Shared;
 using Plugin.CurrentActivity;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
 using Xamarin.Essentials;
 using static Xamarin.Essentials.Permissions;
 
+[assembly: Xamarin.Forms.Dependency(typeof(NORTALIX.Droid.LocationActivity))]
 namespace NORTALIX.Droid
 {
     public class LocationActivity : ILocSettings

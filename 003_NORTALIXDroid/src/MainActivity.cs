@@ -115,7 +115,7 @@ namespace NORTALIX.Droid
             ZXing.Mobile.MobileBarcodeScanner.Initialize(Application);
 
 
-            LoadApplication(new App());
+            LoadApplication(new App(OnSaveSignature));
 
             // Handlers are attached only after the service connects, because LocationService is
             // not available before then.

@@ -1,4 +1,3 @@
-using NORTALIX.Helpers;
 using NORTALIX.Models;
 using NORTALIX.Services;
 using Plugin.Media.Abstractions;

@@ -7,6 +7,7 @@ using System;
 using System.Linq;
 using Xamarin.Forms;
 
+[assembly: Xamarin.Forms.Dependency(typeof(NORTALIX.Droid.Natives.AppBuildVersion))]
 namespace NORTALIX.Droid.Natives
 {
     /// <summary>

@@ -1,6 +1,7 @@
 using Android.Webkit;
 using NORTALIX.Crosses;
 
+[assembly: Xamarin.Forms.Dependency(typeof(NORTALIX.Droid.Natives.CookiesManager))]
 namespace NORTALIX.Droid.Natives
 {
     public class CookiesManager: ICookiesManager

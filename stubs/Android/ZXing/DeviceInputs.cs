@@ -1,4 +1,4 @@
-// Part of the ZXing.Net.Mobile stand-in: the codes the phone's camera sees, set by the console
+// Part of the ZXing.Net.Mobile stand-in (its Android library): the codes the phone's camera sees, set by the console
 // launcher and by tests.
 using System.Collections.Concurrent;
 

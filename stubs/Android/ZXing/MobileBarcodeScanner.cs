@@ -1,7 +1,5 @@
-// Stands in for ZXing.Mobile.MobileBarcodeScanner of the ZXing.Net.Mobile package: the camera
-// scanner. The code the camera sees comes from DeviceInputs.Codes.
-// The Android-only static Initialize(Android.App.Application) is not here: this netstandard
-// library cannot name Android types.
+// Stands in for ZXing.Mobile.MobileBarcodeScanner of the ZXing.Net.Mobile package's Android
+// library: the camera scanner. The code the camera sees comes from DeviceInputs.Codes.
 using System.Text;
 using System.Threading.Tasks;
 using ZXing;
@@ -10,6 +8,10 @@ namespace ZXing.Mobile
 {
     public class MobileBarcodeScanner
     {
+        public static void Initialize(Android.App.Application application)
+        {
+        }
+
         /// <summary>
         /// The next code in DeviceInputs.Codes as a QR_CODE result; none queued: the user
         /// cancelled, null.

@@ -1,0 +1,93 @@
+// Stand-in for Rg.Plugins.Popup's PopupNavigation: a stack of popups over the current page.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Rg.Plugins.Popup.Pages;
+using Xamarin.Forms;
+
+namespace Rg.Plugins.Popup.Contracts
+{
+    public interface IPopupNavigation
+    {
+        event EventHandler Changed;
+
+        IReadOnlyList<PopupPage> PopupStack { get; }
+
+        Task PushAsync(PopupPage page, bool animate = true);
+
+        Task PopAsync(bool animate = true);
+
+        Task PopAllAsync(bool animate = true);
+
+        Task RemovePageAsync(PopupPage page, bool animate = true);
+    }
+}
+
+namespace Rg.Plugins.Popup.Services
+{
+    using Rg.Plugins.Popup.Contracts;
+
+    public static class PopupNavigation
+    {
+        public static IPopupNavigation Instance { get; } = new PopupNavigationImpl();
+
+        class PopupNavigationImpl : IPopupNavigation
+        {
+            readonly List<PopupPage> stack = new List<PopupPage>();
+
+            /// <summary>
+            /// Raised after every push or pop, so the host can show the popup on top.
+            /// </summary>
+            public event EventHandler Changed;
+
+            public IReadOnlyList<PopupPage> PopupStack
+            {
+                get { lock (stack) return stack.ToList(); }
+            }
+
+            public Task PushAsync(PopupPage page, bool animate = true)
+            {
+                lock (stack)
+                {
+                    if (stack.Contains(page))
+                        throw new InvalidOperationException("The page has been pushed already. Pop or remove the page before to push it again");
+                    stack.Add(page);
+                }
+                page.Parent = Application.Current;
+                Changed?.Invoke(this, EventArgs.Empty);
+                return Task.CompletedTask;
+            }
+
+            public Task PopAsync(bool animate = true)
+            {
+                PopupPage page;
+                lock (stack)
+                {
+                    if (stack.Count == 0)
+                        throw new IndexOutOfRangeException("No Page in PopupStack");
+                    page = stack[stack.Count - 1];
+                }
+                return RemovePageAsync(page, animate);
+            }
+
+            public async Task PopAllAsync(bool animate = true)
+            {
+                foreach (var page in PopupStack.Reverse())
+                    await RemovePageAsync(page, animate);
+            }
+
+            public Task RemovePageAsync(PopupPage page, bool animate = true)
+            {
+                lock (stack)
+                {
+                    if (!stack.Remove(page))
+                        throw new InvalidOperationException("The page has not been pushed yet or has been removed already");
+                }
+                Changed?.Invoke(this, EventArgs.Empty);
+                page.Parent = null;
+                return Task.CompletedTask;
+            }
+        }
+    }
+}
