@@ -16,7 +16,7 @@ namespace NORTALIX.Launcher
             var ended = new ManualResetEventSlim();
             ActivityHost.EndedChanged += () => { if (ActivityHost.Ended) ended.Set(); };
             Launcher.Start();
-            UiThread.WaitIdle(2500);
+            UiThread.WaitIdle(300);
             Console.WriteLine(ConsoleScreen.Render());
             Console.WriteLine("type help for the commands");
             string line;
