@@ -46,6 +46,8 @@ namespace NORTALIX.Models
         //Register
         public string FirstName { get; set; }
         public string LastName { get; set; }
+        public string UserCode { get; set; }
+        public string BirthDate { get; set; }
         public string Position { get; set; }
         public string OrganizeName { get; set; }
         /// <summary>

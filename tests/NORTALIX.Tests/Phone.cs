@@ -56,12 +56,14 @@ namespace NORTALIX.Tests
         public static void Ui(Action work) => UiThread.Invoke(work);
 
         /// <summary>
-        /// Waits until a page of the type is on top (popups aside) and gives it.
+        /// Waits until a page of the type is on top (popups aside), or holds the tab on top, and
+        /// gives it.
         /// </summary>
         public static T WaitFor<T>() where T : Page
         {
-            Assert.True(UiThread.WaitUntil(() => Screen.TopPage is T, Patience), typeof(T).Name + " never came; on top: " + Ui(() => Screen.TopPage?.GetType().Name));
-            return (T)Ui(() => Screen.TopPage);
+            Func<T> shown = () => Screen.TopPage as T ?? Screen.TopPage?.Parent as T;
+            Assert.True(UiThread.WaitUntil(() => shown() != null, Patience), typeof(T).Name + " never came; on top: " + Ui(() => Screen.TopPage?.GetType().Name));
+            return Ui(shown);
         }
 
         public static T WaitForPopup<T>() where T : Page

@@ -1,6 +1,5 @@
 namespace NORTALIX.Views
 {
-    using NORTALIX.Common;
     using NORTALIX.Models;
     using NORTALIX.Services;
     using Rg.Plugins.Popup.Services;
@@ -261,6 +260,7 @@ namespace NORTALIX.Views
             this.stackButton.IsVisible = false;
             this.stkLogout.IsVisible = false;
 
+            this.stackbuttonGroup.IsVisible = true;
             this.btnConfirm.IsVisible = true;
             this.btnCancle.IsVisible = true;
 

@@ -77,5 +77,11 @@ namespace NORTALIX.Views
             // The labels and entries bind to UserInfo and Resources through this view model.
             BindingContext = driverRegisterVM;
         }
+
+        private void btnUpdateProfile_Clicked(object sender, System.EventArgs e)
+        {
+            // Registering goes on in the register page.
+            this.Navigation.PushModalAsync(new Register());
+        }
     }
 }
