@@ -56,12 +56,14 @@ namespace NORTALIX.Tests
         public static void Ui(Action work) => UiThread.Invoke(work);
 
         /// <summary>
-        /// Waits until a page of the type is on top (popups aside) and gives it.
+        /// Waits until a page of the type is on top (popups aside) and gives it; a TabbedPage is on
+        /// top while its current tab is.
         /// </summary>
         public static T WaitFor<T>() where T : Page
         {
-            Assert.True(UiThread.WaitUntil(() => Screen.TopPage is T, Patience), typeof(T).Name + " never came; on top: " + Ui(() => Screen.TopPage?.GetType().Name));
-            return (T)Ui(() => Screen.TopPage);
+            Page Top() => Screen.TopPage?.Parent is TabbedPage tabs && !(Screen.TopPage is T) ? tabs : Screen.TopPage;
+            Assert.True(UiThread.WaitUntil(() => Top() is T, Patience), typeof(T).Name + " never came; on top: " + Ui(() => Screen.TopPage?.GetType().Name));
+            return (T)Ui(Top);
         }
 
         public static T WaitForPopup<T>() where T : Page

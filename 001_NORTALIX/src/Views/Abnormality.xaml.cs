@@ -1,5 +1,3 @@
-using NORTALIX.Dto;
-using NORTALIX.Interfaces;
 using NORTALIX.Models;
 using NORTALIX.Services;
 using NORTALIX.ViewModels;
@@ -74,6 +72,9 @@ namespace NORTALIX.Views
             }
             if (file == null)
                 return;
+            // The photo goes with the case; a deleted photo is taken out again.
+            var picture = new ImageDataModel { ImageType = "PIC", ImageSeq = abnormal.ImageList.Count + 1, FileName = System.IO.Path.GetFileName(file.Path), ImageBytes = System.IO.File.ReadAllBytes(file.Path) };
+            abnormal.ImageList.Add(picture);
 
             var absoluteLayout = new AbsoluteLayout();
 
@@ -97,7 +98,10 @@ namespace NORTALIX.Views
             {
                 var answer = await DisplayAlert("ต้องการลบรูปใช่ไหม", "", "ลบ", "ยกเลิก");
                 if (answer)
+                {
                     stackPict.Children.Remove(stackLayoutImg);
+                    abnormal.ImageList.Remove(picture);
+                }
             };
             var tapRecognizer = new TapGestureRecognizer();
             image.GestureRecognizers.Add(tapRecognizer);

@@ -1,3 +1,7 @@
+using System;
+using NORTALIX.ViewModels;
+using NORTALIX.Views.Popups;
+using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 
 namespace NORTALIX.Views
@@ -11,6 +15,26 @@ namespace NORTALIX.Views
         public DriverHome()
         {
             Title = Settings.DriverName;
+
+            // Reports: the Report tab, abnormality and e-book on the toolbar, the video trailer.
+            var reportTexts = new BaseViewModel().Resources;
+            Children.Add(new SummaryReport());
+            ToolbarItems.Add(new ToolbarItem(reportTexts["Abnormality"], null, () => Navigation.PushAsync(new Abnormality())));
+            ToolbarItems.Add(new ToolbarItem(reportTexts["EBook"], null, () => Navigation.PushAsync(new EBookDelivery())));
+            Appearing += ShowVideoTrailer;
+        }
+
+        /// <summary>
+        /// Shows the video trailer once after a sign-in (which clears LastVideoPlay) when the
+        /// driver's account asks for it, and records when it was shown.
+        /// </summary>
+        void ShowVideoTrailer(object sender, EventArgs e)
+        {
+            if (Equals(App.GetApplicationProperty(App.IsVideoTrailer), true) && string.IsNullOrEmpty(Settings.LastVideoPlay))
+            {
+                Settings.LastVideoPlay = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+                PopupNavigation.Instance.PushAsync(new VideoTrailerDialog());
+            }
         }
     }
 }

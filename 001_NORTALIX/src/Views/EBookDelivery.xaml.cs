@@ -1,7 +1,6 @@
 using NORTALIX.Crosses;
 using NORTALIX.Models;
 using NORTALIX.Services;
-using NORTALIX.Utility;
 using NORTALIX.ViewModels;
 using NORTALIX.Views.Popups;
 using Plugin.Media;
@@ -19,7 +18,8 @@ namespace NORTALIX.Views
     public partial class EBookDelivery : ContentPage
     {
         /// <summary>
-        /// One booking object per page instance; it is filled only when the send is confirmed.
+        /// One booking object per page instance; it gets each photo as it is taken and the rest
+        /// when the send is confirmed.
         /// </summary>
         EBookingModel booking;
         EBookDeliveryViewModel eBookDeliveryVM;
@@ -62,7 +62,7 @@ namespace NORTALIX.Views
 
                 if (!CrossMedia.Current.IsCameraAvailable || !CrossMedia.Current.IsTakePhotoSupported)
                 {
-                    await DisplayAlert(booking.Resources["NoCamera"], booking.Resources["NoCameraSupport"], booking.Resources["OK"]);
+                    await DisplayAlert(eBookDeliveryVM.Resources["NoCamera"], eBookDeliveryVM.Resources["NoCameraSupport"], eBookDeliveryVM.Resources["Ok"]);
                     return;
                 }
 
@@ -75,6 +75,7 @@ namespace NORTALIX.Views
 
                 if (file == null)
                     return;
+                booking.ImageList.Add(new ImageDataModel { ImageType = "PIC", ImageSeq = booking.ImageList.Count + 1, FileName = System.IO.Path.GetFileName(file.Path), ImageBytes = System.IO.File.ReadAllBytes(file.Path) });
 
                 // Each photo adds another frame to stckTakePic instead of replacing one, while
                 // image keeps only the most recent photo for the send check.
@@ -169,6 +170,7 @@ namespace NORTALIX.Views
                                
                                
                                booking.DocumentNo = txtDocument.Text;
+                               booking.ReferenceNo = txtReference.Text;
                                booking.WeightBefor = string.IsNullOrEmpty(entryShippingWeight.Text) ? 0 : Convert.ToDouble(entryShippingWeight.Text);
                                booking.WeightAfter = string.IsNullOrEmpty(entryShipToWeight.Text) ? 0 : Convert.ToDouble(entryShipToWeight.Text);
                                booking.RemarkText = EBookRemarkEditor.Text;
