@@ -1,5 +1,6 @@
 // Stand-in for the phone: the launcher starts the app and the console is its screen.
 using System;
+using System.Linq;
 using System.Threading;
 using Android.StandIn;
 
@@ -12,7 +13,7 @@ namespace NORTALIX.Launcher
             var server = Launcher.Configure();
             Console.WriteLine("server " + server + " (its state: " + server + "/admin/state)");
             Screen.Message += line => Console.WriteLine("> " + line);
-            UiThread.Crashed += e => Console.WriteLine("! " + e);
+            UiThread.Crashed += e => Console.WriteLine("! " + string.Join("\n", e.ToString().Split('\n').Take(4)));
             var ended = new ManualResetEventSlim();
             ActivityHost.EndedChanged += () => { if (ActivityHost.Ended) ended.Set(); };
             Launcher.Start();

@@ -5,5 +5,12 @@ namespace Rg.Plugins.Popup.Pages
 {
     public class PopupPage : ContentPage
     {
+        /// <summary>
+        /// A popup lets the back key close it unless it overrides this to keep it.
+        /// </summary>
+        protected override bool OnBackButtonPressed()
+        {
+            return false;
+        }
     }
 }

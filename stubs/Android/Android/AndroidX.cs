@@ -175,6 +175,7 @@ namespace Firebase.Iid
 
     /// <summary>
     /// The device's registration token for push messages: made once, kept in the device folder.
+    /// Making it is a token refresh, which the app's instance-id service hears of.
     /// </summary>
     public class FirebaseInstanceId
     {
@@ -189,6 +190,7 @@ namespace Firebase.Iid
                 {
                     System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(file));
                     System.IO.File.WriteAllText(file, Guid.NewGuid().ToString("N"));
+                    ActivityHost.RefreshToken();
                 }
                 return System.IO.File.ReadAllText(file);
             }

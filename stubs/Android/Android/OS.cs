@@ -74,7 +74,7 @@ namespace Android.Util
     {
         public static int Debug(string tag, string message)
         {
-            Screen.Logs.Add("D/" + tag + ": " + message);
+            Screen.Say("D/" + tag + ": " + message);
             return 0;
         }
 

@@ -2,6 +2,7 @@
 // phone does (on the UI thread, through their life-cycle methods) and ends them.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Android.App;
 using Android.Content;
 using Android.OS;
@@ -123,6 +124,18 @@ namespace Android.StandIn
         public static void Deliver<TService>(Firebase.Messaging.RemoteMessage message) where TService : Firebase.Messaging.FirebaseMessagingService, new()
         {
             UiThread.Invoke(() => new TService().OnMessageReceived(message));
+        }
+
+        /// <summary>
+        /// Firebase made a new device token: the app's service declared for the instance-id event
+        /// hears of it after the current work, as on a new install.
+        /// </summary>
+        internal static void RefreshToken()
+        {
+            var type = Current?.GetType().Assembly.GetTypes().FirstOrDefault(t =>
+                t.GetCustomAttributes(typeof(IntentFilterAttribute), false).Cast<IntentFilterAttribute>().Any(f => f.Actions.Contains("com.google.firebase.INSTANCE_ID_EVENT")));
+            if (type != null)
+                UiThread.Post(() => ((Firebase.Iid.FirebaseInstanceIdService)System.Activator.CreateInstance(type)).OnTokenRefresh());
         }
 
         /// <summary>
