@@ -258,6 +258,14 @@ namespace NORTALIX.Models
         public List<ImageDataModel> imageStores { get; set; }
 
         /// <summary>
+        /// Whether the note's items are shown on the delivery-note page; the arrow points up while
+        /// they are.
+        /// </summary>
+        public bool IsExpanded { get; set; }
+
+        public string ArrowIconSource => IsExpanded ? "arrow_up.png" : "arrow_down.png";
+
+        /// <summary>
         /// ShipToAlt, SaleOrganize and the lists start non-null so views can bind to them straight
         /// away.
         /// </summary>

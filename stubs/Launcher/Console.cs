@@ -75,6 +75,8 @@ namespace NORTALIX.Launcher
                 text.AppendLine(indent + line);
             if (element is ListView list)
             {
+                if (list.Header is View header)
+                    RenderView(header, text, depth + 1);
                 RenderList(list, text, indent + "  ");
                 return;
             }

@@ -37,6 +37,11 @@ namespace Rg.Plugins.Popup.Services
             readonly List<PopupPage> stack = new List<PopupPage>();
 
             /// <summary>
+            /// The pages on their way out, with the task that ends when each has gone.
+            /// </summary>
+            readonly Dictionary<PopupPage, Task> leaving = new Dictionary<PopupPage, Task>();
+
+            /// <summary>
             /// Raised after every push or pop, so the host can show the popup on top.
             /// </summary>
             public event EventHandler Changed;
@@ -77,16 +82,34 @@ namespace Rg.Plugins.Popup.Services
                     await RemovePageAsync(page, animate);
             }
 
+            /// <summary>
+            /// A popup closes with an animation: it stays on the stack (and on top) until a later
+            /// turn of the UI thread. Removing a page that is already closing waits for that same
+            /// closing, so a page popped by its own button and by the code it answered goes once.
+            /// </summary>
             public Task RemovePageAsync(PopupPage page, bool animate = true)
             {
+                var gone = new TaskCompletionSource<bool>();
                 lock (stack)
                 {
-                    if (!stack.Remove(page))
+                    if (!stack.Contains(page))
                         throw new InvalidOperationException("The page has not been pushed yet or has been removed already");
+                    if (leaving.TryGetValue(page, out var closing))
+                        return closing;
+                    leaving[page] = gone.Task;
                 }
-                Changed?.Invoke(this, EventArgs.Empty);
-                page.Parent = null;
-                return Task.CompletedTask;
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    lock (stack)
+                    {
+                        stack.Remove(page);
+                        leaving.Remove(page);
+                    }
+                    Changed?.Invoke(this, EventArgs.Empty);
+                    page.Parent = null;
+                    gone.SetResult(true);
+                });
+                return gone.Task;
             }
         }
     }

@@ -29,7 +29,10 @@ namespace NORTALIX.Tests
             Environment.SetEnvironmentVariable("NORTALIX_DEVICE", Device);
             Launcher.Launcher.Configure();
             if (Application.Current != null)
+            {
                 Ui(() => PopupNavigation.Instance.PopAllAsync());
+                WaitUntil(() => PopupNavigation.Instance.PopupStack.Count == 0, "the last test's popups did not close");
+            }
             Screen.Alerts.Clear();
             Screen.OpenedUris.Clear();
             Xamarin.Essentials.DeviceInputs.SetNetwork(Xamarin.Essentials.NetworkAccess.Internet);
@@ -56,12 +59,14 @@ namespace NORTALIX.Tests
         public static void Ui(Action work) => UiThread.Invoke(work);
 
         /// <summary>
-        /// Waits until a page of the type is on top (popups aside) and gives it.
+        /// Waits until a page of the type is on top (popups aside), or a tabbed page of the type
+        /// shows the tab on top, and gives it.
         /// </summary>
         public static T WaitFor<T>() where T : Page
         {
-            Assert.True(UiThread.WaitUntil(() => Screen.TopPage is T, Patience), typeof(T).Name + " never came; on top: " + Ui(() => Screen.TopPage?.GetType().Name));
-            return (T)Ui(() => Screen.TopPage);
+            T Shown() => Screen.TopPage as T ?? Screen.TopPage?.Parent as T;
+            Assert.True(UiThread.WaitUntil(() => Shown() != null, Patience), typeof(T).Name + " never came; on top: " + Ui(() => Screen.TopPage?.GetType().Name));
+            return Ui(Shown);
         }
 
         public static T WaitForPopup<T>() where T : Page

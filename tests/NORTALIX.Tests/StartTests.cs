@@ -58,7 +58,7 @@ namespace NORTALIX.Tests
 
                 var first = Application.Current;
                 Launcher.Launcher.Start();
-                Phone.WaitUntil(() => Application.Current != first && Screen.TopPage is DriverHome, "the second start did not sign in");
+                Phone.WaitUntil(() => Application.Current != first && Screen.TopPage?.Parent is DriverHome, "the second start did not sign in");
             }
         }
 

@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows.Input;
 
 using Xamarin.Forms;
 
 using NORTALIX.Models;
 using NORTALIX.Services;
-using NORTALIX.Validators;
 using NORTALIX.Views;
 using NORTALIX.Views.Popups;
 using Rg.Plugins.Popup.Services;
@@ -78,6 +78,23 @@ namespace NORTALIX.ViewModels
             OnHandShipments = _onhandShipments;
             ActiveShipment = _activeShipment;
             QueueShipments = _queueShipments;
+        }
+
+        /// <summary>
+        /// For the page of one job number; its shipments come from GetShipment.
+        /// </summary>
+        public ShipmentViewModel(string JobNumber) : this(new List<DriverShipmentModel>(), JobNumber)
+        {
+            this.JobNumber = JobNumber;
+        }
+
+        /// <summary>
+        /// Loads the driver's on-hand shipments (GetOnHand); the bindings show them.
+        /// </summary>
+        public Task GetShipment()
+        {
+            GetOnHand();
+            return Task.CompletedTask;
         }
 
         public ICommand MoreDetailCommand { get; private set; }

@@ -1,4 +1,3 @@
-using NORTALIX.Dto;
 using NORTALIX.Models;
 using NORTALIX.ViewModels;
 using NORTALIX.Views.Popups;
@@ -6,7 +5,6 @@ using Rg.Plugins.Popup.Services;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static NORTALIX.Services.DependencyService;
 
 namespace NORTALIX.Views
 {

@@ -11,6 +11,7 @@ namespace NORTALIX.Views
         public DriverHome()
         {
             Title = Settings.DriverName;
+            Children.Add(new Shipment(Navigation));
         }
     }
 }

@@ -4,7 +4,6 @@ using Xamarin.Forms;
 using NORTALIX.Services;
 using NORTALIX.ViewModels;
 using NORTALIX.Models;
-using NORTALIX.Dto;
 
 namespace NORTALIX.Views
 {
@@ -15,7 +14,6 @@ namespace NORTALIX.Views
         /// Navigation.
         /// </summary>
         INavigation _nav;
-        HomeViewModel viewModel;
 
         public Shipment(INavigation navigation)
         {
@@ -25,7 +23,16 @@ namespace NORTALIX.Views
             // All bindings set up in InitializeComponent resolve against this HomeViewModel, so
             // BindingContext must be assigned after the tree exists.
             BindingContext = viewModel = new ViewModels.HomeViewModel();
+            // OnAppearing splits the shipments through shipmentVM, the same view model.
+            shipmentVM = viewModel;
         }
+
+        // The views InitializeComponent builds.
+        ContentPage RootContent;
+        StackLayout stkQueueX, stkActive, stkQueue;
+        ListView tblQueueShipments;
+        Label lblStatus;
+        CheckConnection viewBadInternet;
 
         private void InitializeComponent()
         {
@@ -269,6 +276,21 @@ namespace NORTALIX.Views
 
             stkQueueX.Children.Add(tblQueueShipments);
             Content = stkQueueX;
+        }
+
+        /// <summary>
+        /// Loads the queue's item template: a row of one shipment, as CreateShipmentTemplate
+        /// builds it.
+        /// </summary>
+        class eh
+        {
+            public object[] parentValues;
+            public Shipment root;
+
+            public object LoadDataTemplate()
+            {
+                return root.CreateShipmentTemplate().CreateContent();
+            }
         }
     }
 }

@@ -1,14 +1,12 @@
+using NORTALIX.Models;
 using NORTALIX.ViewModels;
-using NORTALIX.Dto;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using NORTALIX.Dto.Constants;
 using Xamarin.Essentials;
 
 namespace NORTALIX.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Shipment
     {
         private ShipmentModel currentShipment;
@@ -27,6 +25,7 @@ namespace NORTALIX.Views
             this.selectedShipment = selectedShipment;
 
             this.viewModel = new ShipmentViewModel(this.selectedShipment);
+            shipmentVM = viewModel;
             this.BindingContext = this.viewModel;
             
             // GetShipment is queued on the main thread rather than awaited, because a constructor

@@ -1,4 +1,3 @@
-using NORTALIX.Dto;
 using NORTALIX.Models;
 using NORTALIX.Services;
 using NORTALIX.ViewModels;

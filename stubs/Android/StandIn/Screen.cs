@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
@@ -124,6 +125,30 @@ namespace Android.StandIn
             }
         }
 
+        static readonly ConditionalWeakTable<NavigationPage, object> animated = new ConditionalWeakTable<NavigationPage, object>();
+
+        /// <summary>
+        /// As the Android renderer does, a push or pop finishes on a later turn of the UI thread
+        /// (after its animation): until then the page popped is still in the stack, so a push
+        /// made at once through its Navigation follows the pop.
+        /// </summary>
+        static void Animate(NavigationPage navigation)
+        {
+            if (animated.TryGetValue(navigation, out _))
+                return;
+            animated.Add(navigation, null);
+            var controller = (INavigationPageController)navigation;
+            controller.PushRequested += (s, e) => e.Task = Later();
+            controller.PopRequested += (s, e) => e.Task = Later();
+        }
+
+        static System.Threading.Tasks.Task<bool> Later()
+        {
+            var done = new System.Threading.Tasks.TaskCompletionSource<bool>();
+            UiThread.Post(() => done.SetResult(true));
+            return done.Task;
+        }
+
         /// <summary>
         /// Brings the renderer up to date: pages that left the screen disappear, pages that came
         /// on it are enabled, laid out and appear, as the Android renderer does.
@@ -147,6 +172,8 @@ namespace Android.StandIn
                         page.Layout(new Rectangle(0, 0, Width, Height));
                     page.SendAppearing();
                     WebPages.Follow(page);
+                    if (page is NavigationPage navigation)
+                        Animate(navigation);
                 }
             }
         }

@@ -12,6 +12,9 @@ namespace DRIVEL.Resources
         public LanguageResources(string resxSource)
         {
             resxManager = new ResourceManager(resxSource, Assembly.GetExecutingAssembly());
+            // A resx holds no two names that differ only in case, so a status such as "CONFIRM"
+            // reads the text of "Confirm".
+            resxManager.IgnoreCase = true;
         }
     }
 }
