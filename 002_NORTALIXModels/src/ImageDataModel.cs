@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 
 namespace NORTALIX.Models
@@ -47,6 +48,11 @@ namespace NORTALIX.Models
         public string LocationType { get; set; }
 
         public string DeliveryNo { get; set; }
+
+        /// <summary>
+        /// When the picture was taken.
+        /// </summary>
+        public DateTimeOffset TimeStamp { get; set; }
 
 
     }

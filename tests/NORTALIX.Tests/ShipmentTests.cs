@@ -14,18 +14,18 @@ namespace NORTALIX.Tests
 {
     public class ShipmentTests
     {
-        static ListView List(Element page) => Phone.Ui(() => Elements.Walk(page).OfType<ListView>().First());
+        internal static ListView List(Element page) => Phone.Ui(() => Elements.Walk(page).OfType<ListView>().First());
 
-        static List<string> Texts(Element root) => Phone.Ui(() => Elements.Walk(root).OfType<Label>().Select(l => l.Text).Where(t => t != null).ToList());
+        internal static List<string> Texts(Element root) => Phone.Ui(() => Elements.Walk(root).OfType<Label>().Select(l => l.Text).Where(t => t != null).ToList());
 
-        static Button ButtonIn(Element root, string text) => Phone.Ui(() => Elements.Walk(root).OfType<Button>().First(b => b.Text == text));
+        internal static Button ButtonIn(Element root, string text) => Phone.Ui(() => Elements.Walk(root).OfType<Button>().First(b => b.Text == text));
 
         /// <summary>
         /// The view of the list's row that shows the text.
         /// </summary>
-        static View Row(ListView list, string text) => Phone.Ui(() => Rows(list).First(v => Elements.Walk(v).OfType<Label>().Any(l => l.Text == text)));
+        internal static View Row(ListView list, string text) => Phone.Ui(() => Rows(list).First(v => Elements.Walk(v).OfType<Label>().Any(l => l.Text == text)));
 
-        static List<View> Rows(ListView list) => Phone.Ui(() => ((ITemplatedItemsView<Cell>)list).TemplatedItems.Cast<ViewCell>().Select(c => c.View).ToList());
+        internal static List<View> Rows(ListView list) => Phone.Ui(() => ((ITemplatedItemsView<Cell>)list).TemplatedItems.Cast<ViewCell>().Select(c => c.View).ToList());
 
         /// <summary>
         /// From the Delivery tab, the queued shipment's detail button.
@@ -37,9 +37,9 @@ namespace NORTALIX.Tests
             return Phone.WaitFor<DeliveryNote>();
         }
 
-        static void Tap(ListView list, int row) => Phone.Ui(() => list.NotifyRowTapped(row, ((ITemplatedItemsView<Cell>)list).TemplatedItems[row]));
+        internal static void Tap(ListView list, int row) => Phone.Ui(() => list.NotifyRowTapped(row, ((ITemplatedItemsView<Cell>)list).TemplatedItems[row]));
 
-        static void Answer(string button)
+        internal static void Answer(string button)
         {
             Phone.Click(Phone.Find<Button>(Phone.WaitForPopup<ConfirmDialog>(), button));
         }

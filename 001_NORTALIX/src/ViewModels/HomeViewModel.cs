@@ -1,4 +1,9 @@
+using NORTALIX.Models;
 using NORTALIX.Services;
+using NORTALIX.Views;
+using NORTALIX.Views.Popups;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Forms;
 
 namespace NORTALIX.ViewModels
 {
@@ -10,6 +15,27 @@ namespace NORTALIX.ViewModels
     {
         public HomeViewModel() : base(new ShipmentService().GetOnHand(Settings.DriverLicense), "")
         {
+        }
+
+        /// <summary>
+        /// The active shipment's step: at the origin (CONFIRM, LOADING) the driver chooses the
+        /// shipping point and confirms loading there; any other shipment opens its delivery notes.
+        /// </summary>
+        protected override void ViewMoreDetail(string ShipmentNo)
+        {
+            if (ShipmentNo == ActiveShipment?.ShipmentNo && (ActiveShipment.ShipmentStatus == "CONFIRM" || ActiveShipment.ShipmentStatus == "LOADING"))
+            {
+                PopupNavigation.Instance.PushAsync(new SelectPointPopup(ActiveShipment, "ORG"));
+                // One answer per popup: a popup closed without a choice leaves no handler behind.
+                MessagingCenter.Unsubscribe<SelectPointPopup, DriverShipmentModel>((App)Application.Current, "SelectedPointORG");
+                MessagingCenter.Subscribe<SelectPointPopup, DriverShipmentModel>((App)Application.Current, "SelectedPointORG", (sender, arg) =>
+                {
+                    MessagingCenter.Unsubscribe<SelectPointPopup, DriverShipmentModel>((App)Application.Current, "SelectedPointORG");
+                    Application.Current.MainPage.Navigation.PushAsync(new LoadingConfirm(arg));
+                });
+                return;
+            }
+            base.ViewMoreDetail(ShipmentNo);
         }
     }
 }

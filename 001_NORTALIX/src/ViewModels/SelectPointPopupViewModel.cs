@@ -1,4 +1,3 @@
-using NORTALIX.AppResources;
 using NORTALIX.Models;
 using NORTALIX.Services;
 using System;

@@ -98,7 +98,7 @@ namespace NORTALIX.ViewModels
         }
 
         public ICommand MoreDetailCommand { get; private set; }
-        private void ViewMoreDetail(string ShipmentNo)
+        protected virtual void ViewMoreDetail(string ShipmentNo)
         {
             DriverShipmentModel currentShipment;
             // Lookup goes by ShipmentNo against the active shipment first, then the queue; a

@@ -1,3 +1,4 @@
+using NORTALIX.ViewModels;
 using Xamarin.Forms;
 
 namespace NORTALIX.Views
@@ -11,7 +12,14 @@ namespace NORTALIX.Views
         public DriverHome()
         {
             Title = Settings.DriverName;
-            Children.Add(new Shipment(Navigation));
+            var delivery = new Shipment(Navigation);
+            Children.Add(delivery);
+            var shipments = (ShipmentViewModel)delivery.BindingContext;
+            ToolbarItems.Add(new ToolbarItem(shipments.Resources["TakePictures"], null, () =>
+            {
+                if (shipments.ActiveShipment != null)
+                    Navigation.PushAsync(new TakePictures(shipments.ActiveShipment));
+            }));
         }
     }
 }

@@ -193,8 +193,7 @@ namespace NORTALIX.Views
                         btnDelete.VerticalOptions = LayoutOptions.Start;
                         btnDelete.WidthRequest = 20;
                         btnDelete.HeightRequest = 20;
-                        // The first parameter is the photo's path on the device. Delete looks up
-                        // the stored image by this value.
+                        // The first parameter is the photo's path on the device.
                         btnDelete.CommandParameter = new string[] { file.Path, imgStore.ShipmentNo };
 
                         btnDelete.Clicked += async (s, EventArgs) =>
@@ -212,12 +211,12 @@ namespace NORTALIX.Views
                                 if (arg == true)
                                 {
                                     stackPict.Children.Remove(absoluteLayout);
-                                    var model = imgStore.ImageList.Where(im => im.FileName == commParams[0]).FirstOrDefault();
+                                    var model = imageItem;
 
                                     imgStore.ImageList.Remove(model);
                                     // The picture count is recomputed from the list, not
                                     // decremented, so it stays in step with what will be uploaded.
-                                    CheckPicture = imgStore.ImageList.Where(im => im.SafetyId == imageItem.SafetyId).Count();
+                                    CheckPicture = imgStore.ImageList.Where(im => im.ImageType == "PIC").Count();
                                 }
 
                                 MessagingCenter.Unsubscribe<ConfirmDialog, bool>((App)Application.Current, "IsConfirm");
@@ -278,7 +277,7 @@ namespace NORTALIX.Views
             // message, whether the driver signed or not.
             MessagingCenter.Subscribe<DriverSignature, ImageDataModel>((App)Application.Current, "IsConfirm", (senderX, arg) =>
             {
-                if (arg.IsSign == true)
+                if (arg?.IsSign == true)
                 {
                     if (arg.ImageBytes != null)
                     {
@@ -426,6 +425,24 @@ namespace NORTALIX.Views
         }
 
         #endregion
+
+        /// <summary>
+        /// The photos taken so far (signatures aside).
+        /// </summary>
+        int CountPicture()
+        {
+            return imgStore.ImageList.Count(im => im.ImageType == "PIC");
+        }
+
+        byte[] ReadFully(Stream input)
+        {
+            return HelperFunction.ImageHelper.ReadFully(input);
+        }
+
+        WebViewSource CreateHtmlViewSource(string url)
+        {
+            return new UrlWebViewSource { Url = url };
+        }
 
         private string ConvertStringArrayToString(string[] array)
         {

@@ -193,7 +193,7 @@ namespace NORTALIX.Views
         /// </summary>
         async void btnCancle_Clicked(object sender, EventArgs e)
         {
-            await PopupNavigation.Instance.PushAsync(new ConfirmDialog(title: takePicturesVM.Resources["CancelExitOrigin"], text: takePicturesVM.Resources["CancelExitOrigin"], buttonText: "CONFIRM"), true);
+            await PopupNavigation.Instance.PushAsync(new ConfirmDialog(takePicturesVM.Resources["CancelExitOrigin"], takePicturesVM.Resources["CancelExitOrigin"], "CONFIRM"), true);
             MessagingCenter.Subscribe<ConfirmDialog, bool>((App)Application.Current, "IsConfirm", (senderX, arg) =>
             {
                 if (arg)
@@ -235,7 +235,7 @@ namespace NORTALIX.Views
                 // dialog from checking out again.
                 MessagingCenter.Unsubscribe<ConfirmDialog, bool>((App)Application.Current, "IsConfirm");
             });
-            await PopupNavigation.Instance.PushAsync(new ConfirmDialog(title: takePicturesVM.Resources["ConfirmTakePicture"], text: takePicturesVM.Resources["ConfirmTakePicture"], buttonText: "CONFIRM"), true);
+            await PopupNavigation.Instance.PushAsync(new ConfirmDialog(takePicturesVM.Resources["ConfirmTakePicture"], takePicturesVM.Resources["ConfirmTakePicture"], "CONFIRM"), true);
         }
 
         protected override bool OnBackButtonPressed()
