@@ -15,13 +15,20 @@ namespace NORTALIX.Views
         public DriverHome()
         {
             Title = Settings.DriverName;
+            var delivery = new Shipment(Navigation);
+            Children.Add(delivery);
+            var shipments = (ShipmentViewModel)delivery.BindingContext;
+            ToolbarItems.Add(new ToolbarItem(shipments.Resources["TakePictures"], null, () =>
+            {
+                if (shipments.ActiveShipment != null)
+                    Navigation.PushAsync(new TakePictures(shipments.ActiveShipment));
+            }));
 
             // Reports: the Report tab, abnormality and e-book on the toolbar, the video trailer.
-            var reportTexts = new BaseViewModel().Resources;
             Children.Add(new SummaryReport());
             Children.Add(new DriverProfile());
-            ToolbarItems.Add(new ToolbarItem(reportTexts["Abnormality"], null, () => Navigation.PushAsync(new Abnormality())));
-            ToolbarItems.Add(new ToolbarItem(reportTexts["EBook"], null, () => Navigation.PushAsync(new EBookDelivery())));
+            ToolbarItems.Add(new ToolbarItem(shipments.Resources["Abnormality"], null, () => Navigation.PushAsync(new Abnormality())));
+            ToolbarItems.Add(new ToolbarItem(shipments.Resources["EBook"], null, () => Navigation.PushAsync(new EBookDelivery())));
             Appearing += ShowVideoTrailer;
         }
 
