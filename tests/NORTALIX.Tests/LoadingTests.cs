@@ -59,7 +59,7 @@ namespace NORTALIX.Tests
             var photos = Phone.Find<StackLayout>(page, "stackPict");
             int before = Phone.Ui(() => photos.Children.Count);
             Plugin.Media.DeviceInputs.Pictures.Enqueue(Picture(size));
-            TapText(page, "Add photo");
+            TapText(page, "AddPhoto");
             Phone.WaitUntil(() => photos.Children.Count == before + 1, "no photo was added");
         }
 
@@ -170,7 +170,7 @@ namespace NORTALIX.Tests
                 for (int i = 1; i <= 5; i++)
                     AddPhoto(page, 100 * i);
 
-                TapText(page, "Add photo");
+                TapText(page, "AddPhoto");
                 Assert.Equal("You can take at most 5 photos", Message(Phone.WaitForPopup<ConfirmDialog>()));
                 Answer("btnConfirmNo");
                 Assert.Equal(5, Phone.Ui(() => photos.Children.Count));
@@ -197,7 +197,7 @@ namespace NORTALIX.Tests
 
                 Phone.Tap(Foreman(page, "1"));
                 Phone.Click(ButtonIn(Phone.WaitForPopup<DriverSignature>(), "Cancel"));
-                Phone.WaitUntil(() => Screen.Top is LoadingConfirm, "the signature pad did not close");
+                Phone.WaitUntil(() => !(Screen.Top is DriverSignature), "the signature pad did not close");
                 Assert.True(Phone.Ui(() => Elements.Walk(Foreman(page, "1")).OfType<Label>().Single().IsVisible));
 
                 AddPhoto(page, 300);

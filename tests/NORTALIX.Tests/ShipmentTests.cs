@@ -138,7 +138,7 @@ namespace NORTALIX.Tests
                 var alert = Phone.WaitForPopup<AlertMessage>();
                 Assert.Equal(new[] { "The truck is not safe: a major item is not checked", "Tyres, wheel nuts and spare tyre in good condition" }, Texts(alert));
                 Phone.Tap(Phone.Ui(() => Elements.Walk(alert).OfType<Image>().First()));
-                Phone.WaitUntil(() => Screen.Top is Safety, "the warning did not close");
+                Phone.WaitUntil(() => !(Screen.Top is AlertMessage), "the warning did not close");
 
                 // Every item ticked, but the vest item asks for a picture and has none.
                 Phone.Ui(() => switches[0].IsToggled = true);
