@@ -17,6 +17,11 @@ namespace NORTALIX.Launcher
         /// </summary>
         static readonly List<object> targets = new List<object>();
 
+        /// <summary>
+        /// A popup covers the page under it: only its own targets (from this index on) can be used.
+        /// </summary>
+        static int usable;
+
         public const string Help =
 @"commands (n is a number shown on the screen, or a name or text on it):
   tap n | type n text | pick n item | toggle n | answer button | back
@@ -29,9 +34,14 @@ namespace NORTALIX.Launcher
             return UiThread.Invoke(() =>
             {
                 targets.Clear();
+                usable = 0;
                 var text = new StringBuilder();
                 foreach (var page in Screen.Pages)
+                {
+                    if (page is Rg.Plugins.Popup.Pages.PopupPage)
+                        usable = targets.Count;
                     RenderPage(page, text);
+                }
                 foreach (var alert in Screen.Alerts)
                     text.AppendLine("ALERT " + alert.Title + (alert.Message != null ? ": " + alert.Message : "") + "  " + string.Join(" ", alert.Buttons.Select(b => "[" + b + "]")));
                 foreach (var bar in Google.Android.Material.Snackbar.Snackbar.Shown)
@@ -86,6 +96,17 @@ namespace NORTALIX.Launcher
                 if (page != null)
                     foreach (var l in page.Value.Text.Split('\n').Take(25))
                         text.AppendLine(indent + "  | " + l);
+                return;
+            }
+            if (line == null && (element is StackLayout row && row.Orientation == StackOrientation.Horizontal || element is Grid))
+            {
+                // A row of the layout is drawn on one line.
+                var cells = new StringBuilder();
+                foreach (var child in ((IElementController)element).LogicalChildren)
+                    RenderView(child, cells, 0);
+                var parts = cells.ToString().Split('\n').Select(s => s.Trim()).Where(s => s.Length > 0).ToList();
+                if (parts.Count > 0)
+                    text.AppendLine(indent + string.Join("  ", parts));
                 return;
             }
             foreach (var child in ((IElementController)element).LogicalChildren)
@@ -182,8 +203,9 @@ namespace NORTALIX.Launcher
         static object Find(string what)
         {
             if (int.TryParse(what, out var n) && n >= 1 && n <= targets.Count)
-                return targets[n - 1];
-            foreach (var target in targets)
+                return n > usable ? targets[n - 1] : throw new ArgumentException("that is under the popup");
+            // By name or text, the thing on top (drawn last) wins.
+            foreach (var target in Enumerable.Reverse(targets.Skip(usable)))
             {
                 switch (target)
                 {
@@ -207,6 +229,8 @@ namespace NORTALIX.Launcher
             if (words.Length == 0)
                 return "";
             var verb = words[0].ToLowerInvariant();
+            // The targets are those of the screen as it is now.
+            Render();
             var rest = words.Length > 1 ? words[1] : "";
             var args = rest.Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
             switch (verb)
