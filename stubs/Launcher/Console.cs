@@ -22,6 +22,11 @@ namespace NORTALIX.Launcher
         /// </summary>
         static int usable;
 
+        /// <summary>
+        /// The labels under the usable part of the screen: tapping one taps what holds it.
+        /// </summary>
+        static readonly List<Label> labels = new List<Label>();
+
         public const string Help =
 @"commands (n is a number shown on the screen, or a name or text on it):
   tap n | type n text | pick n item | toggle n | answer button | back
@@ -34,12 +39,16 @@ namespace NORTALIX.Launcher
             return UiThread.Invoke(() =>
             {
                 targets.Clear();
+                labels.Clear();
                 usable = 0;
                 var text = new StringBuilder();
                 foreach (var page in Screen.Pages)
                 {
                     if (page is Rg.Plugins.Popup.Pages.PopupPage)
+                    {
                         usable = targets.Count;
+                        labels.Clear();
+                    }
                     RenderPage(page, text);
                 }
                 foreach (var alert in Screen.Alerts)
@@ -121,6 +130,7 @@ namespace NORTALIX.Launcher
                     var said = label.FormattedText?.ToString() ?? label.Text;
                     if (string.IsNullOrWhiteSpace(said))
                         return null;
+                    labels.Add(label);
                     return (Tappable(label) ? Mark(label) + " " : "") + said;
                 case Button button:
                     return Mark(button) + " (" + button.Text + ")" + (button.IsEnabled ? "" : " disabled");
@@ -217,7 +227,7 @@ namespace NORTALIX.Launcher
                         return target;
                 }
             }
-            throw new ArgumentException("nothing on the screen is called " + what);
+            return labels.LastOrDefault(l => l.Text == what) ?? throw new ArgumentException("nothing on the screen is called " + what);
         }
 
         /// <summary>
