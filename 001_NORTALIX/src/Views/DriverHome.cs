@@ -1,7 +1,12 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using NORTALIX.Models;
+using NORTALIX.Services;
 using NORTALIX.ViewModels;
 using NORTALIX.Views.Popups;
 using Rg.Plugins.Popup.Services;
+using Xamarin.Essentials;
 using Xamarin.Forms;
 
 namespace NORTALIX.Views
@@ -30,6 +35,66 @@ namespace NORTALIX.Views
             ToolbarItems.Add(new ToolbarItem(shipments.Resources["Abnormality"], null, () => Navigation.PushAsync(new Abnormality())));
             ToolbarItems.Add(new ToolbarItem(shipments.Resources["EBook"], null, () => Navigation.PushAsync(new EBookDelivery())));
             Appearing += ShowVideoTrailer;
+
+            // Switch a ship-to of the active shipment, navigate to an on-hand point, the route map.
+            ToolbarItems.Add(new ToolbarItem(shipments.Resources["Switching"], null, () => OpenSwitching(shipments)));
+            ToolbarItems.Add(new ToolbarItem(shipments.Resources["Navigate"], null, () => OpenNavigation(shipments.OnHandShipments)));
+            ToolbarItems.Add(new ToolbarItem(shipments.Resources["RouteMap"], null, () =>
+            {
+                if (shipments.ActiveShipment != null)
+                    Navigation.PushAsync(new RouteNavigator(shipments.ActiveShipment.ShipmentStatus == "INTRANSIT" ? shipments.ActiveShipment.CheckedShipto : shipments.ActiveShipment.CheckedOrigin));
+            }));
+        }
+
+        /// <summary>
+        /// The shipment's ship-to points; for the one chosen, the server's alternative ship-tos with
+        /// their distance from the driver's position; the notes pointed at the one chosen there
+        /// ("SwichingPopup", from a listed or a typed ship-to) open the Switching page.
+        /// </summary>
+        void OpenSwitching(ShipmentViewModel shipments)
+        {
+            var shipment = shipments.ActiveShipment;
+            if (shipment == null)
+                return;
+            var app = (App)Application.Current;
+            PopupNavigation.Instance.PushAsync(new SelectPointPopup(shipment, "SWT"));
+            MessagingCenter.Unsubscribe<SelectPointPopup, DriverShipmentModel>(app, "SelectedPointSWT");
+            MessagingCenter.Subscribe<SelectPointPopup, DriverShipmentModel>(app, "SelectedPointSWT", async (sender, point) =>
+            {
+                MessagingCenter.Unsubscribe<SelectPointPopup, DriverShipmentModel>(app, "SelectedPointSWT");
+                var note = point.DeliveryNotes.First();
+                var position = await Geolocation.GetLastKnownLocationAsync();
+                if (position == null)
+                {
+                    await DisplayAlert(shipments.Resources["Warning"], shipments.Resources["AllowPosition"], shipments.Resources["Ok"]);
+                    return;
+                }
+                var alternatives = await new SwitchingService().GetShipToSwitching(note.ShippingCode, note.ShipToCode);
+                MessagingCenter.Unsubscribe<SwitchingPopup, DriverShipmentModel>(app, "SwichingPopup");
+                MessagingCenter.Subscribe<SwitchingPopup, DriverShipmentModel>(app, "SwichingPopup", (popup, notes) =>
+                {
+                    MessagingCenter.Unsubscribe<SwitchingPopup, DriverShipmentModel>(app, "SwichingPopup");
+                    Application.Current.MainPage.Navigation.PushAsync(new Switching(notes));
+                });
+                await PopupNavigation.Instance.PushAsync(new SwitchingPopup(point, alternatives, position.Latitude, position.Longitude));
+            });
+        }
+
+        /// <summary>
+        /// The ship-to points of the on-hand shipments; ViewMap opens the one chosen in the
+        /// phone's browser and brings a fresh DriverHome.
+        /// </summary>
+        void OpenNavigation(List<DriverShipmentModel> onHand)
+        {
+            var app = (App)Application.Current;
+            PopupNavigation.Instance.PushAsync(new SelectPointPopup(onHand));
+            MessagingCenter.Unsubscribe<SelectPointPopup, DriverShipmentModel>(app, "SelectedPoint");
+            MessagingCenter.Subscribe<SelectPointPopup, DriverShipmentModel>(app, "SelectedPoint", (sender, point) =>
+            {
+                MessagingCenter.Unsubscribe<SelectPointPopup, DriverShipmentModel>(app, "SelectedPoint");
+                var note = point.DeliveryNotes.First();
+                new ViewMap(new CheckedPointModel { LocationCode = note.ShipToCode, LocationName = note.ShipToName, CheckinLatitude = note.ShipToLatitude, CheckinLongitude = note.ShipToLongitude });
+            });
         }
 
         /// <summary>

@@ -9,6 +9,7 @@ using NORTALIX.Models;
 using NORTALIX.ViewModels;
 using Plugin.Permissions;
 using Plugin.Permissions.Abstractions;
+using PermissionStatus = Plugin.Permissions.Abstractions.PermissionStatus;
 
 
 namespace NORTALIX.Views
@@ -53,19 +54,22 @@ namespace NORTALIX.Views
             // button press, not from the moment of confirmation.
             MessagingCenter.Subscribe<ConfirmDialog, bool>(App.Current, "IsConfirm", (sender, arg) =>
             {
-                switchingSvc.UpdateDeliverySwitching(SwitchingVM.DeliveryNote, location.Latitude, location.Longitude);
-                // The handler may not run on the UI thread, so page and popup changes are
-                // marshalled to it.
-                Device.BeginInvokeOnMainThread(async () =>
+                if (arg)
                 {
-                    await PopupNavigation.Instance.PushAsync(new WaitingIndicator(), true);
+                    switchingSvc.UpdateDeliverySwitching(SwitchingVM.DeliveryNote, location.Latitude, location.Longitude);
+                    // The handler may not run on the UI thread, so page and popup changes are
+                    // marshalled to it.
+                    Device.BeginInvokeOnMainThread(async () =>
+                    {
+                        await PopupNavigation.Instance.PushAsync(new WaitingIndicator(), true);
 
-                    // Replacing MainPage resets navigation to a new driver home instead of popping
-                    // back.
-                    App.Current.MainPage = new NavigationPage(new DriverHome());
+                        // Replacing MainPage resets navigation to a new driver home instead of popping
+                        // back.
+                        App.Current.MainPage = new NavigationPage(new DriverHome());
 
-                    await PopupNavigation.Instance.PopAsync(true);
-                });
+                        await PopupNavigation.Instance.PopAsync(true);
+                    });
+                }
 
                 MessagingCenter.Unsubscribe<ConfirmDialog, bool>(App.Current, "IsConfirm");
             });
