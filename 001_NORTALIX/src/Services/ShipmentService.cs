@@ -289,10 +289,25 @@ namespace NORTALIX.Services
         }
 
         /// <summary>
-        /// Always returns an empty string; reservedNo is not read.
+        /// Cancels the reservation in the queue system with the signed-in driver's token; the
+        /// answer is the server's text ("success" when cancelled), or empty on failure.
         /// </summary>
         public string DeleteSmartQ(string reservedNo)
         {
+            var cancel = new DeleteSmartQModel { token = Settings.BearerToken, reservedNo = reservedNo };
+            try
+            {
+                var content = new StringContent(JsonConvert.SerializeObject(cancel), Encoding.UTF8, "application/json");
+                var response = client.PostAsync("Shipment/DeleteSmartQ", content).Result;
+                if (response.IsSuccessStatusCode)
+                {
+                    return JsonConvert.DeserializeObject<string>(response.Content.ReadAsStringAsync().Result);
+                }
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(e.Message);
+            }
             return string.Empty;
         }
 

@@ -1,5 +1,4 @@
 using NORTALIX.Services;
-using NORTALIX.AppResources;
 using NORTALIX.Models;
 
 namespace NORTALIX.ViewModels

@@ -18,6 +18,9 @@ namespace NORTALIX.Views
             var delivery = new Shipment(Navigation);
             Children.Add(delivery);
             var shipments = (ShipmentViewModel)delivery.BindingContext;
+            // Loading queues: the Check-in tab and the queue-booking page.
+            Children.Add(new MenuCheckIn());
+            ToolbarItems.Add(new ToolbarItem(shipments.Resources["QueueBooking"], null, () => Navigation.PushAsync(new QueueBooking())));
             ToolbarItems.Add(new ToolbarItem(shipments.Resources["TakePictures"], null, () =>
             {
                 if (shipments.ActiveShipment != null)

@@ -18,6 +18,8 @@ namespace NORTALIX.Views
         public QueueBooking()
         {
             InitializeComponent();
+            // Its bindings (DeviceHeight, the connection panel) read a view model.
+            BindingContext = new ViewModels.BaseViewModel();
 
             loginState = encodeUri(Settings.UserName+"|Driver");
             Device.OpenUri(new Uri(string.Format(url, loginState)));

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using NORTALIX.Dto;
 using NORTALIX.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -36,8 +36,9 @@ namespace NORTALIX.Views
         public ViewSmartQ(DriverShipmentModel shipment)
         {
             this.InitializeComponent();
-            // The link field is still unassigned at this point, so the web view gets no address
-            // from this constructor.
+            // The booking page of the shipment's channel, built as ViewSmartQDetail builds its own:
+            // the query value joins shipment number and channel id with a "|".
+            webSmarkQLink = Settings.BaseURL + "SmartQ.html?id=" + shipment.ShipmentNo + "|" + shipment.DeliveryNotes.FirstOrDefault().ChannelId;
             this.webView.Source = webSmarkQLink;
             this.viewESmartQVM = new ViewSmartQViewModel();
             this.BindingContext = this.viewESmartQVM;
