@@ -31,7 +31,7 @@ namespace Android.StandIn
             {
                 if (Arguments != null)
                     return new[] { Arguments.Accept, Arguments.Cancel }.Where(b => b != null);
-                return new[] { Sheet.Destruction }.Concat(Sheet.Buttons).Concat(new[] { Sheet.Cancel }).Where(b => b != null);
+                return new[] { Sheet.Destruction }.Concat(Sheet.Buttons).Concat(new[] { Sheet.Cancel }).Where(b => !string.IsNullOrEmpty(b));
             }
         }
 
