@@ -12,6 +12,8 @@ using NORTALIX.Crosses;
 using NORTALIX.Models;
 using NORTALIX.Services;
 using NORTALIX.Views;
+using Rg.Plugins.Popup.Pages;
+using Rg.Plugins.Popup.Services;
 
 namespace NORTALIX
 {
@@ -31,6 +33,16 @@ namespace NORTALIX
         public static string UserInfo = "UserInfo";
 
         public static string IsVideoTrailer = "IsVideoTrailer";
+
+        /// <summary>
+        /// Sent (by App, with the shipment number) when a delivery needs a one-time code.
+        /// </summary>
+        public static string OTPSendingNotification = "OTPSendingNotification";
+
+        /// <summary>
+        /// Sent (by the waiting indicator of the code popup) when the typed code was right.
+        /// </summary>
+        public static string OTPResultVerificationNotification = "OTPResultVerificationNotification";
 
         public App()
         {
@@ -228,6 +240,22 @@ namespace NORTALIX
             }
         }
 
-        void handleReceivedMessages() { }
+        /// <summary>
+        /// A delivery asks for a one-time code: the server makes one for the shipment and texts it
+        /// to the receiver. Only this App's messages are taken.
+        /// </summary>
+        void handleReceivedMessages()
+        {
+            MessagingCenter.Subscribe<App, string>(this, OTPSendingNotification, async (sender, shipmentNo) => await new OTPService().SendOTP(shipmentNo), this);
+        }
+
+        /// <summary>
+        /// Shows a page by its name (uri) with a parameter for it; the one caller shows a popup,
+        /// which goes on the popup stack (popups are modal by nature).
+        /// </summary>
+        public Task NavigateAsync(Uri uri, Page page, object parameter, bool useModalNavigation, bool animated)
+        {
+            return PopupNavigation.Instance.PushAsync((PopupPage)page, animated);
+        }
     }
 }

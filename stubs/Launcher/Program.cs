@@ -13,6 +13,9 @@ namespace NORTALIX.Launcher
             var server = Launcher.Configure();
             Console.WriteLine("server " + server + " (its state: " + server + "/admin/state)");
             Screen.Message += line => Console.WriteLine("> " + line);
+            // The replacement server started here texts the receivers' codes to this console.
+            if (Server.ServerHost.Store != null)
+                Server.ServerHost.Store.TextSent += (number, text) => Console.WriteLine("> SMS to " + number + ": " + text);
             UiThread.Crashed += e => Console.WriteLine("! " + string.Join("\n", e.ToString().Split('\n').Take(4)));
             var ended = new ManualResetEventSlim();
             ActivityHost.EndedChanged += () => { if (ActivityHost.Ended) ended.Set(); };

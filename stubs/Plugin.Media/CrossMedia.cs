@@ -40,9 +40,9 @@ namespace Plugin.Media
 
             /// <summary>
             /// The camera saves the next picture in DeviceInputs.Pictures as
-            /// &lt;device root&gt;/sdcard/Pictures/[Directory/]Name; Name defaults to the picture's own
-            /// file name and, without an extension, gets the picture's. None queued: the user
-            /// cancelled, null.
+            /// &lt;device root&gt;/sdcard/Pictures/[Directory/]Name (Name_1, Name_2, ... when taken
+            /// before); Name defaults to the picture's own file name and, without an extension,
+            /// gets the picture's. None queued: the user cancelled, null.
             /// </summary>
             public Task<MediaFile> TakePhotoAsync(StoreCameraMediaOptions options)
             {
@@ -66,8 +66,13 @@ namespace Plugin.Media
                     name += Path.GetExtension(picture);
                 }
                 string saved = Path.Combine(folder, name);
+                // A picture already there is kept: the new one gets the next free "_n" name.
+                for (int n = 1; File.Exists(saved); n++)
+                {
+                    saved = Path.Combine(folder, Path.GetFileNameWithoutExtension(name) + "_" + n + Path.GetExtension(name));
+                }
                 Directory.CreateDirectory(folder);
-                File.Copy(picture, saved, true);
+                File.Copy(picture, saved);
                 return Task.FromResult(new MediaFile(saved));
             }
 

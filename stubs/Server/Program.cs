@@ -28,6 +28,7 @@ namespace NORTALIX.Server
             int i = Array.IndexOf(args, "--urls");
             string url = i >= 0 && i + 1 < args.Length ? args[i + 1] : "http://127.0.0.1:5080";
             var app = ServerHost.Start(url);
+            ServerHost.Store.TextSent += (number, text) => Console.WriteLine($"SMS to {number}: {text}");
             Console.WriteLine($"Server listening on {ServerHost.Address(app)}");
             app.WaitForShutdown();
         }
@@ -395,7 +396,8 @@ namespace NORTALIX.Server
                     }
                     if (image.ClearExisting)
                     {
-                        store.Images.RemoveAll(im => im.ShipmentNo == image.ShipmentNo && im.LocationType == image.LocationType);
+                        // The same location: a shipment delivered at several ship-tos keeps each one's images.
+                        store.Images.RemoveAll(im => im.ShipmentNo == image.ShipmentNo && im.LocationType == image.LocationType && im.LocationCode == image.LocationCode);
                     }
                     var bytes = image.ImageBytes ?? (string.IsNullOrEmpty(image.ImageBase64) ? new byte[0] : Convert.FromBase64String(image.ImageBase64));
                     store.Images.Add(new ImageRecord
@@ -502,6 +504,56 @@ namespace NORTALIX.Server
                     posted.BookingNo = store.Bookings.Select(b => b.BookingNo).DefaultIfEmpty(7000).Max() + 1;
                     store.Bookings.Add(posted);
                     return Json(posted.BookingNo.ToString());
+                }
+            });
+
+            // OTP
+            api.MapGet("/OTP/SendOTP/{**param}", (string param, HttpRequest req) =>
+            {
+                string shipmentNo = Decode(param);
+                lock (store)
+                {
+                    var shipment = store.FindShipment(shipmentNo);
+                    if (shipment == null)
+                    {
+                        return Json(new ResponseModel { Status = "E", Message = $"Shipment {shipmentNo} not found" });
+                    }
+                    var otp = new OtpRecord
+                    {
+                        ShipmentNo = shipment.ShipmentNo,
+                        Code = Random.Shared.Next(1000000).ToString("000000"),
+                        RequestedBy = Caller(store, req),
+                        // The receivers of the notes not delivered yet: the receiver's number, else the ship-to's.
+                        SentTo = shipment.DeliveryNotes.Where(dn => dn.DeliveryStatus != "COMPLETE")
+                            .Select(dn => string.IsNullOrEmpty(dn.ReceiverTel) ? dn.ShipToTel : dn.ReceiverTel)
+                            .Where(tel => !string.IsNullOrEmpty(tel)).Distinct().ToList(),
+                        SentDate = DateTime.Now
+                    };
+                    otp.Text = $"Code {otp.Code} confirms the delivery of shipment {shipment.ShipmentNo} (truck {shipment.TruckLicense}). Give it to the driver only when the goods are with you.";
+                    store.Otps.Add(otp);
+                    store.SendText(otp.SentTo, otp.Text);
+                    return Json(new ResponseModel { Status = "S", Message = $"Code sent to {string.Join(", ", otp.SentTo)}", DocumentNo = shipment.ShipmentNo });
+                }
+            });
+            api.MapGet("/OTP/VerifyOTP/{**param}", (string param, HttpRequest req) =>
+            {
+                string code = Decode(param);
+                lock (store)
+                {
+                    // The code last sent for this driver; each code confirms one delivery.
+                    string driver = Caller(store, req);
+                    var otp = store.Otps.LastOrDefault(o => o.RequestedBy == driver);
+                    if (otp == null)
+                    {
+                        return Json(new ResponseModel { Status = "E", Message = "No code was sent" });
+                    }
+                    if (otp.VerifiedDate != null || otp.Code != code)
+                    {
+                        otp.WrongTries++;
+                        return Json(new ResponseModel { Status = "E", Message = "The code is not right", DocumentNo = otp.ShipmentNo });
+                    }
+                    otp.VerifiedDate = DateTime.Now;
+                    return Json(new ResponseModel { Status = "S", Message = $"Code accepted for shipment {otp.ShipmentNo}", DocumentNo = otp.ShipmentNo });
                 }
             });
 
@@ -851,6 +903,15 @@ namespace NORTALIX.Server
         static T Clone<T>(T value)
         {
             return JsonConvert.DeserializeObject<T>(JsonConvert.SerializeObject(value));
+        }
+
+        /// <summary>
+        /// The signed-in user (UserId) whose bearer token came with the request, or null.
+        /// </summary>
+        static string Caller(Store store, HttpRequest req)
+        {
+            string token = req.Headers.Authorization.ToString().Replace("Bearer ", "");
+            return store.Users.FirstOrDefault(u => !string.IsNullOrEmpty(token) && u.BearerToken == token)?.UserId;
         }
 
         /// <summary>

@@ -31,9 +31,27 @@ namespace NORTALIX.Server
         public List<GeoLocationModel> Tracings { get; set; } = new List<GeoLocationModel>();
         public List<AbnormalModel> Cases { get; set; } = new List<AbnormalModel>();
         public List<EBookingModel> Bookings { get; set; } = new List<EBookingModel>();
+        public List<OtpRecord> Otps { get; set; } = new List<OtpRecord>();
         // Last numbers given out; a deleted booking's number is not given again.
         public int LastReservedNo { get; set; }
         public int LastQueueNo { get; set; }
+
+        /// <summary>
+        /// A text message (SMS) sent: the number and the text.
+        /// </summary>
+        public event Action<string, string> TextSent;
+
+        /// <summary>
+        /// Sends a text message to each number (nothing leaves this machine: the sending is
+        /// announced with TextSent).
+        /// </summary>
+        public void SendText(IEnumerable<string> numbers, string text)
+        {
+            foreach (var number in numbers)
+            {
+                TextSent?.Invoke(number, text);
+            }
+        }
 
         public static Store Load(string path)
         {
@@ -185,6 +203,21 @@ namespace NORTALIX.Server
         public bool Found { get; set; }
         public string RequestedBy { get; set; }
         public DateTime RequestedDate { get; set; }
+    }
+
+    /// <summary>
+    /// A one-time code made for a shipment's delivery and texted to its receivers.
+    /// </summary>
+    public class OtpRecord
+    {
+        public string ShipmentNo { get; set; }
+        public string Code { get; set; }
+        public string RequestedBy { get; set; }
+        public List<string> SentTo { get; set; } = new List<string>();
+        public string Text { get; set; }
+        public DateTime SentDate { get; set; }
+        public int WrongTries { get; set; }
+        public DateTime? VerifiedDate { get; set; }
     }
 
     public class SwitchRecord

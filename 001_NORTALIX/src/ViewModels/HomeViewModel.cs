@@ -20,6 +20,7 @@ namespace NORTALIX.ViewModels
         /// <summary>
         /// The active shipment's step: at the origin (CONFIRM, LOADING) the driver chooses the
         /// shipping point and confirms loading there; any other shipment opens its delivery notes.
+        /// In transit (INTRANSIT), the driver chooses the ship-to and delivers there.
         /// </summary>
         protected override void ViewMoreDetail(string ShipmentNo)
         {
@@ -32,6 +33,17 @@ namespace NORTALIX.ViewModels
                 {
                     MessagingCenter.Unsubscribe<SelectPointPopup, DriverShipmentModel>((App)Application.Current, "SelectedPointORG");
                     Application.Current.MainPage.Navigation.PushAsync(new LoadingConfirm(arg));
+                });
+                return;
+            }
+            if (ShipmentNo == ActiveShipment?.ShipmentNo && ActiveShipment.ShipmentStatus == "INTRANSIT")
+            {
+                PopupNavigation.Instance.PushAsync(new SelectPointPopup(ActiveShipment, "DES"));
+                MessagingCenter.Unsubscribe<SelectPointPopup, DriverShipmentModel>((App)Application.Current, "SelectedPointDES");
+                MessagingCenter.Subscribe<SelectPointPopup, DriverShipmentModel>((App)Application.Current, "SelectedPointDES", (sender, arg) =>
+                {
+                    MessagingCenter.Unsubscribe<SelectPointPopup, DriverShipmentModel>((App)Application.Current, "SelectedPointDES");
+                    Application.Current.MainPage.Navigation.PushAsync(new DeliveryConfirm(arg));
                 });
                 return;
             }

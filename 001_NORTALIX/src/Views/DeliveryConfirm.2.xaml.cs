@@ -1,17 +1,9 @@
-using NORTALIX.Dto.DeliveryNote;
-using NORTALIX.Dto.DeliveryNote.DeliveryDocument;
-using NORTALIX.Dto.DeliveryNote.DeliveryPictureContent;
 using NORTALIX.Models;
-using NORTALIX.Services.GobalData;
-using NORTALIX.Services.Network.RestService;
 using NORTALIX.ViewModels;
-using NORTALIX.ViewModels.DriverHomeVM;
 using NORTALIX.Views.Popups;
 using Plugin.Media.Abstractions;
-using ProjectRestService.Barcode.Driver;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
-using Services.Navigation;
 using SignaturePad.Forms;
 using System;
 using System.Collections.Generic;
@@ -75,6 +67,7 @@ namespace NORTALIX.Views
                             ContentType = Path.GetExtension(fileStream.Name),
                             ImageType = _fileType,
                             FileName = _fileName,
+                            DeliveryNo = imageType == "DNDOC" ? filename : null,
                             FileSize = (float)stream.Length
                         };
 

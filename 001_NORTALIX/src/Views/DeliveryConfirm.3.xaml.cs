@@ -1,9 +1,5 @@
-using NORTALIX.Common;
-using NORTALIX.Dto;
-using NORTALIX.Dto.Requests;
 using NORTALIX.Models;
 using NORTALIX.ViewModels;
-using NORTALIX.ViewModels.Items;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
 using Rg.Plugins.Popup.Services;
@@ -16,67 +12,8 @@ using Xamarin.Forms.Xaml;
 
 namespace NORTALIX.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DeliveryConfirm : TabbedPage
     {
-        #region ##### TAB HEADER ######
-
-        private async void btmConfirmQty_Clicked(object sender, EventArgs e)
-        {
-            // Disabled for the duration of the handler so repeated taps cannot push several
-            // dialogs; re-enabled at the end on both paths.
-            this.btmConfirmQty.IsEnabled = false;
-            if (this.deliveryConfirmVM.SelectedDNs.Count() <= 0)
-            {
-                await PopupNavigation.Instance.PushAsync(new ConfirmDialog(this.deliveryConfirmVM.Resources["Confirm"], this.deliveryConfirmVM.Resources["SelectOne"], "ALERT"));
-                // The subscription is removed by its own callback, so it lives for exactly one
-                // dialog answer; the answer is ignored here.
-                MessagingCenter.Subscribe<ConfirmDialog, bool>(App.Current, "IsConfirm", (senderX, arg) =>
-                {
-                    MessagingCenter.Unsubscribe<ConfirmDialog, bool>(App.Current, "IsConfirm");
-                });
-            }
-            else
-            {
-                tabQty.Icon = "tab_qty_check.png";
-                this.qtyIsActive = true;
-                this.confirmComplete();
-                // Confirming quantities moves the driver on to the tab at index 1.
-                CurrentPage = this.Children[1];
-            }
-            this.btmConfirmQty.IsEnabled = true;
-        }
-
-        private async void btmConfirmSig_Clicked(object sender, EventArgs e)
-        {
-            this.btmConfirmSig.IsEnabled = false;
-            if (this.deliveryConfirmVM.SelectedDNs.Count() <= 0)
-            {
-                await PopupNavigation.Instance.PushAsync(new ConfirmDialog("IsWarning", this.deliveryConfirmVM.Resources["MsgUnSelectDN"], "ALERT"));
-            }
-            else 
-            {
-                if (string.IsNullOrEmpty(this.txtSignerName.Text))
-                {
-                    await PopupNavigation.Instance.PushAsync(new ConfirmDialog("IsWarning", this.deliveryConfirmVM.Resources["MsgNoSignerName"], "ALERT"));
-                }
-                else
-                {
-                    // Every selected note gets the same signer name before the signature step is
-                    // marked done.
-                    this.deliveryConfirmVM.SelectedDNs.ForEach(dn => { dn.ReceiverName = this.txtSignerName.Text; });
-                    tabSig.Icon = "tab_sig_check.png";
-                    this.sigIsActive = true;
-                    this.deliveryConfirmVM.IsConfirmSig = true;
-                    this.confirmComplete();
-                    // After the signature is confirmed, the view switches to the tab at index 3.
-                    CurrentPage = this.Children[3];
-                }
-            }
-            this.btmConfirmSig.IsEnabled = true;
-        }
-        #endregion
-
         private async void btnRemoveDocument_Tapped(object sender, EventArgs e)
         {
             var imageStack = (Button)sender;

@@ -11,7 +11,6 @@ namespace NORTALIX.Views
 {
   using Xamarin.Forms.Xaml;
 
-  [XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class DeliveryConfirm : TabbedPage
 	{
         private sealed partial class bc
@@ -93,6 +92,14 @@ namespace NORTALIX.Views
                 }
             }
         }
+        /// <summary>
+        /// One row of a delivery note's item list (CreateDeliveryCell): the row bc.bd builds.
+        /// </summary>
+        private object CreateItemCell()
+        {
+            return new bc.bd { root = this }.LoadDataTemplate();
+        }
+
         private sealed partial class be
         {
             internal object[] parentValues;

@@ -2,7 +2,6 @@ using System;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using NORTALIX.Dto;
 using NORTALIX.ViewModels;
 
 using System.Net.Http;
@@ -14,7 +13,6 @@ using Rg.Plugins.Popup.Pages;
 
 namespace NORTALIX.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DeliveryConfirm : TabbedPage
     {
 

@@ -42,6 +42,31 @@ namespace NORTALIX.Views
         private ImageDataModel DNdocument;
         private DeliveryConfirmViewModel deliveryConfirmVM;
 
+        /// <summary>
+        /// Delivers the shipment's notes at one ship-to, a tab for each step: quantities (with a
+        /// one-time code), photos, the receiver's signature and documents.
+        /// </summary>
+        public DeliveryConfirm(DriverShipmentModel shipment) : this()
+        {
+            driverShipment = shipment;
+            deliveryConfirmVM = new DeliveryConfirmViewModel(shipment);
+            imageStore = new ImageStoreModel();
+            // Document photos are taken into the same store as the other photos and go up with them.
+            DNdocStore = imageStore;
+            BindingContext = deliveryConfirmVM;
+        }
+
+        /// <summary>
+        /// A tile of the photo tab, one for each photo the shipment asks for (PhotoTakings): the
+        /// camera takes that photo, named after it, and the tile shows it.
+        /// </summary>
+        private void stckTakePhoto_Tapped(object sender, EventArgs e)
+        {
+            var tile = (Frame)sender;
+            var photo = (ImageDataModel)tile.BindingContext;
+            takePicture((Image)((StackLayout)tile.Content).Children[0], photo.FileName, "PIC");
+        }
+
         [Obsolete]
         public async void allowPermission()
         {
@@ -133,8 +158,9 @@ namespace NORTALIX.Views
                 await PopupNavigation.Instance.PushAsync(new NortalixOTPPopup());
 
                 // The quantity step is marked done only when the OTP result message arrives, not
-                // when the popup is pushed. Each click adds another subscription, so repeated
-                // clicks can run the handler more than once per verification.
+                // when the popup is pushed. Each click replaces the subscription of an earlier
+                // click (or an earlier delivery page), so one verification runs the handler once.
+                MessagingCenter.Unsubscribe<WaitingIndicator>((App)Application.Current, App.OTPResultVerificationNotification);
                 MessagingCenter.Subscribe<WaitingIndicator>((App)Application.Current, App.OTPResultVerificationNotification, (senderX) =>
                 {
                     qtyIsActive = true;
@@ -311,6 +337,7 @@ namespace NORTALIX.Views
                 }
                 else
                 {
+                    await PopupNavigation.Instance.PopAsync(true);
                     await PopupNavigation.Instance.PushAsync(new ConfirmDialog("IsWarning", deliveryConfirmVM.Resources["SavePictureNotSuccess"], "ALERT"), true);
                 }
             }

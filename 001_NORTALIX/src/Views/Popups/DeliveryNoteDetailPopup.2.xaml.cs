@@ -1,4 +1,3 @@
-using NORTALIX.ViewModels.Popups;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using System;
@@ -8,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace NORTALIX.Views.Popups
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class DeliveryNoteDetailPopup : PopupPage
 	{
 		/// <summary>

@@ -19,6 +19,22 @@ namespace NORTALIX.Views.Popups
         }
 
         /// <summary>
+        /// One row of a note's damaged items (CreateDeliveryNoteCell).
+        /// </summary>
+        private object CreateDamageCell()
+        {
+            return CreateDamageItemTemplate().CreateContent();
+        }
+
+        /// <summary>
+        /// One row of a note's returned items (CreateDeliveryNoteCell).
+        /// </summary>
+        private object CreateReturnCell()
+        {
+            return CreateReturnItemTemplate().CreateContent();
+        }
+
+        /// <summary>
         /// Builds one ViewCell row per item: ItemText on the left, quantity and unit on the right.
         /// The binding paths must match property names on the item's binding context, or the spans
         /// stay empty.

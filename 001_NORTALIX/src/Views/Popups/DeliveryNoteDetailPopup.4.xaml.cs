@@ -3,8 +3,14 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace NORTALIX.Views.Popups {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DeliveryNoteDetailPopup : PopupPage {
+        /// <summary>
+        /// One row of a note's items (CreateDeliveryNoteCell).
+        /// </summary>
+        private object CreateItemCell() {
+            return CreateItemTemplate().CreateContent();
+        }
+
         private static DataTemplate CreateItemTemplate() {
             // The factory runs once per realized cell, so each row gets its own controls and
             // bindings; they resolve against that row's item as BindingContext.

@@ -17,6 +17,10 @@ namespace NORTALIX.Views.Popups
         public DeliveryNoteDetailPopup(List<DeliveryNoteModel> deliveryNotesSelected, string PageId)
         {
             InitializeComponent();
+            // A note's row shows its items, damaged and returned goods; after a return of all
+            // goods, the note alone.
+            lsvSomeReturn.ItemTemplate = new DataTemplate(CreateDeliveryNoteCell);
+            lsvAllReturn.ItemTemplate = new DataTemplate(LoadDeliveryNoteTemplate);
             deliveryNoteDetailPopupVM = new DeliveryNoteDetailPopupViewModel(deliveryNotesSelected);
             pageName = PageId;
             BindingContext = deliveryNoteDetailPopupVM;
