@@ -53,6 +53,11 @@ namespace NORTALIX.Models
 
         public string ReturnUnit { get; set; }
 
+        /// <summary>
+        /// The unit chosen on the return page: one of its ReturnUnitList pairs (unit code, text).
+        /// </summary>
+        public object SelectedReturnUnit { get; set; }
+
         public string ItemRemark { get; set; }
 
         public string ProblemTypes { get; set; }

@@ -33,6 +33,11 @@ namespace NORTALIX.Models
         public string ImageBase64 { get; set; }
 
         /// <summary>
+        /// The bytes of a returned goods' photo.
+        /// </summary>
+        public byte[] Content { get; set; }
+
+        /// <summary>
         /// Stream is not serializable data; the owner must dispose of it.
         /// </summary>
         public Stream Stream { get; set; }

@@ -18,7 +18,7 @@ namespace NORTALIX.Tests
         /// <summary>
         /// SH26120004 (in transit) made the active shipment, with those notes delivered already.
         /// </summary>
-        static Phone InTransit(Phone phone, params string[] delivered)
+        internal static Phone InTransit(Phone phone, params string[] delivered)
         {
             // A delivery page of an earlier test waits for a code on the App of that test.
             if (Application.Current != null)
@@ -35,7 +35,7 @@ namespace NORTALIX.Tests
         /// <summary>
         /// The active shipment's step, then the ship-to of that name.
         /// </summary>
-        static DeliveryConfirm OpenDelivery(string shipTo)
+        internal static DeliveryConfirm OpenDelivery(string shipTo)
         {
             var list = List(Phone.WaitFor<Shipment>());
             Phone.Click(ButtonIn(Phone.Ui(() => (View)list.Header), "Details"));
@@ -56,20 +56,20 @@ namespace NORTALIX.Tests
             return Phone.WaitFor<DeliveryConfirm>();
         }
 
-        static void Camera(int size)
+        internal static void Camera(int size)
         {
             var path = Path.Combine(Path.GetTempPath(), "nortalix-photo-" + Guid.NewGuid().ToString("N") + ".jpg");
             File.WriteAllBytes(path, Enumerable.Range(0, size).Select(i => (byte)i).ToArray());
             Plugin.Media.DeviceInputs.Pictures.Enqueue(path);
         }
 
-        static Page Tab(DeliveryConfirm page) => Phone.Ui(() => page.CurrentPage);
+        internal static Page Tab(DeliveryConfirm page) => Phone.Ui(() => page.CurrentPage);
 
-        static Page Tab(DeliveryConfirm page, int index) => Phone.Ui(() => page.Children[index]);
+        internal static Page Tab(DeliveryConfirm page, int index) => Phone.Ui(() => page.Children[index]);
 
         static CheckBox Check(DeliveryConfirm page, string deliveryNo) => Phone.Ui(() => Rows(List(Tab(page, 0))).SelectMany(Elements.Walk).OfType<CheckBox>().Single(c => c.AutomationId == deliveryNo));
 
-        static string Message(ConfirmDialog dialog) => Phone.Ui(() => Phone.Find<Label>(dialog, "lblConfirmMsg").Text);
+        internal static string Message(ConfirmDialog dialog) => Phone.Ui(() => Phone.Find<Label>(dialog, "lblConfirmMsg").Text);
 
         /// <summary>
         /// The quantities with the code the receiver got by text message (or another).
@@ -86,7 +86,7 @@ namespace NORTALIX.Tests
             Phone.Click(ButtonIn(popup, "Confirm"));
         }
 
-        static void TakePhotos(DeliveryConfirm page, int count)
+        internal static void TakePhotos(DeliveryConfirm page, int count)
         {
             var tiles = Phone.Ui(() => Phone.Find<StackLayout>(page, "stackTakePhoto").Children.Take(count).ToList());
             foreach (var tile in tiles)
@@ -97,7 +97,7 @@ namespace NORTALIX.Tests
             }
         }
 
-        static void Sign(DeliveryConfirm page)
+        internal static void Sign(DeliveryConfirm page)
         {
             Phone.Click(ButtonIn(Tab(page, 2), "Sign here"));
             var popup = Phone.WaitForPopup<SignaturePhoto>();
@@ -109,7 +109,7 @@ namespace NORTALIX.Tests
         /// <summary>
         /// Quantities, photos and signature done: the page shows the documents.
         /// </summary>
-        static void ThreeSteps(Phone phone, DeliveryConfirm page)
+        internal static void ThreeSteps(Phone phone, DeliveryConfirm page)
         {
             ConfirmQuantities(phone, page);
             Phone.WaitUntil(() => Tab(page) == Tab(page, 1), "the quantities were not confirmed");

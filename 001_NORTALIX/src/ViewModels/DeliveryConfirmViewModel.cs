@@ -5,6 +5,7 @@ using System.Windows.Input;
 
 using NORTALIX.Models;
 using NORTALIX.Views.Popups;
+using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 
 namespace NORTALIX.ViewModels
@@ -46,9 +47,9 @@ namespace NORTALIX.ViewModels
         public byte[] Signature { get; private set; }
 
         /// <summary>
-        /// Returned goods of a note: the ReturnDelivery popup records them, once it is in the build.
+        /// Returned goods of a note: the ReturnDelivery popup records them.
         /// </summary>
-        public ICommand ReturnQuantityCommand { get; } = new Command<DeliveryNoteModel>(dn => { });
+        public ICommand ReturnQuantityCommand { get; } = new Command<DeliveryNoteModel>(dn => PopupNavigation.Instance.PushAsync(new ReturnDelivery(dn)));
 
         /// <summary>
         /// Damaged goods of a note: the app has no page that records them.
@@ -63,6 +64,18 @@ namespace NORTALIX.ViewModels
             Shippers = shipment.DeliveryNotes.Select(dn => new ShipperModel { DeliveryNo = dn.DeliveryNo, SignerName = dn.ReceiverName }).ToList();
             // The popup sends the signature as Base64 text; the page reads it from here.
             MessagingCenter.Subscribe<SignaturePhoto, string>(this, "Signature", (sender, png) => Signature = Convert.FromBase64String(png));
+            // A saved return (1) shows among that note's returned goods, as the server keeps them;
+            // a cancelled one (0) leaves the note as it was.
+            MessagingCenter.Subscribe<ReturnDelivery, int>(this, "IsConfirm", (sender, confirmed) =>
+            {
+                var returned = ((ReturnDeliveryViewModel)sender.BindingContext).DeliveryNote;
+                foreach (var note in _deliveryNotes.Where(dn => confirmed == 1 && dn.DeliveryNo == returned.DeliveryNo))
+                {
+                    note.Returns = returned.Items.Where(i => i.IsReturnItem).ToList();
+                    note.ReturnCount = note.Returns.Count;
+                    note.IsVisibleRT = true;
+                }
+            });
         }
 
         /// <summary>

@@ -113,6 +113,15 @@ namespace NORTALIX.Views
         {
             if (bool.Parse(Resources["IsEnableSignature"].ToString()) == true)
             {
+                // With no connection the notes delivered here are kept on the phone (App reads
+                // them on a start with a connection) and the receiver signs on the offline pad.
+                if (deliveryConfirmVM.IsNotConnected)
+                {
+                    Settings.DeliveryNo = deliveryConfirmVM.DeliveryNotes[0].DeliveryNo;
+                    Settings.DeliveryNoteOffline = string.Concat(deliveryConfirmVM.DeliveryNotes.Select(dn => dn.ShipmentNo + "|" + dn.DeliveryNo + "|" + dn.DeliveryStatus + "|" + dn.ShipToCode + "|" + dn.ShipToName + "|" + dn.ShipToAddr + "^"));
+                    await PopupNavigation.Instance.PushAsync(new SignatureOffline(deliveryConfirmVM.Shipment.ShipmentNo, deliveryConfirmVM.DeliveryNotes[0].ShipToCode));
+                    return;
+                }
                 Button button = sender as Button;
                 var signaturePhoto = new NORTALIX.Views.Popups.SignaturePhoto(imageStore.ImageList.ToList());
                 await ((App)Application.Current).NavigateAsync(new Uri(signaturePhoto.GetType().Name, UriKind.Relative), signaturePhoto, null, true, false);
@@ -300,6 +309,11 @@ namespace NORTALIX.Views
                 // image save leaves the shipment untouched and shows a warning instead.
                 if (resultImage.Success)
                 {
+                    // A return of all goods is recorded on the shipment before its status.
+                    if (pageId == "ALLRETURN")
+                    {
+                        returnSvc.AllReturnGoods(driverShipment);
+                    }
                     var resultStatus = await shipmentSvc.UpdateStatus(deliveryConfirmVM.Shipment.ShipmentNo, "COMPLETE", deliveryConfirmVM.SelectedDNs, "");
                     await PopupNavigation.Instance.PopAsync(true);
 

@@ -29,6 +29,10 @@ namespace Android.StandIn
         /// </summary>
         public static T Launch<T>(Intent intent = null) where T : Activity, new()
         {
+            // The app's own pictures folder (Environment.SpecialFolder.MyPictures, which .NET
+            // reads from XDG_PICTURES_DIR) is <device>/data/Pictures.
+            var pictures = System.IO.Directory.CreateDirectory(System.IO.Path.Combine(DeviceStorage.Root, "data", "Pictures"));
+            System.Environment.SetEnvironmentVariable("XDG_PICTURES_DIR", pictures.FullName);
             UiThread.Start();
             return UiThread.Invoke(() =>
             {

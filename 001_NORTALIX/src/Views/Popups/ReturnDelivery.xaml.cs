@@ -237,6 +237,8 @@ namespace NORTALIX.Views.Popups
                 var result = returnService.ReturnGoods(deliveryNote);
                 if (result)
                 {
+                    // Sends 1 on "IsConfirm" to tell listeners the return was saved.
+                    MessagingCenter.Send(this, "IsConfirm", 1);
                     await PopupNavigation.Instance.PopAsync(true);
                 }
                 else
