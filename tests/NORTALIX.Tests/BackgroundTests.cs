@@ -59,11 +59,17 @@ namespace NORTALIX.Tests
         }
 
         [Fact]
-        public void APushMessageShowsANotificationWhoseTapRestartsTheAppWithItsData()
+        public void TheSignInSendsTheRefreshedTokenAndAPushMessageShowsANotificationWhoseTapRestartsTheAppWithItsData()
         {
-            using (new Phone().Start())
+            using (var phone = new Phone())
             {
-                Phone.WaitFor<Login>();
+                phone.Home();
+                var token = Firebase.Iid.FirebaseInstanceId.Instance.Token;
+                lock (phone.Store)
+                    Assert.Equal(token, phone.Store.Logins.Last().DeviceID);
+                Phone.WaitUntil(() => Screen.Logs.Contains("D/FCMInstanceIdService: Refreshed token: " + token), "the token refresh did not run");
+                Assert.Contains("news", FirebaseMessaging.Topics);
+
                 var data = new Dictionary<string, string> { { "shipmentNo", "SH26120001" } };
                 ActivityHost.Deliver<FCMMessagingService>(new RemoteMessage("server", data, new RemoteMessage.Notification("New shipment", "SH26120001 is assigned to you")));
                 Assert.Contains("New shipment: SH26120001 is assigned to you", Screen.Notifications);
@@ -71,28 +77,6 @@ namespace NORTALIX.Tests
                 var first = ActivityHost.Current;
                 ActivityHost.Tap(101);
                 Phone.WaitUntil(() => ActivityHost.Current != first && Screen.Logs.Contains("D/MainActivity: Key: shipmentNo Value: SH26120001"), "the tap did not restart MainActivity with the message's data");
-                Phone.WaitFor<Login>();
-            }
-        }
-
-        [Fact]
-        public void LoginSendsTheDeviceTokenWhoseRefreshSubscribedToNews()
-        {
-            using (var phone = new Phone().Start())
-            {
-                var login = Phone.WaitFor<Login>();
-                Phone.Ui(() =>
-                {
-                    login.FindByName<Entry>("txtUserName").Text = "driver01";
-                    login.FindByName<Entry>("txtPassword").Text = "pass1234";
-                });
-                Phone.Click(Phone.Ui(() => Elements.Walk(login).OfType<Button>().First()));
-                Phone.WaitFor<DriverHome>();
-                var token = Firebase.Iid.FirebaseInstanceId.Instance.Token;
-                lock (phone.Store)
-                    Assert.Equal(token, phone.Store.Logins.Last().DeviceID);
-                Phone.WaitUntil(() => Screen.Logs.Contains("D/FCMInstanceIdService: Refreshed token: " + token), "the token refresh did not run");
-                Assert.Contains("news", FirebaseMessaging.Topics);
             }
         }
 

@@ -4,6 +4,7 @@ using System.Linq;
 using Android.StandIn;
 using NORTALIX.Launcher;
 using NORTALIX.Server;
+using NORTALIX.Views;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xunit;
@@ -69,10 +70,27 @@ namespace NORTALIX.Tests
             return Ui(Shown);
         }
 
+        /// <summary>
+        /// Waits until a popup of the type is shown (the sign-in's video trailer may come over it)
+        /// and gives the top one.
+        /// </summary>
         public static T WaitForPopup<T>() where T : Page
         {
-            Assert.True(UiThread.WaitUntil(() => Screen.Top is T, Patience), typeof(T).Name + " never came; on top: " + Ui(() => Screen.Top?.GetType().Name));
-            return (T)Ui(() => Screen.Top);
+            T Shown() => Screen.Pages.OfType<T>().LastOrDefault();
+            Assert.True(UiThread.WaitUntil(() => Shown() != null, Patience), typeof(T).Name + " never came; on top: " + Ui(() => Screen.Top?.GetType().Name));
+            return Ui(Shown);
+        }
+
+        /// <summary>
+        /// The seeded driver signed in: DriverHome, with the sign-in's video trailer closed.
+        /// </summary>
+        public DriverHome Home()
+        {
+            SignedIn().Start();
+            var home = WaitFor<DriverHome>();
+            WaitForPopup<NORTALIX.Views.Popups.VideoTrailerDialog>();
+            Ui(() => PopupNavigation.Instance.PopAllAsync());
+            return home;
         }
 
         public static void WaitUntil(Func<bool> condition, string what)

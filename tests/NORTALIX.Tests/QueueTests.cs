@@ -14,18 +14,6 @@ namespace NORTALIX.Tests
     public class QueueTests
     {
         /// <summary>
-        /// DriverHome of the signed-in seeded driver, the sign-in's video trailer closed.
-        /// </summary>
-        static DriverHome Home(Phone phone)
-        {
-            phone.SignedIn().Start();
-            var home = Phone.WaitFor<DriverHome>();
-            Phone.WaitForPopup<VideoTrailerDialog>();
-            Phone.Ui(() => PopupNavigation.Instance.PopAllAsync());
-            return home;
-        }
-
-        /// <summary>
         /// Taps SmartQ or CDAS (the frame's name) on the Check-in tab.
         /// </summary>
         static void CheckIn(DriverHome home, string frame)
@@ -37,7 +25,7 @@ namespace NORTALIX.Tests
 
         static SmartQShipment SmartQ(Phone phone)
         {
-            CheckIn(Home(phone), "OncilckCheckInSmartQ");
+            CheckIn(phone.Home(), "OncilckCheckInSmartQ");
             return Phone.WaitFor<SmartQShipment>();
         }
 
@@ -94,7 +82,7 @@ namespace NORTALIX.Tests
                     phone.Store.Shipments.SelectMany(s => s.DeliveryNotes).ToList().ForEach(dn => dn.ChannelId = null);
                     phone.Store.Plants.Clear();
                 }
-                var home = Home(phone);
+                var home = phone.Home();
                 CheckIn(home, "OncilckCheckInSmartQ");
                 Assert.Equal("No shipment to check in", Message());
                 Answer("btnConfirmNo");
@@ -194,7 +182,7 @@ namespace NORTALIX.Tests
         {
             using (var phone = new Phone())
             {
-                CheckIn(Home(phone), "OncilckCheckInCDAS");
+                CheckIn(phone.Home(), "OncilckCheckInCDAS");
                 var page = Phone.WaitFor<CDASShipment>();
                 Assert.Equal(new[] { "SH26120001" }, Listed(ToCheckIn(page)));
                 Assert.Equal(new[] { "SH26120003" }, Listed(InQueue(page)));
@@ -222,7 +210,7 @@ namespace NORTALIX.Tests
         {
             using (var phone = new Phone())
             {
-                var home = Home(phone);
+                var home = phone.Home();
                 Phone.Ui(() => ((IMenuItemController)home.ToolbarItems.Single(t => t.Text == "Queue booking")).Activate());
                 Phone.WaitFor<QueueBooking>();
                 // "DL10001|Driver" in Base64.

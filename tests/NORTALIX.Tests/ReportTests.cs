@@ -12,18 +12,6 @@ namespace NORTALIX.Tests
 {
     public class ReportTests
     {
-        /// <summary>
-        /// Signs the seeded driver in and gives DriverHome with the sign-in's video trailer closed.
-        /// </summary>
-        static DriverHome Home(Phone phone)
-        {
-            phone.SignedIn().Start();
-            var home = Phone.WaitFor<DriverHome>();
-            Phone.WaitForPopup<VideoTrailerDialog>();
-            Phone.Ui(() => PopupNavigation.Instance.PopAllAsync());
-            return home;
-        }
-
         static void Toolbar(DriverHome home, string text) => Phone.Ui(() => ((IMenuItemController)home.ToolbarItems.Single(t => t.Text == text)).Activate());
 
         static string Picture(Phone phone, string name)
@@ -45,7 +33,7 @@ namespace NORTALIX.Tests
         {
             using (var phone = new Phone())
             {
-                var home = Home(phone);
+                var home = phone.Home();
                 Toolbar(home, "Abnormality");
                 var page = Phone.WaitFor<Abnormality>();
                 var reasons = Phone.Find<Picker>(page, "pckSelectCause");
@@ -84,7 +72,7 @@ namespace NORTALIX.Tests
         {
             using (var phone = new Phone())
             {
-                var home = Home(phone);
+                var home = phone.Home();
                 Toolbar(home, "Abnormality");
                 var page = Phone.WaitFor<Abnormality>();
                 Plugin.Media.DeviceInputs.CameraAvailable = false;
@@ -118,7 +106,7 @@ namespace NORTALIX.Tests
         {
             using (var phone = new Phone())
             {
-                var home = Home(phone);
+                var home = phone.Home();
                 Toolbar(home, "E-book");
                 var page = Phone.WaitFor<EBookDelivery>();
                 // The codes are typed: the scanner reaches the page through IQRCodeReader.
@@ -158,7 +146,7 @@ namespace NORTALIX.Tests
         {
             using (var phone = new Phone())
             {
-                var home = Home(phone);
+                var home = phone.Home();
                 Toolbar(home, "E-book");
                 var page = Phone.WaitFor<EBookDelivery>();
                 Phone.Ui(() => page.FindByName<Entry>("txtDocument").Text = "DOC-1");
@@ -182,7 +170,7 @@ namespace NORTALIX.Tests
         {
             using (var phone = new Phone())
             {
-                var home = Home(phone);
+                var home = phone.Home();
                 var report = Phone.Ui(() => home.Children.OfType<SummaryReport>().Single());
                 Phone.Ui(() => home.CurrentPage = report);
                 Assert.Equal("Report", Phone.Ui(() => report.Title));

@@ -20,11 +20,7 @@ namespace NORTALIX.Tests
         static DriverHome Home(Phone phone)
         {
             DeviceInputs.Gps = new Location(13.70, 100.50);
-            phone.SignedIn().Start();
-            var home = Phone.WaitFor<DriverHome>();
-            Phone.WaitForPopup<VideoTrailerDialog>();
-            Phone.Ui(() => PopupNavigation.Instance.PopAllAsync());
-            return home;
+            return phone.Home();
         }
 
         static void Toolbar(DriverHome home, string text) => Phone.Ui(() => ((IMenuItemController)home.ToolbarItems.Single(t => t.Text == text)).Activate());
