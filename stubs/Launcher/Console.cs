@@ -214,8 +214,8 @@ namespace NORTALIX.Launcher
         {
             if (int.TryParse(what, out var n) && n >= 1 && n <= targets.Count)
                 return n > usable ? targets[n - 1] : throw new ArgumentException("that is under the popup");
-            // By name or text, the thing on top (drawn last) wins.
-            foreach (var target in Enumerable.Reverse(targets.Skip(usable)))
+            // By name or text, the first one shown wins.
+            foreach (var target in targets.Skip(usable))
             {
                 switch (target)
                 {
@@ -227,7 +227,7 @@ namespace NORTALIX.Launcher
                         return target;
                 }
             }
-            return labels.LastOrDefault(l => l.Text == what) ?? throw new ArgumentException("nothing on the screen is called " + what);
+            return labels.FirstOrDefault(l => l.Text == what) ?? throw new ArgumentException("nothing on the screen is called " + what);
         }
 
         /// <summary>
