@@ -268,9 +268,6 @@ namespace NORTALIX.Launcher
                         alert.Answer(alert.Buttons.FirstOrDefault(b => string.Equals(b, rest, StringComparison.OrdinalIgnoreCase)) ?? throw new ArgumentException("the alert has no button " + rest));
                     });
                     break;
-                case "snackbar":
-                    UiThread.Invoke(() => Google.Android.Material.Snackbar.Snackbar.Shown.Last().Press());
-                    break;
                 case "back":
                     ActivityHost.Back();
                     break;

@@ -2,7 +2,6 @@ using NORTALIX.Models;
 using NORTALIX.Services;
 using NORTALIX.Views;
 using NORTALIX.Views.Popups;
-using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 
 namespace NORTALIX.ViewModels
@@ -26,25 +25,12 @@ namespace NORTALIX.ViewModels
         {
             if (ShipmentNo == ActiveShipment?.ShipmentNo && (ActiveShipment.ShipmentStatus == "CONFIRM" || ActiveShipment.ShipmentStatus == "LOADING"))
             {
-                PopupNavigation.Instance.PushAsync(new SelectPointPopup(ActiveShipment, "ORG"));
-                // One answer per popup: a popup closed without a choice leaves no handler behind.
-                MessagingCenter.Unsubscribe<SelectPointPopup, DriverShipmentModel>((App)Application.Current, "SelectedPointORG");
-                MessagingCenter.Subscribe<SelectPointPopup, DriverShipmentModel>((App)Application.Current, "SelectedPointORG", (sender, arg) =>
-                {
-                    MessagingCenter.Unsubscribe<SelectPointPopup, DriverShipmentModel>((App)Application.Current, "SelectedPointORG");
-                    Application.Current.MainPage.Navigation.PushAsync(new LoadingConfirm(arg));
-                });
+                new SelectPointPopup(ActiveShipment, "ORG").Show(point => Application.Current.MainPage.Navigation.PushAsync(new LoadingConfirm(point)));
                 return;
             }
             if (ShipmentNo == ActiveShipment?.ShipmentNo && ActiveShipment.ShipmentStatus == "INTRANSIT")
             {
-                PopupNavigation.Instance.PushAsync(new SelectPointPopup(ActiveShipment, "DES"));
-                MessagingCenter.Unsubscribe<SelectPointPopup, DriverShipmentModel>((App)Application.Current, "SelectedPointDES");
-                MessagingCenter.Subscribe<SelectPointPopup, DriverShipmentModel>((App)Application.Current, "SelectedPointDES", (sender, arg) =>
-                {
-                    MessagingCenter.Unsubscribe<SelectPointPopup, DriverShipmentModel>((App)Application.Current, "SelectedPointDES");
-                    Application.Current.MainPage.Navigation.PushAsync(new DeliveryConfirm(arg));
-                });
+                new SelectPointPopup(ActiveShipment, "DES").Show(point => Application.Current.MainPage.Navigation.PushAsync(new DeliveryConfirm(point)));
                 return;
             }
             base.ViewMoreDetail(ShipmentNo);

@@ -60,11 +60,8 @@ namespace NORTALIX.Views
             if (shipment == null)
                 return;
             var app = (App)Application.Current;
-            PopupNavigation.Instance.PushAsync(new SelectPointPopup(shipment, "SWT"));
-            MessagingCenter.Unsubscribe<SelectPointPopup, DriverShipmentModel>(app, "SelectedPointSWT");
-            MessagingCenter.Subscribe<SelectPointPopup, DriverShipmentModel>(app, "SelectedPointSWT", async (sender, point) =>
+            new SelectPointPopup(shipment, "SWT").Show(async point =>
             {
-                MessagingCenter.Unsubscribe<SelectPointPopup, DriverShipmentModel>(app, "SelectedPointSWT");
                 var note = point.DeliveryNotes.First();
                 var position = await Geolocation.GetLastKnownLocationAsync();
                 if (position == null)
@@ -89,12 +86,8 @@ namespace NORTALIX.Views
         /// </summary>
         void OpenNavigation(List<DriverShipmentModel> onHand)
         {
-            var app = (App)Application.Current;
-            PopupNavigation.Instance.PushAsync(new SelectPointPopup(onHand));
-            MessagingCenter.Unsubscribe<SelectPointPopup, DriverShipmentModel>(app, "SelectedPoint");
-            MessagingCenter.Subscribe<SelectPointPopup, DriverShipmentModel>(app, "SelectedPoint", (sender, point) =>
+            new SelectPointPopup(onHand).Show(point =>
             {
-                MessagingCenter.Unsubscribe<SelectPointPopup, DriverShipmentModel>(app, "SelectedPoint");
                 var note = point.DeliveryNotes.First();
                 new ViewMap(new CheckedPointModel { LocationCode = note.ShipToCode, LocationName = note.ShipToName, CheckinLatitude = note.ShipToLatitude, CheckinLongitude = note.ShipToLongitude });
             });

@@ -108,7 +108,7 @@ namespace Google.Android.Material.Snackbar
         public const int LengthIndefinite = -2;
 
         /// <summary>
-        /// The snackbars shown; a test or the launcher presses the action.
+        /// The snackbars shown.
         /// </summary>
         public static List<Snackbar> Shown { get; } = new List<Snackbar>();
 
@@ -132,12 +132,6 @@ namespace Google.Android.Material.Snackbar
         {
             Shown.Add(this);
             Screen.Say("snackbar: " + Text + (ActionText != null ? " [" + ActionText + "]" : ""));
-        }
-
-        public void Press()
-        {
-            Shown.Remove(this);
-            Action?.Invoke(view);
         }
     }
 }

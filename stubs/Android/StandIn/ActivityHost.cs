@@ -22,8 +22,6 @@ namespace Android.StandIn
 
         public static event Action EndedChanged;
 
-        public static IReadOnlyCollection<Service> Services => services.Values;
-
         /// <summary>
         /// Starts the activity as the launcher icon does: created, started and resumed.
         /// </summary>

@@ -12,7 +12,7 @@ namespace Android.StandIn
 {
     public static class WebPages
     {
-        public static CookieContainer Cookies { get; private set; } = new CookieContainer();
+        static CookieContainer cookies = new CookieContainer();
 
         static readonly ConditionalWeakTable<WebView, Loaded> loaded = new ConditionalWeakTable<WebView, Loaded>();
 
@@ -25,7 +25,7 @@ namespace Android.StandIn
 
         public static void ClearCookies()
         {
-            Cookies = new CookieContainer();
+            cookies = new CookieContainer();
         }
 
         /// <summary>
@@ -69,7 +69,7 @@ namespace Android.StandIn
             if (!(view.Source is UrlWebViewSource source) || string.IsNullOrEmpty(source.Url))
                 return;
             var url = source.Url;
-            using (var client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false, CookieContainer = Cookies }))
+            using (var client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false, CookieContainer = cookies }))
             {
                 for (int hop = 0; hop < 10; hop++)
                 {

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 
 using NORTALIX.Models;
 using NORTALIX.ViewModels;
@@ -51,11 +50,9 @@ namespace NORTALIX.Views.Popups
                 FileName = "signature.png"
             };
             using (var image = await signaturePad.GetImageStreamAsync(SignatureImageFormat.Png))
-            using (var bytes = new MemoryStream())
             {
-                image.CopyTo(bytes);
-                signature.ImageBytes = bytes.ToArray();
-                signature.FileSize = bytes.Length;
+                signature.ImageBytes = HelperFunction.ImageHelper.ReadFully(image);
+                signature.FileSize = signature.ImageBytes.Length;
             }
             MessagingCenter.Send(this, "IsConfirm", signature);
             await PopupNavigation.Instance.PopAsync(true);

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -37,6 +38,23 @@ namespace NORTALIX.Views.Popups
             InitializeComponent();
             this.shipments = shipments;
             BindingContext = new SelectPointPopupViewModel(shipments);
+        }
+
+        /// <summary>
+        /// Shows the popup and hands the point chosen there to the action, once: a popup closed
+        /// without a choice leaves no handler behind for the next one.
+        /// </summary>
+        public void Show(Action<DriverShipmentModel> chosen)
+        {
+            var app = (App)Application.Current;
+            var message = "SelectedPoint" + locationType;
+            PopupNavigation.Instance.PushAsync(this);
+            MessagingCenter.Unsubscribe<SelectPointPopup, DriverShipmentModel>(app, message);
+            MessagingCenter.Subscribe<SelectPointPopup, DriverShipmentModel>(app, message, (sender, point) =>
+            {
+                MessagingCenter.Unsubscribe<SelectPointPopup, DriverShipmentModel>(app, message);
+                chosen(point);
+            });
         }
 
         /// <summary>

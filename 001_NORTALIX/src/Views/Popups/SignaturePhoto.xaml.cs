@@ -38,11 +38,7 @@ namespace NORTALIX.Views.Popups
         async void btnSave_Clicked(object sender, EventArgs e)
         {
             using (var image = await signaturePad.GetImageStreamAsync(SignatureImageFormat.Png))
-            using (var bytes = new MemoryStream())
-            {
-                image.CopyTo(bytes);
-                MessagingCenter.Send(this, "Signature", Convert.ToBase64String(bytes.ToArray()));
-            }
+                MessagingCenter.Send(this, "Signature", Convert.ToBase64String(HelperFunction.ImageHelper.ReadFully(image)));
             await PopupNavigation.Instance.RemovePageAsync(this);
         }
 
