@@ -97,7 +97,30 @@ namespace NORTALIX
                         }
                     }
 
-
+                    // The notes delivered offline go to the server, each with the signature
+                    // SignatureOffline saved as the ship-to's SIG image; once all are sent the
+                    // records are cleared, so a later start sends nothing twice.
+                    Device.BeginInvokeOnMainThread(async () =>
+                    {
+                        try
+                        {
+                            foreach (var dn in objectDList.Where(od => od.DeliveryStatus == "COMPLETE"))
+                            {
+                                var imageStore = new ImageStoreModel { ShipmentNo = dn.ShipmentNo, LocationCode = dn.ShipToCode };
+                                imageStore.ImageList.Add(new ImageDataModel { IsSign = true, ImageType = "SIG", ContentType = "image/png", FileName = "OfflineSign.png", ImageBytes = File.ReadAllBytes(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyPictures), "OfflineSign.png")) });
+                                if (!(await file.ConfirmDestination(imageStore)).Success ||
+                                    !(await shipmentService.UpdateStatus(dn.ShipmentNo, "COMPLETE", new List<DeliveryNoteModel> { new DeliveryNoteModel { DeliveryNo = dn.DeliveryNo } }, "")).Success)
+                                {
+                                    return;
+                                }
+                            }
+                            Settings.DeliveryNoteOffline = "";
+                            Settings.DeliveryNo = "";
+                        }
+                        catch (Exception)
+                        {
+                        }
+                    });
                 }
 
                 MainPage = new SplashScreen(true);

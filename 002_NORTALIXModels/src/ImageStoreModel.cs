@@ -14,17 +14,6 @@ namespace NORTALIX.Models
 
         public UserLoginModel UserInfo { get; set; }
         public List<ImageDataModel> ImageList { get; set; }
-
-        /// <summary>
-        /// The receiver's signature at the ship-to, as a PNG.
-        /// </summary>
-        public byte[] Signature { get; set; }
-
-        /// <summary>
-        /// The name of the person who signed for the goods.
-        /// </summary>
-        public string ReceiverName { get; set; }
-
         public ImageStoreModel()
         {
             ImageList = new List<ImageDataModel>();

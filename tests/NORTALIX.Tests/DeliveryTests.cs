@@ -116,6 +116,7 @@ namespace NORTALIX.Tests
             TakePhotos(page, 2);
             Phone.Click(Phone.Find<Button>(page, "btmConfirmPic"));
             Sign(page);
+            Phone.Ui(() => Phone.Find<Entry>(page, "txtSignerName").Text = "Malee");
             Phone.Click(Phone.Find<Button>(page, "btmConfirmSig"));
             Phone.WaitUntil(() => Tab(page) == Tab(page, 3), "the signature was not confirmed");
         }
@@ -150,7 +151,8 @@ namespace NORTALIX.Tests
         {
             using (var phone = InTransit(new Phone().SignedIn(), "DN80000401", "DN80000403"))
             {
-                var page = SelectAll(OpenDelivery("Samut Prakan Depot"));
+                var page = OpenDelivery("Samut Prakan Depot");
+                Phone.Ui(() => Check(page, "DN80000402").IsChecked = true);
                 var jobs = Phone.Ui(() => ((UserLoginModel)App.GetApplicationProperty(App.UserInfo)).DriverInfo.JobComplete);
                 ThreeSteps(phone, page);
                 lock (phone.Store)
@@ -166,8 +168,11 @@ namespace NORTALIX.Tests
                 lock (phone.Store)
                 {
                     Assert.Equal("COMPLETE", phone.Store.FindShipment("SH26120004").ShipmentStatus);
-                    Assert.Equal(new[] { ("PIC", (string)null, 300), ("PIC", null, 300), ("DOC", "DN80000402", 500) },
-                        phone.Store.Images.Select(im => (im.ImageType, im.DeliveryNo, im.Length)));
+                    Assert.Equal(new[] { "PIC", "PIC", "SIG", "DOC" }, phone.Store.Images.Select(im => im.ImageType));
+                    Assert.Equal(new[] { 300, 300, 500 }, phone.Store.Images.Where(im => !im.IsSign).Select(im => im.Length));
+                    Assert.True(phone.Store.Images.Single(im => im.IsSign).Length > 0);
+                    Assert.Equal("DN80000402", phone.Store.Images.Last().DeliveryNo);
+                    Assert.Equal("Malee", phone.Store.FindNote("SH26120004", "DN80000402").ReceiverName);
                     Assert.All(phone.Store.Images, im => Assert.Equal(("DES", "ST105"), (im.LocationType, im.LocationCode)));
                     var document = Assert.Single(phone.Store.Documents);
                     Assert.Equal(("SH26120004", "DN80000402", true, "DL10001"), (document.ShipmentNo, document.DeliveryNo, document.Found, document.RequestedBy));

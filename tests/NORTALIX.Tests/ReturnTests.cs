@@ -135,7 +135,7 @@ namespace NORTALIX.Tests
         }
 
         [Fact]
-        public void OfflineTheReceiverSignsOnThePhoneAndTheNoteIsKeptComplete()
+        public void OfflineTheReceiverSignsOnThePhoneAndTheNextOnlineStartSendsTheNote()
         {
             using (var phone = InTransit(new Phone().SignedIn()))
             {
@@ -151,15 +151,29 @@ namespace NORTALIX.Tests
                     return opened;
                 }
 
+                Phone.Click(Phone.Find<Button>(Open(), "btnSaveImage"));
+                var saved = Phone.WaitForAlert();
+                Assert.Equal("Raster signature saved to the photo library.", saved.Message);
+                Phone.Ui(() => saved.Answer("OK"));
+                Phone.WaitUntil(() => !(Screen.Top is SignatureOffline), "the signature popup did not close");
+                Assert.True(new FileInfo(Path.Combine(phone.Device, "sdcard", "data", "SH26120004ST103.png")).Length > 0);
+
                 Phone.Click(ButtonIn(Open(), "Save"));
                 Phone.WaitUntil(() => !(Screen.Top is SignatureOffline), "the signature popup did not close");
                 Assert.Equal("DN80000401", Settings.DeliveryNo);
                 Assert.Equal("SH26120004|DN80000401|COMPLETE|ST103|Thonburi Builder Mart|210 Charan Sanit Wong Rd, Bangkok Noi, Bangkok 10700^", Settings.DeliveryNoteOffline);
                 Assert.True(new FileInfo(Path.Combine(phone.Device, "data", "Pictures", "OfflineSign.png")).Length > 0);
 
-                Phone.Click(Phone.Find<Button>(Open(), "btnSaveImage"));
-                Assert.Equal("Raster signature saved to the photo library.", Phone.WaitForAlert().Message);
-                Assert.True(new FileInfo(Path.Combine(phone.Device, "sdcard", "data", "SH26120004ST103.png")).Length > 0);
+                Phone.Ui(() => Xamarin.Essentials.DeviceInputs.SetNetwork(Xamarin.Essentials.NetworkAccess.Internet));
+                phone.Start();
+                Phone.WaitUntil(() => Settings.DeliveryNo == "" && Settings.DeliveryNoteOffline == "", "the stored records were not sent");
+                lock (phone.Store)
+                {
+                    Assert.Equal("COMPLETE", phone.Store.FindNote("SH26120004", "DN80000401").DeliveryStatus);
+                    Assert.Equal("INTRANSIT", phone.Store.FindNote("SH26120004", "DN80000402").DeliveryStatus);
+                    var signature = Assert.Single(phone.Store.Images);
+                    Assert.Equal(("SIG", "DES", "ST103", true), (signature.ImageType, signature.LocationType, signature.LocationCode, signature.Length > 0));
+                }
             }
         }
     }

@@ -127,9 +127,10 @@ namespace NORTALIX.Views
         {
             try
             {
-                // Only the delivery note marked "SELECTED" is used, and the first one found wins.
+                // Only a ticked delivery note (by its own box or Select all) is used, and the first
+                // one found wins.
                 DeliveryNoteModel item = deliveryConfirmVM.DeliveryNotes.FirstOrDefault(dn =>
-                       dn.DeliveryStatus == "SELECTED"
+                       dn.IsChecked
                        );
                 var img = new Image();
                 if (imageStore.ImageList.FirstOrDefault(ps => ps.FileName == "Document_" + item.DeliveryNo + ".jpg") is null)

@@ -113,7 +113,7 @@ namespace NORTALIX.Views
         {
             if (bool.Parse(Resources["IsEnableSignature"].ToString()) == true)
             {
-                // With no connection the notes delivered here are kept on the phone (App reads
+                // With no connection the notes delivered here are kept on the phone (App sends
                 // them on a start with a connection) and the receiver signs on the offline pad.
                 if (deliveryConfirmVM.IsNotConnected)
                 {
@@ -208,16 +208,20 @@ namespace NORTALIX.Views
         async void btmConfirmSig_Clicked(object sender, EventArgs e)
         {
             btmConfirmSig.IsEnabled = false;
-            imageStore.Signature = sigByte;
             imageStore.LocationCode = deliveryConfirmVM.Shipment.DeliveryNotes[0].ShipToCode;
             imageStore.ShipmentNo = deliveryConfirmVM.Shipment.ShipmentNo;
             // A null signer name falls back to the first shipper's SignerName; an empty string is
             // kept as typed.
-            imageStore.ReceiverName = (txtSignerName.Text == null) ? deliveryConfirmVM.Shippers[0].SignerName : txtSignerName.Text;
+            txtSignerName.Text = (txtSignerName.Text == null) ? deliveryConfirmVM.Shippers[0].SignerName : txtSignerName.Text;
             // The signature bytes come from the signature popup via sigByte; if no signature was
             // captured this stays null and the step is refused.
-            if (imageStore.Signature != null)
+            if (sigByte != null)
             {
+                // The signature goes up with the ship-to's other images, and every selected note
+                // gets the signer's name.
+                imageStore.ImageList = imageStore.ImageList.Where(p => p.FileName != "signature.png").ToList();
+                imageStore.ImageList.Add(new ImageDataModel { IsSign = true, ImageType = "SIG", ContentType = "image/png", FileName = "signature.png", ImageBytes = sigByte, FileSize = sigByte.Length });
+                deliveryConfirmVM.SelectedDNs.ForEach(ks);
                 Children[2].Icon = "signature_check.png";
                 sigIsActive = true;
                 CurrentPage = Children[3];
