@@ -85,6 +85,16 @@ namespace NORTALIX.Tests
                 Assert.Equal(new[] { "Gallery", "Camera", "Cancel" }, sheet.Buttons);
                 Phone.Ui(() => sheet.Answer("Camera"));
                 Phone.WaitUntil(() => Phone.Find<Image>(profile, "imageProfileUpdate").Source is StreamImageSource, "the photo was not shown");
+                foreach (var (tile, image, size) in new[] { ("btnTakeCitizenCard", "imageCitizenCard", 700), ("btnTakeDrivingLicense", "imageDrivingLicense", 800) })
+                {
+                    DeliveryTests.Camera(size);
+                    Phone.Tap(Phone.Find<View>(profile, tile));
+                    var cardSheet = Phone.WaitForAlert();
+                    Phone.Ui(() => cardSheet.Answer("Camera"));
+                    Phone.WaitUntil(() => Phone.Find<Image>(profile, image).Source is StreamImageSource, "the card was not shown");
+                }
+                Phone.Ui(() => profile.FindByName<DatePicker>("txtCitizenIssueDate").Date = new System.DateTime(2020, 5, 1));
+                Phone.Ui(() => profile.FindByName<DatePicker>("txtDrivingExpireDate").Date = new System.DateTime(2030, 1, 31));
 
                 Phone.Tap(Phone.Find<View>(profile, "btnSignature"));
                 var pad = Phone.WaitForPopup<DriverSignature>();
@@ -104,6 +114,8 @@ namespace NORTALIX.Tests
                     var stored = phone.Store.FindUser("driver01");
                     Assert.Equal("089-999-0000", stored.Telephone);
                     Assert.Equal(File.ReadAllBytes(picture), stored.Picture);
+                    Assert.Equal((700, 800), (stored.CitizenIDCard.Length, stored.DrivingLicenseCard.Length));
+                    Assert.Equal(("2020-05-01", "", "", "2030-01-31"), (stored.CitizenIssueDate, stored.CitizenExpireDate, stored.DrivingIssueDate, stored.DrivingExpireDate));
                     signature = stored.Signature;
                 }
                 Assert.NotEmpty(signature);

@@ -137,8 +137,6 @@ namespace NORTALIX.Views
 
         private async void btnConfirm_Clicked(object sender, EventArgs e)
         {
-            // The date fields sent below are still the empty strings set at construction, because
-            // the date handlers on this page never assign them.
             IAuthorizService fc = new AuthorizService();
 
             userLogin = new UserLoginModel
@@ -272,10 +270,12 @@ namespace NORTALIX.Views
 
         private void btnTakeCitizenCard_Tapped(object sender, EventArgs e)
         {
+            this.takePicture(imageCitizenCard, "CitizenCard");
         }
 
         private void btnTakeDrivingLicense_Tapped(object sender, EventArgs e)
         {
+            this.takePicture(imageDrivingLicense, "DrivingLicense");
         }
 
         /// <summary>
@@ -426,22 +426,22 @@ namespace NORTALIX.Views
 
         private void txtDrivingIssueDate_DateSelected(object sender, DateChangedEventArgs e)
         {
-
+            _DrivingIssueDate = e.NewDate.ToString("yyyy-MM-dd", usCulture);
         }
 
         private void txtDrivingExpireDate_DateSelected(object sender, DateChangedEventArgs e)
         {
-
+            _DrivingExpireDate = e.NewDate.ToString("yyyy-MM-dd", usCulture);
         }
 
         private void txtCitizenIssueDate_DateSelected(object sender, DateChangedEventArgs e)
         {
-
+            _CitizenIssueDate = e.NewDate.ToString("yyyy-MM-dd", usCulture);
         }
 
         private void txtCitizenExpireDate_DateSelected(object sender, DateChangedEventArgs e)
         {
-
+            _CitizenExpireDate = e.NewDate.ToString("yyyy-MM-dd", usCulture);
         }
     }
 }
