@@ -91,7 +91,7 @@ namespace NORTALIX.Launcher
             var indent = new string(' ', depth * 2);
             var line = Describe(element);
             if (line != null)
-                text.AppendLine(indent + line);
+                text.AppendLine(indent + line + (element is VisualElement shown && !shown.IsEnabled && !(element is Button) ? " disabled" : ""));
             if (element is ListView list)
             {
                 if (list.Header is View header)
@@ -361,6 +361,7 @@ namespace NORTALIX.Launcher
 
         static void Type(object target, string text)
         {
+            Enabled(target);
             switch (target)
             {
                 case Entry entry:
@@ -381,6 +382,7 @@ namespace NORTALIX.Launcher
 
         static void Pick(Picker picker, string item)
         {
+            Enabled(picker);
             var items = Items(picker).ToList();
             var index = int.TryParse(item, out var n) ? n - 1 : items.IndexOf(item);
             if (index < 0 || index >= items.Count)
@@ -388,8 +390,18 @@ namespace NORTALIX.Launcher
             picker.SelectedIndex = index;
         }
 
+        /// <summary>
+        /// A disabled field, picker or switch takes no input, as on the phone.
+        /// </summary>
+        static void Enabled(object target)
+        {
+            if (target is VisualElement element && !element.IsEnabled)
+                throw new ArgumentException("that is disabled");
+        }
+
         static void Toggle(object target)
         {
+            Enabled(target);
             switch (target)
             {
                 case Switch toggle:

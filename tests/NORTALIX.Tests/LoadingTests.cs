@@ -282,6 +282,12 @@ namespace NORTALIX.Tests
                 Phone.Ui(() => ((IMenuItemController)home.ToolbarItems.Single(t => t.Text == "Take pictures")).Activate());
                 var page = Phone.WaitFor<TakePictures>();
                 AddPhoto(page, 400);
+                AddPhoto(page, 500);
+                var deleted = Phone.Ui(() => (AbsoluteLayout)Phone.Find<StackLayout>(page, "stackPict").Children[1]);
+                Phone.Tap(Phone.Ui(() => (View)deleted.Children[1]));
+                var delete = Phone.WaitForAlert();
+                Phone.Ui(() => delete.Answer("Delete"));
+                Phone.WaitUntil(() => deleted.Children.Count == 1, "the photo was not deleted");
                 Sign(Phone.Ui(() => (View)Phone.Find<Label>(page, "lblSig").Parent), new Point(10, 10), new Point(100, 50));
                 Assert.False(Phone.Ui(() => Phone.Find<Label>(page, "lblSig").IsVisible));
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Android.StandIn;
 using NORTALIX.Models;
-using NORTALIX.Services;
 using NORTALIX.ViewModels;
 using NORTALIX.Views;
 using NORTALIX.Views.Popups;
@@ -163,9 +162,9 @@ namespace NORTALIX.Tests
                 var page = OpenQueued("SH26120001");
                 Phone.Click(Phone.Find<Button>(page, "btnReject"));
                 Answer("btnConfirmYes");
-                Phone.WaitFor<Shipment>();
+                var list = List(Phone.WaitFor<Shipment>());
                 Phone.WaitUntil(() => { lock (phone.Store) return phone.Store.FindShipment("SH26120001").ShipmentStatus == "REJECT"; }, "the shipment was not rejected");
-                Assert.DoesNotContain("SH26120001", new ShipmentService().GetOnHand("DL10001").Select(s => s.ShipmentNo));
+                Phone.WaitUntil(() => !((IEnumerable<DriverShipmentModel>)list.ItemsSource).Any(s => s.ShipmentNo == "SH26120001"), "the Delivery tab still offers the rejected shipment");
             }
         }
 

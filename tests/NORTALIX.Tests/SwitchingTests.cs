@@ -1,6 +1,7 @@
 using System.Globalization;
 using System.Linq;
 using Android.StandIn;
+using NORTALIX.ViewModels;
 using NORTALIX.Views;
 using NORTALIX.Views.Popups;
 using Rg.Plugins.Popup.Services;
@@ -60,9 +61,11 @@ namespace NORTALIX.Tests
                 Assert.Contains("Bang Khae Materials", Texts(page));
                 Phone.Click(ButtonIn(page, "Confirm"));
                 Answer("btnConfirmYes");
-                Phone.WaitUntil(() => Screen.TopPage is Shipment && Note(phone).code == "ST108", "the note was not switched");
+                Phone.WaitUntil(() => Screen.TopPage is Shipment shown && shown.BindingContext is ShipmentViewModel, "DriverHome did not come back");
+                Assert.Equal("ST108", Phone.Ui(() => ((ShipmentViewModel)Screen.TopPage.BindingContext).ActiveShipment.DeliveryNotes.Single().ShipToCode));
                 lock (phone.Store)
                 {
+                    Assert.Equal("ST108", Note(phone).code);
                     var record = phone.Store.Switches.Single();
                     Assert.Equal(("DN80000201", "ST103", "ST108", 13.70, 100.50), (record.DeliveryNo, record.FromShipToCode, record.ToShipToCode, record.Latitude, record.Longitude));
                 }

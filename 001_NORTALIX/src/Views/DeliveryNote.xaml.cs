@@ -57,11 +57,13 @@ namespace NORTALIX.Views
             await PopupNavigation.Instance.PushAsync(_popup);
             // The dialog answers through MessagingCenter on "IsConfirm"; the handler unsubscribes
             // after one answer so a later click does not add a second listener.
-            MessagingCenter.Subscribe<ConfirmDialog, bool>(Application.Current, "IsConfirm", (ConfirmDialog senderX, bool arg) =>
+            MessagingCenter.Subscribe<ConfirmDialog, bool>(Application.Current, "IsConfirm", async (ConfirmDialog senderX, bool arg) =>
             {
                 if (arg) { 
-                shipmentSvc.UpdateStatus(deliveryNoteVM.ShipmentNo, "REJECT", "");
-                Navigation.PopAsync(true); 
+                await shipmentSvc.UpdateStatus(deliveryNoteVM.ShipmentNo, "REJECT", "");
+                // The Delivery tab reloads the shipments before it appears again.
+                MessagingCenter.Send<App>((App)Application.Current, "OnRefreshShipment");
+                await Navigation.PopAsync(true); 
                 }
                 MessagingCenter.Unsubscribe<ConfirmDialog, bool>(Application.Current, "IsConfirm");
             });

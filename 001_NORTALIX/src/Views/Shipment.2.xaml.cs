@@ -25,6 +25,8 @@ namespace NORTALIX.Views
             BindingContext = viewModel = new ViewModels.HomeViewModel();
             // OnAppearing splits the shipments through shipmentVM, the same view model.
             shipmentVM = viewModel;
+            // A page that changes a shipment sends "OnRefreshShipment": the tab loads them again.
+            MessagingCenter.Subscribe<App>(this, "OnRefreshShipment", (App sender) => BindingContext = shipmentVM = new ViewModels.HomeViewModel());
         }
 
         // The views InitializeComponent builds.

@@ -52,11 +52,12 @@ namespace NORTALIX.Views
             await PopupNavigation.Instance.PushAsync(new ConfirmDialog(SwitchingVM.Resources["Warning"], SwitchingVM.Resources["SwischingShipto"], "CONFIRM"), true);
             // The location is captured before the dialog, so the coordinates sent are from the
             // button press, not from the moment of confirmation.
-            MessagingCenter.Subscribe<ConfirmDialog, bool>(App.Current, "IsConfirm", (sender, arg) =>
+            MessagingCenter.Subscribe<ConfirmDialog, bool>(App.Current, "IsConfirm", async (sender, arg) =>
             {
                 if (arg)
                 {
-                    switchingSvc.UpdateDeliverySwitching(SwitchingVM.DeliveryNote, location.Latitude, location.Longitude);
+                    // The switch is saved before DriverHome loads the shipments again.
+                    await switchingSvc.UpdateDeliverySwitching(SwitchingVM.DeliveryNote, location.Latitude, location.Longitude);
                     // The handler may not run on the UI thread, so page and popup changes are
                     // marshalled to it.
                     Device.BeginInvokeOnMainThread(async () =>

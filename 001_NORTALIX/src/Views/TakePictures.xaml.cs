@@ -123,6 +123,7 @@ namespace NORTALIX.Views
                 // The photo bytes are copied into the image store with the current time, so
                 // checking out later uses these bytes rather than the on-screen tile.
                 imgStore.ImageList.Add(new ImageDataModel { ImageBytes = HelperFunction.ImageHelper.ReadFully(file.GetStream()), TimeStamp = DateTimeOffset.Now });
+                var photo = imgStore.ImageList[imgStore.ImageList.Count - 1];
                 
                 // The delete area is sized at one sixth of the frame width, so it follows the
                 // frame's laid-out width at the moment of capture.
@@ -136,14 +137,15 @@ namespace NORTALIX.Views
                 stackLayoutBtnDeleteOutline.Children.Add(stackLayoutBtnDelete);
 
                 var stckDeleteOutlineTap = new TapGestureRecognizer();
-                // Deleting asks for confirmation and removes only the visible tile from its
-                // layout; the bytes added to the image store are left in place.
+                // Deleting asks for confirmation and removes the tile from its layout and its
+                // bytes from the image store.
                 stckDeleteOutlineTap.Tapped += async (s, EventArgs) => 
                 {
                     var confirm = await DisplayAlert(takePicturesVM.Resources["DeletePicture"], "", takePicturesVM.Resources["Delete"], takePicturesVM.Resources["Cancle"]);
                     if (confirm)
                     {
                         absoluteLayout.Children.Remove(stackLayoutImg);
+                        imgStore.ImageList.Remove(photo);
                     }
                 }; 
                 // Clearing first keeps exactly one tap handler on this outline.
