@@ -91,7 +91,7 @@ namespace NORTALIX.Launcher
             var indent = new string(' ', depth * 2);
             var line = Describe(element);
             if (line != null)
-                text.AppendLine(indent + line + (element is VisualElement shown && !shown.IsEnabled && !(element is Button) ? " disabled" : ""));
+                text.AppendLine(indent + line + (element is VisualElement shown && !shown.IsEnabled ? " disabled" : ""));
             if (element is ListView list)
             {
                 if (list.Header is View header)
@@ -133,7 +133,7 @@ namespace NORTALIX.Launcher
                     labels.Add(label);
                     return (Tappable(label) ? Mark(label) + " " : "") + said;
                 case Button button:
-                    return Mark(button) + " (" + button.Text + ")" + (button.IsEnabled ? "" : " disabled");
+                    return Mark(button) + " (" + button.Text + ")";
                 case Entry entry:
                     return Mark(entry) + " " + Name(entry) + " [" + (entry.IsPassword ? new string('*', (entry.Text ?? "").Length) : entry.Text) + "]" + (string.IsNullOrEmpty(entry.Text) && entry.Placeholder != null ? " (" + entry.Placeholder + ")" : "");
                 case Editor editor:
@@ -325,8 +325,7 @@ namespace NORTALIX.Launcher
             switch (target)
             {
                 case Button button:
-                    if (!button.IsEnabled)
-                        throw new ArgumentException("the button is disabled");
+                    Enabled(button);
                     ((IButtonController)button).SendClicked();
                     break;
                 case ToolbarItem item:
@@ -391,7 +390,7 @@ namespace NORTALIX.Launcher
         }
 
         /// <summary>
-        /// A disabled field, picker or switch takes no input, as on the phone.
+        /// A disabled button, field, picker or switch takes no input, as on the phone.
         /// </summary>
         static void Enabled(object target)
         {
