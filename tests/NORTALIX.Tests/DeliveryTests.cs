@@ -243,6 +243,26 @@ namespace NORTALIX.Tests
         }
 
         [Fact]
+        public void TheDocumentTileShowsThePhotoTakenAndTheCameraOnceItIsDeleted()
+        {
+            using (InTransit(new Phone().SignedIn()))
+            {
+                var page = OpenDelivery("Samut Prakan Depot");
+                Phone.Ui(() => Check(page, "DN80000402").IsChecked = true);
+                var tile = Phone.Ui(() => Elements.Walk(Tab(page, 3)).OfType<Label>().First(l => l.Text == "Delivery document"));
+                var thumbnail = Phone.Ui(() => Elements.Walk(tile.Parent).OfType<Image>().Single());
+                Camera(500);
+                Phone.Tap(tile);
+                Phone.WaitUntil(() => thumbnail.Source is StreamImageSource, "the document is not shown");
+
+                Phone.Tap(tile);
+                var sheet = Phone.WaitForAlert();
+                Phone.Ui(() => sheet.Answer("Delete"));
+                Phone.WaitUntil(() => thumbnail.Source is FileImageSource file && file.File == "camera.png", "the deleted document is still shown");
+            }
+        }
+
+        [Fact]
         public void AFailedUploadLeavesTheNotesInTransitAndSaysSo()
         {
             using (var phone = InTransit(new Phone().SignedIn()))

@@ -132,7 +132,7 @@ namespace NORTALIX.Views
                 DeliveryNoteModel item = deliveryConfirmVM.DeliveryNotes.FirstOrDefault(dn =>
                        dn.IsChecked
                        );
-                var img = new Image();
+                var img = (Image)((StackLayout)((Frame)sender).Content).Children[0];
                 if (imageStore.ImageList.FirstOrDefault(ps => ps.FileName == "Document_" + item.DeliveryNo + ".jpg") is null)
                 {
                     takePicture(img, item.DeliveryNo, "DNDOC");
