@@ -143,6 +143,7 @@ namespace NORTALIX.Tests
                 var items = Rows(Phone.Ui(() => Elements.Walk(note).OfType<ListView>().Last()));
                 Assert.Equal(new[] { "Steel rebar 12 mm x 10 m", "Washed sand", "Floor tile 60x60 cm" }, items.Select(r => Texts(r)[0]));
                 Assert.False(Phone.Ui(() => Phone.Find<StackLayout>(popup, "stackAllReturn").IsVisible));
+                Assert.Equal(Screen.Height - 100, Phone.Ui(() => Phone.Find<ScrollView>(popup, "scrollview").HeightRequest));
             }
         }
 

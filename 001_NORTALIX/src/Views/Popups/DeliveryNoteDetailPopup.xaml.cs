@@ -31,9 +31,7 @@ namespace NORTALIX.Views.Popups
             // Uses the height just allocated, not popupPage.Height, which may still hold the
             // previous layout's value.
             popupPage.HeightRequest = height;
-            // Reads popupPage.Height, which can lag one layout pass behind and be -1 before the
-            // first layout, so this request can go negative.
-            scrollview.HeightRequest = popupPage.Height - 100;
+            scrollview.HeightRequest = height - 100;
         }
 
         protected override void OnAppearing()
