@@ -111,7 +111,7 @@ namespace NORTALIX.Views
         protected override bool OnBackButtonPressed()
         {
             Navigation.PopAsync(true);
-            return base.OnBackButtonPressed();
+            return true;
         }
 
         private async void ImgHome_Tapped(object sender, EventArgs e)
