@@ -128,6 +128,7 @@ namespace NORTALIX.Views
 
                 // The signature popup reports back through the "Signature" message; the handler
                 // reads the captured bytes from the view model and moves to the signature tab.
+                MessagingCenter.Unsubscribe<NORTALIX.Views.Popups.SignaturePhoto, string>((App)Application.Current, "Signature");
                 MessagingCenter.Subscribe<NORTALIX.Views.Popups.SignaturePhoto, string>((App)Application.Current, "Signature", (senderX, arg) =>
                 {
                     sigIsActive = true;
@@ -168,10 +169,11 @@ namespace NORTALIX.Views
 
                 // The quantity step is marked done only when the OTP result message arrives, not
                 // when the popup is pushed. Each click replaces the subscription of an earlier
-                // click (or an earlier delivery page), so one verification runs the handler once.
+                // click (or an earlier delivery page), and the handler drops it once it has run.
                 MessagingCenter.Unsubscribe<WaitingIndicator>((App)Application.Current, App.OTPResultVerificationNotification);
                 MessagingCenter.Subscribe<WaitingIndicator>((App)Application.Current, App.OTPResultVerificationNotification, (senderX) =>
                 {
+                    MessagingCenter.Unsubscribe<WaitingIndicator>((App)Application.Current, App.OTPResultVerificationNotification);
                     qtyIsActive = true;
                     CurrentPage = Children[1];
                     Children[0].Icon = "tab_qty_check.png";
