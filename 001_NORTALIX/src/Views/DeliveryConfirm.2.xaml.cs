@@ -58,7 +58,7 @@ namespace NORTALIX.Views
                 {
                     if (file != null)
                     {
-                        Stream stream = file.GetStream();
+                        using Stream stream = file.GetStream();
                         // The content type is taken from the extension of the underlying file
                         // name, which is only available when the stream is a FileStream.
                         FileStream fileStream = stream as FileStream;
@@ -89,11 +89,8 @@ namespace NORTALIX.Views
                         imageStore.ImageList.Add(data);
                         sender.Source = ImageSource.FromStream(() =>
                         {
-                            var streamimg = file.GetStream();
-                            // The factory disposes the media file right after opening its stream,
-                            // so it relies on the image source calling it only once; a second call
-                            // would use a disposed file.
-                            file.Dispose();
+                            // Each load reads this photo's own bytes, not a later photo's file.
+                            var streamimg = new MemoryStream(data.ImageBytes);
 
                             return streamimg;
                         });
@@ -102,8 +99,9 @@ namespace NORTALIX.Views
                 }
             }
 
-            catch (Exception)
+            catch (Exception ex)
             {
+                await DisplayAlert(deliveryConfirmVM.Resources["SavePictureNotSuccess"] as string, ex.Message, deliveryConfirmVM.Resources["OK"] as string);
             }
         }
 

@@ -92,11 +92,8 @@ namespace NORTALIX.Views.Popups
             {
                 Source = ImageSource.FromStream(() =>
                 {
-                    // Runs lazily when the image loads, after the rest of the handler has already
-                    // read file.Path and file.GetStream(); the MediaFile is disposed here, but the
-                    // returned stream is still handed to the image.
-                    var stream = file.GetStream();
-                    file.Dispose();
+                    // Runs each time the image loads and opens this thumbnail's own photo.
+                    var stream = photo.GetStream();
                     return stream;
                 }),
                 WidthRequest = 69,
@@ -164,7 +161,7 @@ namespace NORTALIX.Views.Popups
 
             // Copies the photo bytes now so the stored record keeps its content.
             var pickerSource = new System.IO.MemoryStream();
-            file.GetStream().CopyTo(pickerSource);
+            using (var photoStream = file.GetStream()) photoStream.CopyTo(pickerSource);
 
             this.returnDeliveryConfirmVM.DeliveryNote.imageStores.Add(new Models.ImageDataModel
             {
