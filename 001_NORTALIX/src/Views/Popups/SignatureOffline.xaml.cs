@@ -66,7 +66,8 @@ namespace NORTALIX.Views.Popups
              }
             catch (Exception)
             {
-
+                await DisplayAlert("Signature Pad", "There was an error saving the signature.", "OK");
+                return;
             }
             
 
