@@ -117,8 +117,6 @@ namespace NORTALIX.Views.Popups
             sealRow.Children.Add(sealValue);
 
             var weightCaption = new Label { HorizontalOptions = LayoutOptions.Start, FontSize = 15 };
-            // The format string applies to the caption resource, not to the weight value, so the
-            // weight is shown exactly as the item's property converts to text.
             weightCaption.SetBinding(Label.TextProperty, new Binding("BindingContext.Resources[GIWeight]", stringFormat: "{0:0.##}", source: RootContent));
             var weightValue = new Label
             {
@@ -126,7 +124,7 @@ namespace NORTALIX.Views.Popups
                 FontAttributes = FontAttributes.Bold,
                 HorizontalOptions = LayoutOptions.EndAndExpand
             };
-            weightValue.SetBinding(Label.TextProperty, new Binding("SAPGIWeight"));
+            weightValue.SetBinding(Label.TextProperty, new Binding("SAPGIWeight", stringFormat: "{0:0.##}"));
             var weightUnit = new Label
             {
                 FontSize = 15,
