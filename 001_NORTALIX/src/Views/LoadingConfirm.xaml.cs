@@ -170,9 +170,7 @@ namespace NORTALIX.Views
                             {
                                 // The image source opens the stream lazily, when the image is
                                 // first rendered.
-                                var photoStream = file.GetStream();
-                                file.Dispose();
-                                return photoStream;
+                                return new MemoryStream(imageItem.ImageBytes);
                             })
                         };
 
@@ -238,6 +236,7 @@ namespace NORTALIX.Views
                         imageItem.ImageSeq = CountPicture() + 1;
                         imageItem.FileName = $"PIC_{CountPicture() + 1}";
                         imageItem.ImageBytes = ReadFully(stream);
+                        stream.Dispose();
                         imgStore.ImageList.Add(imageItem);
                         // The upload is gated on CheckPicture, so it must count only "PIC" entries
                         // and exclude signatures.
@@ -418,10 +417,9 @@ namespace NORTALIX.Views
         #region ChangeBackBtn
         protected override bool OnBackButtonPressed()
         {
-            // The page is popped here and base handling still runs, so the back press is not
-            // consumed by this override.
+            // The page is popped here and the back press is consumed, so it pops only once.
             Navigation.PopAsync(true);
-            return base.OnBackButtonPressed();
+            return true;
         }
 
         #endregion
