@@ -75,25 +75,30 @@ namespace NORTALIX.Views
             if (statusLocation != Xamarin.Essentials.PermissionStatus.Granted)
             {
                 status = await Plugin.Permissions.CrossPermissions.Current.RequestPermissionAsync(Plugin.Permissions.Abstractions.Permission.Location);
+                statusLocation = await Xamarin.Essentials.Permissions.CheckStatusAsync<Xamarin.Essentials.Permissions.LocationWhenInUse>();
             }
 
             if (statusLocation != Xamarin.Essentials.PermissionStatus.Granted)
             {
                 status = await Plugin.Permissions.CrossPermissions.Current.RequestPermissionAsync(Plugin.Permissions.Abstractions.Permission.Location);
+                statusLocation = await Xamarin.Essentials.Permissions.CheckStatusAsync<Xamarin.Essentials.Permissions.LocationWhenInUse>();
             }
 
             if (statusLocation != Xamarin.Essentials.PermissionStatus.Granted)
             {
                 status = await Plugin.Permissions.CrossPermissions.Current.RequestPermissionAsync(Plugin.Permissions.Abstractions.Permission.Location);
+                statusLocation = await Xamarin.Essentials.Permissions.CheckStatusAsync<Xamarin.Essentials.Permissions.LocationWhenInUse>();
             }
             if (statusLocation != Xamarin.Essentials.PermissionStatus.Granted)
             {
                 status = await Plugin.Permissions.CrossPermissions.Current.RequestPermissionAsync(Plugin.Permissions.Abstractions.Permission.Location);
+                statusLocation = await Xamarin.Essentials.Permissions.CheckStatusAsync<Xamarin.Essentials.Permissions.LocationWhenInUse>();
             }
 
             if (statusLocation != Xamarin.Essentials.PermissionStatus.Granted)
             {
                 status = await Plugin.Permissions.CrossPermissions.Current.RequestPermissionAsync(Plugin.Permissions.Abstractions.Permission.Location);
+                statusLocation = await Xamarin.Essentials.Permissions.CheckStatusAsync<Xamarin.Essentials.Permissions.LocationWhenInUse>();
             }
             if (statusLocation != Xamarin.Essentials.PermissionStatus.Granted)
             {
@@ -106,6 +111,7 @@ namespace NORTALIX.Views
             if (file != null)
             {
                 AbsoluteLayout absoluteLayout = new AbsoluteLayout();
+                ImageDataModel photo = null;
 
                 StackLayout stackLayoutImg = new StackLayout() { WidthRequest = 150f, HeightRequest = 150, Padding = new Thickness(3, 3, 3, 3) };
                
@@ -115,15 +121,15 @@ namespace NORTALIX.Views
                     HeightRequest = 150,
                     Source = ImageSource.FromStream(() =>
                     {
-                        var stream = file.GetStream();
-                        file.Dispose();
-                        return stream;
+                        return new MemoryStream(photo.ImageBytes);
                     })
                 };
                 // The photo bytes are copied into the image store with the current time, so
                 // checking out later uses these bytes rather than the on-screen tile.
-                imgStore.ImageList.Add(new ImageDataModel { ImageBytes = HelperFunction.ImageHelper.ReadFully(file.GetStream()), TimeStamp = DateTimeOffset.Now });
-                var photo = imgStore.ImageList[imgStore.ImageList.Count - 1];
+                using (var stream = file.GetStream())
+                    imgStore.ImageList.Add(new ImageDataModel { ImageBytes = HelperFunction.ImageHelper.ReadFully(stream), TimeStamp = DateTimeOffset.Now });
+                file.Dispose();
+                photo = imgStore.ImageList[imgStore.ImageList.Count - 1];
                 
                 // The delete area is sized at one sixth of the frame width, so it follows the
                 // frame's laid-out width at the moment of capture.
@@ -243,7 +249,7 @@ namespace NORTALIX.Views
         protected override bool OnBackButtonPressed()
         {
             Navigation.PopAsync();
-            return base.OnBackButtonPressed();
+            return true;
         }
     }
 }
