@@ -27,7 +27,7 @@ namespace NORTALIX.Views
             mode = Mode;
             shipmentVM = new ShipmentViewModel(MShipments, JobNumber);
 
-            MessagingCenter.Subscribe<App>(Application.Current, "OnRefreshShipment", (App sender) =>
+            MessagingCenter.Subscribe<App>(this, "OnRefreshShipment", (App sender) =>
             {
                 GetOnHandAsync();
             });
@@ -67,10 +67,11 @@ namespace NORTALIX.Views
                 IShipmentService manager = new ShipmentService();
                 var onHands = manager.GetOnHand(Settings.DriverLicense);
 
-                // The reload passes no job number, and the active and queue lists are chosen only
-                // in OnAppearing.
+                // The reload passes no job number; OnAppearing picks the active and queue lists
+                // again by the page's mode.
                 shipmentVM = new ShipmentViewModel(onHands, "");
                 BindingContext = shipmentVM;
+                OnAppearing();
             }
             catch (Exception)
             {
@@ -79,8 +80,10 @@ namespace NORTALIX.Views
 
         protected override bool OnBackButtonPressed()
         {
+            // Handled here when the pop shows a page under this one; as the first page, the default runs.
+            var popped = Navigation.NavigationStack.Count > 1;
             Navigation.PopAsync();
-            return base.OnBackButtonPressed();
+            return popped || base.OnBackButtonPressed();
         }
 
         protected override void OnSizeAllocated(double width, double height)
