@@ -63,8 +63,8 @@ namespace NORTALIX.Views
 
         async void btnConfirm_Clicked(System.Object sender, System.EventArgs e)
         {
-            // Disabled so repeated taps cannot open several dialogs. It is re-enabled on cancel or
-            // when a check blocks confirmation.
+            // Disabled so repeated taps cannot open several dialogs. It is re-enabled on cancel,
+            // when a check blocks confirmation, or when saving fails.
             btnConfirm.IsEnabled = false;
             bool isNoPicture = false;
             bool isMajorFalse = false;
@@ -146,6 +146,7 @@ namespace NORTALIX.Views
                             var culture = new CultureInfo("en-US");
                             var shipmentSvc = new ShipmentService();
                             var resultUpdateStatus = await shipmentSvc.UpdateStatus(driverShipment.ShipmentNo, "CONFIRM", driverShipment.DeliveryNotes, "");
+                            await PopupNavigation.Instance.PopAsync();
                             if (resultUpdateStatus.Success)
                             {
                                 // Replacing the main page drops this screen from the stack, so the
@@ -155,8 +156,8 @@ namespace NORTALIX.Views
                             else
                             {
                                 await PopupNavigation.Instance.PushAsync(new ConfirmDialog("IsError", safetyVM.Resources["MsgUnableSave"], "ALERT"));
+                                btnConfirm.IsEnabled = true;
                             }
-                            await PopupNavigation.Instance.PopAsync();
                         }
                         else
                         {
@@ -164,6 +165,7 @@ namespace NORTALIX.Views
                             {
                                 await PopupNavigation.Instance.PopAsync();
                                 await PopupNavigation.Instance.PushAsync(new ConfirmDialog("IsError", safetyVM.Resources["MsgUnableSave"], "ALERT"));
+                                btnConfirm.IsEnabled = true;
                             });
                         }
                     }
