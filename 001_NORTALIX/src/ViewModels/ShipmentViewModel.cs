@@ -135,6 +135,7 @@ namespace NORTALIX.ViewModels
         /// </summary>
         public void GetOnHand()
         {
+            var previous = _onhandShipments;
             try
             {
                 IShipmentService shipmentSvc = new ShipmentService();
@@ -146,6 +147,7 @@ namespace NORTALIX.ViewModels
                     // the reload is abandoned.
                     sm.StatusDescription = Resources[sm.ShipmentStatus];
                 });
+                _onhandShipments.ForEach(avg);
 
                 _activeShipment = _onhandShipments.Where(s => !App.EXCEPT_STATUS.Contains(s.ShipmentStatus)).OrderBy(o => o.AcceptedDate).FirstOrDefault();
                 _queueShipments = _onhandShipments.Where(s => s.ShipmentStatus != "COMPLETE" && s.ShipmentNo != _activeShipment?.ShipmentNo)?.ToList();
@@ -162,6 +164,7 @@ namespace NORTALIX.ViewModels
             }
             catch (Exception ex)
             {
+                _onhandShipments = previous;
 
             }
         }
@@ -180,8 +183,7 @@ namespace NORTALIX.ViewModels
             // Sums SAPGIWeight divided by 1000 per note, e.g. notes of 12500 and 7500 give 12.5 +
             // 7.5 = 20.
             sm.TotalQuantity = sm.DeliveryNotes.Sum(w => w.SAPGIWeight / 1000);
-            // A first note with no items makes the inner FirstOrDefault null and this line throws.
-            sm.QuantityUnit = sm.DeliveryNotes.FirstOrDefault()?.Items.FirstOrDefault().QuantityUnit;
+            sm.QuantityUnit = sm.DeliveryNotes.FirstOrDefault()?.Items.FirstOrDefault()?.QuantityUnit;
 
         }
         
