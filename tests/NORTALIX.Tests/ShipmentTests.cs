@@ -36,6 +36,18 @@ namespace NORTALIX.Tests
             return Phone.WaitFor<DeliveryNote>();
         }
 
+        /// <summary>
+        /// A shipment page of the mode over the driver's on-hand shipments, pushed over DriverHome.
+        /// </summary>
+        static Shipment Push(DriverHome home, string mode)
+        {
+            var page = Phone.Ui(() => new Shipment(((ShipmentViewModel)home.Children[0].BindingContext).OnHandShipments, mode, ""));
+            Phone.Ui(() => home.Navigation.PushAsync(page));
+            Phone.WaitUntil(() => Screen.TopPage == page, "the shipment page did not come");
+            UiThread.WaitIdle();
+            return page;
+        }
+
         internal static void Tap(ListView list, int row) => Phone.Ui(() => list.NotifyRowTapped(row, ((ITemplatedItemsView<Cell>)list).TemplatedItems[row]));
 
         internal static void Answer(string button)
@@ -59,6 +71,59 @@ namespace NORTALIX.Tests
                 Assert.Equal(new[] { "SH26120001", "Assigned", "Origin", "1", "point(s)", "Destination", "2", "point(s)" }, assigned.Take(8));
                 Assert.Equal(new[] { "Delivery notes", "2", "note(s)", "Weight (t)", "17.35", "BAG" }, assigned.Skip(11).Take(6));
                 Assert.Contains("In transit", Texts(Row(list, "SH26120004")));
+            }
+        }
+
+        [Fact]
+        public void AShipmentWhoseFirstNoteHasNoItemsStillShowsOnTheDeliveryTab()
+        {
+            using (var phone = new Phone().SignedIn())
+            {
+                lock (phone.Store)
+                    phone.Store.FindShipment("SH26120001").DeliveryNotes[0].Items.Clear();
+                phone.Start();
+                Assert.Contains("Delivery notes", Texts(Row(List(Phone.WaitFor<Shipment>()), "SH26120001")));
+            }
+        }
+
+        [Fact]
+        public void AReloadOfTheConfirmListKeepsOnlyTheAssignedShipments()
+        {
+            using (var phone = new Phone())
+            {
+                var page = Push(phone.Home(), "CONFIRM");
+                List<string> Queued() => Phone.Ui(() => ((IEnumerable<DriverShipmentModel>)List(page).ItemsSource).Select(s => s.ShipmentNo).ToList());
+                Assert.Equal(new[] { "SH26120001" }, Queued());
+                Phone.Ui(() => MessagingCenter.Send((App)Application.Current, "OnRefreshShipment"));
+                Assert.Equal(new[] { "SH26120001" }, Queued());
+            }
+        }
+
+        [Fact]
+        public void BackOnAShipmentPageShowsThePageUnderIt()
+        {
+            using (var phone = new Phone())
+            {
+                var home = phone.Home();
+                var under = Push(home, "");
+                Push(home, "");
+                ActivityHost.Back();
+                UiThread.WaitIdle();
+                Assert.Same(under, Phone.Ui(() => Screen.TopPage));
+            }
+        }
+
+        [Fact]
+        public void AShipmentPageLeftBehindIsFreedDespiteItsReloadSubscription()
+        {
+            using (var phone = new Phone())
+            {
+                var home = phone.Home();
+                var page = Phone.Ui(() => new WeakReference(new Shipment(((ShipmentViewModel)home.Children[0].BindingContext).OnHandShipments, "", "")));
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+                GC.Collect();
+                Assert.False(page.IsAlive);
             }
         }
 
@@ -115,6 +180,25 @@ namespace NORTALIX.Tests
                     Assert.Equal(new[] { "SF01", "SF02", "SF03", "SF04", "SF05" }, saved.CheckedResults.Where(r => r.IsChecked).Select(r => r.SafetyId));
                 }
                 Assert.Contains("Confirm", Texts(Row(List(Phone.WaitFor<Shipment>()), "SH26120001")));
+            }
+        }
+
+        [Fact]
+        public void AStatusUpdateRefusedAfterTheChecklistIsSavedShowsTheError()
+        {
+            using (var phone = new Phone().SignedIn().Start())
+            {
+                Phone.Click(Phone.Find<Button>(OpenQueued("SH26120001"), "btnAccept"));
+                var safety = Phone.WaitFor<Safety>();
+                Phone.Ui(() => Rows(List(safety)).ForEach(v => Elements.Walk(v).OfType<Switch>().Single().IsToggled = true));
+                // The office takes the shipment back meanwhile, so the server refuses its status.
+                lock (phone.Store)
+                    phone.Store.Shipments.Remove(phone.Store.FindShipment("SH26120001"));
+                Phone.Click(Phone.Find<Button>(safety, "btnConfirm"));
+                Answer("btnConfirmYes");
+                Phone.WaitUntil(() => Screen.Top is ConfirmDialog d && Texts(d).Contains("Unable to save, please try again"), "the error was not shown");
+                UiThread.WaitIdle();
+                Assert.Contains("Unable to save, please try again", Texts(Assert.IsType<ConfirmDialog>(Phone.Ui(() => Screen.Top))));
             }
         }
 
