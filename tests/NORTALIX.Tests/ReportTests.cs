@@ -102,6 +102,21 @@ namespace NORTALIX.Tests
         }
 
         [Fact]
+        public void AClearedAbnormalityReasonLeavesTheReasonEmpty()
+        {
+            using (var phone = new Phone())
+            {
+                var home = phone.Home();
+                Toolbar(home, "Abnormality");
+                var page = Phone.WaitFor<Abnormality>();
+                var reasons = Phone.Find<Picker>(page, "pckSelectCause");
+                Phone.Ui(() => reasons.SelectedIndex = reasons.Items.IndexOf("รถเสีย"));
+                Phone.Ui(() => reasons.SelectedIndex = -1);
+                Assert.Contains(Phone.Ui(() => Elements.Walk(page).OfType<Label>().Select(l => l.Text).ToList()), t => t == "Reason : ");
+            }
+        }
+
+        [Fact]
         public void AnEBookBookingGoesToTheServerWithItsDocumentWeightsAndPhoto()
         {
             using (var phone = new Phone())
@@ -160,6 +175,38 @@ namespace NORTALIX.Tests
                 Assert.Equal("Cancel this e-book booking?", Phone.Find<Label>(ask, "lblConfirmMsg").Text);
                 Phone.Click(Phone.Find<Button>(ask, "btnConfirmYes"));
                 Assert.Equal(home, Phone.WaitFor<DriverHome>());
+                lock (phone.Store)
+                    Assert.Empty(phone.Store.Bookings);
+            }
+        }
+
+        [Fact]
+        public void AnEBookWithUntouchedFieldsOrAWeightThatIsNoNumberIsRefused()
+        {
+            using (var phone = new Phone())
+            {
+                var home = phone.Home();
+                Toolbar(home, "E-book");
+                var page = Phone.WaitFor<EBookDelivery>();
+                Plugin.Media.DeviceInputs.Pictures.Enqueue(Picture(phone, "ticket.jpg"));
+                Phone.Tap(Phone.Find<StackLayout>(page, "stckTakePic"));
+                Phone.WaitUntil(() => !Phone.Find<Grid>(page, "gridTakePicture").IsVisible, "the photo was not taken");
+                void Refused()
+                {
+                    Phone.Click(Phone.Find<Button>(page, "btnConfirm"));
+                    var refusal = Phone.WaitForPopup<ConfirmDialog>();
+                    Assert.Equal("Please complete the information", Phone.Find<Label>(refusal, "lblConfirmMsg").Text);
+                    Phone.Click(Phone.Find<Button>(refusal, "btnConfirmNo"));
+                    Phone.WaitUntil(() => PopupNavigation.Instance.PopupStack.Count == 0, "the refusal stayed");
+                }
+                Refused();
+                Phone.Ui(() =>
+                {
+                    page.FindByName<Entry>("txtDocument").Text = "DOC-1";
+                    page.FindByName<Entry>("entryShippingWeight").Text = "15200";
+                    page.FindByName<Entry>("entryShipToWeight").Text = "9.8 t";
+                });
+                Refused();
                 lock (phone.Store)
                     Assert.Empty(phone.Store.Bookings);
             }

@@ -14,9 +14,7 @@ namespace NORTALIX.ViewModels
             set
             {
                 SetProperty(ref _selectedReason, value);
-                // The setter reads ItemText after storing the value, so assigning null throws
-                // here.
-                ReasonText = "Reason : " + _selectedReason.ItemText;
+                ReasonText = "Reason : " + _selectedReason?.ItemText;
             }
         }
         string _reasonText;

@@ -32,6 +32,8 @@ namespace NORTALIX.Views
 
         void pckSelectCause_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (pckSelectCause.SelectedIndex < 0)
+                return;
             var row = pckSelectCause.Items[pckSelectCause.SelectedIndex];
         }
 
@@ -127,7 +129,7 @@ namespace NORTALIX.Views
 
         void scrollViewContent_Scrolled(object sender, ScrolledEventArgs e)
         {
-            double scrollInnerHeight = stackViewContent.Height - stackViewContent.Height;
+            double scrollInnerHeight = stackViewContent.Height - ((ScrollView)sender).Height;
             double tolerance = 3;
             stckButton.IsVisible = (scrollInnerHeight > (e.ScrollY + tolerance));
 
@@ -176,7 +178,7 @@ namespace NORTALIX.Views
         protected override bool OnBackButtonPressed()
         {
             Navigation.PopAsync(true);
-            return base.OnBackButtonPressed();
+            return true;
         }
     }
 }
