@@ -135,6 +135,7 @@ namespace NORTALIX.Views
             await PopupNavigation.Instance.PushAsync(new ConfirmDialog(eBookDeliveryVM.Resources["ConfirmCancel"], eBookDeliveryVM.Resources["MsgConfirmCancel"], "CONFIRM")); 
             // Same "IsConfirm" channel as the confirm button; whichever dialog answers first
             // removes every subscriber on Application.Current for this message.
+            MessagingCenter.Unsubscribe<ConfirmDialog, bool>(Application.Current, "IsConfirm");
             MessagingCenter.Subscribe<ConfirmDialog, bool>(
                    Application.Current, "IsConfirm", (dialog, arg) =>
                    {
@@ -147,16 +148,14 @@ namespace NORTALIX.Views
         }
        async void btnConfirm_Clicked(object sender, EventArgs e)
        {
-            // Only an empty string counts as missing here; a null Text (a field never touched)
-            // passes this check, and the conversions below then turn a null or empty weight into
-            // 0.
-            if (image != null && txtDocument.Text != "" && entryShippingWeight.Text != "" && entryShipToWeight.Text != "")
+            // A field never touched has a null Text; a weight must be a number.
+            if (image != null && !string.IsNullOrEmpty(txtDocument.Text) && double.TryParse(entryShippingWeight.Text, out _) && double.TryParse(entryShipToWeight.Text, out _))
             {
                 await PopupNavigation.Instance.PushAsync(new ConfirmDialog(eBookDeliveryVM.Resources["ConfirmSend"], eBookDeliveryVM.Resources["MsgSendEBook"], "CONFIRM"));
 
                 // The subscription is made per click on the shared "IsConfirm" message and removed
-                // only once the dialog answers; a second tap before that adds another handler, and
-                // one answer can then run the send twice.
+                // once a dialog answers; one left by a dialog closed unanswered goes first.
+                MessagingCenter.Unsubscribe<ConfirmDialog, bool>(Application.Current, "IsConfirm");
                 MessagingCenter.Subscribe<ConfirmDialog, bool>(
                        Application.Current, "IsConfirm", (dialog, arg) =>
                        {
@@ -214,10 +213,8 @@ namespace NORTALIX.Views
         }
         protected override bool OnBackButtonPressed()
         {
-            // Pops the page here and then lets the base handler run as well, so the back action is
-            // handled twice.
             Navigation.PopAsync();
-            return base.OnBackButtonPressed();
+            return true;
         }
     }
 }
