@@ -91,6 +91,13 @@ namespace NORTALIX.Tests
                 Answer("btnConfirmNo");
                 Phone.WaitUntil(() => !(Screen.Top is ConfirmDialog), "the dialog did not close");
                 Assert.Same(page, Phone.Ui(() => Screen.TopPage));
+
+                // The phone has lost its fix by the time the driver confirms.
+                DeviceInputs.Gps = null;
+                Phone.Ui(() => Screen.Alerts.Clear());
+                Phone.Click(ButtonIn(page, "Confirm"));
+                Assert.Equal("Please allow the app to use your location", Phone.WaitForAlert().Message);
+                Assert.False(Phone.Ui(() => Screen.Top is ConfirmDialog));
                 Assert.Equal(("ST103", "Thonburi Builder Mart"), Note(phone));
             }
         }

@@ -49,6 +49,11 @@ namespace NORTALIX.Views
             // Uses the last cached fix, so the position can be stale, and the result may be null
             // when no fix exists.
             var location = await Geolocation.GetLastKnownLocationAsync();
+            if (location == null)
+            {
+                await DisplayAlert(SwitchingVM.Resources["Warning"], SwitchingVM.Resources["AllowPosition"], SwitchingVM.Resources["Ok"]);
+                return;
+            }
             await PopupNavigation.Instance.PushAsync(new ConfirmDialog(SwitchingVM.Resources["Warning"], SwitchingVM.Resources["SwischingShipto"], "CONFIRM"), true);
             // The location is captured before the dialog, so the coordinates sent are from the
             // button press, not from the moment of confirmation.

@@ -116,9 +116,9 @@ namespace NORTALIX.Views.Popups
             // shown when the callback below runs; it still acts as the message sender.
             PopupNavigation.Instance.PopAsync(true);
             PopupNavigation.Instance.PushAsync(new InputPopup(this._driverShipment), true);
-            // The subscription is keyed on the App instance, and it is removed only after a
-            // location arrives. If the input popup closes without sending, it stays, and a later
-            // click adds a second one, so each message is handled twice.
+            // The subscription is keyed on the App instance; one left by an input popup that
+            // closed without sending is removed first.
+            MessagingCenter.Unsubscribe<InputPopup, DriverShipmentModel>(Application.Current, "InputPopup");
             MessagingCenter.Subscribe<InputPopup, DriverShipmentModel>(Application.Current as App, "InputPopup", (sender2, arg) =>
             {
                 DriverShipmentModel oShipmentNotes = new DriverShipmentModel()
