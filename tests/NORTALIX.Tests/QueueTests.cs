@@ -111,6 +111,19 @@ namespace NORTALIX.Tests
         }
 
         [Fact]
+        public void AShipmentWhoseFirstNoteHasNoItemsIsStillListedToCheckIn()
+        {
+            using (var phone = new Phone())
+            {
+                var home = phone.Home();
+                lock (phone.Store)
+                    phone.Store.FindShipment("SH26120002").DeliveryNotes[0].Items.Clear();
+                CheckIn(home, "OncilckCheckInSmartQ");
+                Assert.Equal(new[] { "SH26120002" }, Listed(ToCheckIn(Phone.WaitFor<SmartQShipment>())));
+            }
+        }
+
+        [Fact]
         public void AChannelWithNoFreeSlotSaysNoQueueWasFoundAndListsTheShipmentsAgain()
         {
             using (var phone = new Phone())

@@ -72,9 +72,8 @@ namespace NORTALIX.ViewModels
             var Onhand = new List<DriverShipmentModel>();
             foreach (var x in _onhandShipments)
             {
-                // Only shipments whose first note has a channel or truck type are listed; a
-                // shipment with no notes throws here.
-                if (x.DeliveryNotes.FirstOrDefault().ChannelId != null || x.DeliveryNotes.FirstOrDefault().TruckTypeId != null)
+                // Only shipments whose first note has a channel or truck type are listed.
+                if (x.DeliveryNotes.FirstOrDefault()?.ChannelId != null || x.DeliveryNotes.FirstOrDefault()?.TruckTypeId != null)
                 {
                     // A copy is built so that one shipment can appear in both lists, each with its
                     // own subset of delivery notes.
@@ -264,8 +263,7 @@ namespace NORTALIX.ViewModels
             sm.StatusDescription = Resources[sm.ShipmentStatus];
             sm.TotalQuantity = sm.DeliveryNotes.Sum(w => w.Items.Sum(wit => wit.UnitQuantity));
             sm.TotalQuantity = sm.DeliveryNotes.Sum(w => w.SAPGIWeight / 1000);
-            // A first note with no items makes the inner FirstOrDefault null and this line throws.
-            sm.QuantityUnit = sm.DeliveryNotes.FirstOrDefault()?.Items.FirstOrDefault().QuantityUnit;
+            sm.QuantityUnit = sm.DeliveryNotes.FirstOrDefault()?.Items.FirstOrDefault()?.QuantityUnit;
         }
     }
 }
