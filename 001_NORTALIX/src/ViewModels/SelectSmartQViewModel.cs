@@ -56,13 +56,13 @@ namespace NORTALIX.ViewModels
             {
                 if (smqBooking != null)
                 {
-                    // Turns a BookingDate whose first ten characters are "yyyy-MM-dd" into
-                    // "dd/MM/yyyy", for example "2020-03-15" becomes "15/03/2020". A shorter
-                    // string throws and is swallowed by the empty catch below, which leaves all
-                    // three fields null.
-                    _bookingDate = smqBooking.BookingDate.Substring(8, 2) + "/" + smqBooking.BookingDate.Substring(5, 2) + "/" + smqBooking.BookingDate.Substring(0, 4);
                     _bookingTime = smqBooking.BookingTime;
                     _channelName = smqBooking.ChannelName;
+                    // Turns a BookingDate whose first ten characters are "yyyy-MM-dd" into
+                    // "dd/MM/yyyy", for example "2020-03-15" becomes "15/03/2020". A shorter
+                    // string throws and is swallowed by the empty catch below, which leaves the
+                    // date null.
+                    _bookingDate = smqBooking.BookingDate.Substring(8, 2) + "/" + smqBooking.BookingDate.Substring(5, 2) + "/" + smqBooking.BookingDate.Substring(0, 4);
                 }
             }
             catch { }
