@@ -21,6 +21,9 @@ namespace NORTALIX.Services
             appCode = Settings.HereMapAppCode;
             apiKey = Settings.HereMapApiKey;
             baseUrl = Settings.HereUrl;
+            client.BaseAddress = new Uri(baseUrl);
+
+            client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
         }
         /// <summary>
         /// Reverse-geocodes a position into an address. It returns an empty model rather than null
@@ -31,10 +34,6 @@ namespace NORTALIX.Services
             HereMapResponseModel result = new HereMapResponseModel();
             try
             {
-                client.BaseAddress = new Uri(baseUrl);
-
-                client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-
                 // InvariantCulture always writes "." as the decimal point. Coordinates such as
                 // 13.75 and 100.5 then stay "13.75,100.5" under any device culture, so the comma
                 // between latitude and longitude is the only comma in the prox pair.
