@@ -234,6 +234,33 @@ namespace NORTALIX.Tests
         }
 
         [Fact]
+        public void DriverRegistersPhotoAndSignatureLoadAgainWhenTheImagesAreDrawnASecondTime()
+        {
+            using (var phone = new Phone().SignedIn())
+            {
+                lock (phone.Store)
+                {
+                    phone.Store.FindUser("driver01").Picture = new byte[] { 4, 5, 6 };
+                    phone.Store.FindUser("driver01").Signature = new byte[] { 1, 2, 3 };
+                }
+                phone.Start();
+                LogOut(OpenProfile());
+                var register = OpenDriverRegister();
+                foreach (var (image, bytes) in new[] { ("imageProfileView", new byte[] { 4, 5, 6 }), ("imageSig", new byte[] { 1, 2, 3 }) })
+                {
+                    var source = (StreamImageSource)Phone.Find<Image>(register, image).Source;
+                    for (int draw = 0; draw < 2; draw++)
+                        using (var stream = source.Stream(System.Threading.CancellationToken.None).Result)
+                        using (var read = new MemoryStream())
+                        {
+                            stream.CopyTo(read);
+                            Assert.Equal(bytes, read.ToArray());
+                        }
+                }
+            }
+        }
+
+        [Fact]
         public void TheCertificateSwitchShowsThePhotoAreaWhereATakenPictureIsShown()
         {
             using (var phone = new Phone().Start())

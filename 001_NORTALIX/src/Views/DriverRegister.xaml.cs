@@ -35,10 +35,8 @@ namespace NORTALIX.Views
                     // reading from the end.
                     streamView = new MemoryStream(driverRegisterVM.UserInfo.Picture);
                     streamUpdate = new MemoryStream(driverRegisterVM.UserInfo.Picture);
-                    // The lambda returns the same stream instance each time it runs, not a fresh
-                    // one.
-                    imageProfileView.Source = ImageSource.FromStream(() => streamView);
-                    imageProfileUpdate.Source = ImageSource.FromStream(() => streamUpdate);
+                    imageProfileView.Source = ImageSource.FromStream(() => new MemoryStream(driverRegisterVM.UserInfo.Picture));
+                    imageProfileUpdate.Source = ImageSource.FromStream(() => new MemoryStream(driverRegisterVM.UserInfo.Picture));
                 }
                 else
                 {
@@ -59,7 +57,7 @@ namespace NORTALIX.Views
                     // Only the view image takes the stored signature here; imageSigUpdate keeps
                     // the contract.png placeholder from the XAML.
                     streamSig = new MemoryStream(driverRegisterVM.UserInfo.Signature);
-                    imageSig.Source = ImageSource.FromStream(() => streamSig);
+                    imageSig.Source = ImageSource.FromStream(() => new MemoryStream(driverRegisterVM.UserInfo.Signature));
                     imageSig.HeightRequest = 150;
                 }
                 else
