@@ -57,12 +57,10 @@ namespace NORTALIX.Views
                 streamViewDisp = new MemoryStream(driverInfoVM.UserInfo.Picture);
                 streamUpdate = new MemoryStream(driverInfoVM.UserInfo.Picture);
 
-                // ImageSource.FromStream can call this factory more than once, but it always hands
-                // back the same MemoryStream, so a second load starts at the end of the stream.
                 // The view and update images each get their own stream so that they never share a
                 // read position.
-                this.imageProfileView.Source = ImageSource.FromStream(() => { return this.streamViewDisp; });
-                this.imageProfileUpdate.Source = ImageSource.FromStream(() => { return this.streamUpdate; });
+                this.imageProfileView.Source = ImageSource.FromStream(() => { return new MemoryStream(driverInfoVM.UserInfo.Picture); });
+                this.imageProfileUpdate.Source = ImageSource.FromStream(() => { return new MemoryStream(driverInfoVM.UserInfo.Picture); });
             }
 
             if (driverInfoVM.UserInfo.CitizenIDCard != null && driverInfoVM.UserInfo.CitizenIDCard.Length > 0)
@@ -78,10 +76,10 @@ namespace NORTALIX.Views
             if (driverInfoVM.UserInfo.Signature != null && driverInfoVM.UserInfo.Signature.Length > 0)
             {
                 streamSigDisp = new MemoryStream(driverInfoVM.UserInfo.Signature);
-                this.imageSig.Source = ImageSource.FromStream(() => { return this.streamSigDisp; });
+                this.imageSig.Source = ImageSource.FromStream(() => { return new MemoryStream(driverInfoVM.UserInfo.Signature); });
 
                 streamSig = new MemoryStream(driverInfoVM.UserInfo.Signature);
-                this.imageSigUpdate.Source = ImageSource.FromStream(() => { return this.streamSig; });
+                this.imageSigUpdate.Source = ImageSource.FromStream(() => { return new MemoryStream(driverInfoVM.UserInfo.Signature); });
                 this.imageSig.HeightRequest = 150;
             }
 
@@ -120,8 +118,7 @@ namespace NORTALIX.Views
                 if (arg != null)
                 {
                     // A new MemoryStream is built on every call of the factory, so the signature
-                    // image can be reloaded any number of times, unlike the single streams set up
-                    // in OnAppearing.
+                    // image can be reloaded any number of times.
                     this.imageSig.Source = ImageSource.FromStream(() => { return new MemoryStream(arg.ImageBytes); });
                     this.imageSigUpdate.Source = ImageSource.FromStream(() => { return new MemoryStream(arg.ImageBytes); });
                     imageSig.HeightRequest = 150;
@@ -287,9 +284,10 @@ namespace NORTALIX.Views
         {
             try
             {
+                file = null;
                 var action = await DisplayActionSheet(driverInfoVM.Resources["AddPhoto"], driverInfoVM.Resources["Cancel"], null, driverInfoVM.Resources["Gallery"], driverInfoVM.Resources["Camera"]);
-                // If the choice is Cancel or the sheet is dismissed, neither branch runs, and the
-                // file from an earlier capture (if any) is processed again below.
+                // If the choice is Cancel or the sheet is dismissed, neither branch runs, and
+                // nothing is processed below.
                 if (action == "Gallery" || action == "คลังรูปภาพ")
                 {
                     if (!Plugin.Media.CrossMedia.Current.IsPickPhotoSupported)
@@ -354,16 +352,17 @@ namespace NORTALIX.Views
                             driverIdByte = ms.ToArray();
                         }
                     }
-                    // The image is shown from a second stream opened on the file. The MediaFile is
-                    // disposed inside the factory, after that stream has been handed out.
-                    ImageSender.Source = ImageSource.FromStream(() => { streamUpdate = file.GetStream(); file.Dispose(); return streamUpdate; });
+                    stream.Dispose();
+                    // The image is shown from a stream opened anew on this capture's file at each load.
+                    var taken = file;
+                    ImageSender.Source = ImageSource.FromStream(() => { streamUpdate = taken.GetStream(); return streamUpdate; });
                     ImageSender.HeightRequest = 150;
                     ImageSender.Margin = new Thickness(10, 10, 10, 10);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                await DisplayAlert(driverInfoVM.Resources["Warning"], ex.Message, driverInfoVM.Resources["Ok"]);
             }
         }
 
