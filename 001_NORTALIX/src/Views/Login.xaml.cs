@@ -66,6 +66,7 @@ namespace NORTALIX.Views
         private async void btnLogin_Clicked(object sender, EventArgs e)
         {
             var current = Connectivity.NetworkAccess;
+            Connectivity.ConnectivityChanged -= Connectivity_ConnectivityChanged;
             Connectivity.ConnectivityChanged += Connectivity_ConnectivityChanged;
 
             if (Connectivity.ConnectionProfiles.Contains(ConnectionProfile.WiFi) || current == NetworkAccess.Internet)
@@ -170,6 +171,7 @@ namespace NORTALIX.Views
             txtPassword.Focused -= InputFocused;
             txtUserName.Unfocused -= InputUnfocused;
             txtPassword.Unfocused -= InputUnfocused;
+            Connectivity.ConnectivityChanged -= Connectivity_ConnectivityChanged;
         }
 
         void InputFocused(object sender, EventArgs args)
