@@ -85,6 +85,9 @@ namespace NORTALIX.Views
 
             if (loginVM.IsNotConnected)
             {
+                // Already shown: its timer is still polling.
+                if (sub.Children.Contains(stackNotConnect))
+                    return;
                 sub.Children.Add(stackNotConnect);
                
                 // Polls every two seconds; returning true keeps the timer alive until the
