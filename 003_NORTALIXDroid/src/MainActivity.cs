@@ -35,12 +35,8 @@ namespace NORTALIX.Droid
         ScreenOrientation = Android.Content.PM.ScreenOrientation.Portrait)]
     public class MainActivity : global::Xamarin.Forms.Platform.Android.FormsAppCompatActivity
     {
-        /// <summary>
-        /// The location and storage requests share code 1000, so a storage result is also handled
-        /// as a location result.
-        /// </summary>
         static readonly int RC_REQUEST_LOCATION_PERMISSION = 1000;
-        static readonly int RC_REQUIRED_WRITE_EXTERNAL_STORAG = 1000;
+        static readonly int RC_REQUIRED_WRITE_EXTERNAL_STORAG = 1100;
         static readonly int RC_REQUIRED_CAMERA = 1200;
 
         /// <summary>

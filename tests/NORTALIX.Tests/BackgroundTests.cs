@@ -81,6 +81,26 @@ namespace NORTALIX.Tests
         }
 
         [Fact]
+        public void ARefusedStoragePermissionIsAskedForOnceNotOverAndOver()
+        {
+            using (var phone = new Phone())
+            {
+                var asked = Screen.Logs.Count;
+                ActivityHost.RefusedPermissions.Add(Android.Manifest.Permission.WriteExternalStorage);
+                try
+                {
+                    phone.Start();
+                    Phone.WaitFor<Login>();
+                    Assert.False(UiThread.WaitUntil(() => Screen.Logs.Skip(asked).Count(l => l.StartsWith("permission dialog: ")) > 1, TimeSpan.FromSeconds(2)), "the refused permission was asked for again and again");
+                }
+                finally
+                {
+                    Phone.Ui(() => ActivityHost.RefusedPermissions.Clear());
+                }
+            }
+        }
+
+        [Fact]
         public void BackClosesTheOpenPopupBeforeThePageWhichThenClosesTheApp()
         {
             using (new Phone().Start())

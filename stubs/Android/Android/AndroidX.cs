@@ -20,12 +20,12 @@ namespace AndroidX.Core.Content
     public class ContextCompat
     {
         /// <summary>
-        /// This phone grants the permissions the manifest asks for.
+        /// This phone grants the permissions the manifest asks for, but those the user refuses.
         /// </summary>
         public static int CheckSelfPermission(Context context, string permission)
         {
             var requested = context.PackageManager.GetPackageInfo(context.PackageName, 0).RequestedPermissions;
-            return (int)(requested.Contains(permission) ? Android.Content.PM.Permission.Granted : Android.Content.PM.Permission.Denied);
+            return (int)(requested.Contains(permission) && !ActivityHost.RefusedPermissions.Contains(permission) ? Android.Content.PM.Permission.Granted : Android.Content.PM.Permission.Denied);
         }
     }
 }
@@ -41,6 +41,7 @@ namespace AndroidX.Core.App
         /// </summary>
         public static void RequestPermissions(Activity activity, string[] permissions, int requestCode)
         {
+            Screen.Say("permission dialog: " + string.Join(", ", permissions));
             var results = permissions.Select(p => (Android.Content.PM.Permission)CheckSelfPermission(activity, p)).ToArray();
             UiThread.Post(() => activity.OnRequestPermissionsResult(requestCode, permissions, results));
         }

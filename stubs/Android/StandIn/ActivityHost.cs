@@ -23,6 +23,11 @@ namespace Android.StandIn
         public static event Action EndedChanged;
 
         /// <summary>
+        /// The permissions the user refuses in the phone's permission dialog.
+        /// </summary>
+        public static HashSet<string> RefusedPermissions { get; } = new HashSet<string>();
+
+        /// <summary>
         /// Starts the activity as the launcher icon does: created, started and resumed.
         /// </summary>
         public static T Launch<T>(Intent intent = null) where T : Activity, new()
