@@ -77,6 +77,12 @@ namespace NORTALIX.Tests
                 var first = ActivityHost.Current;
                 ActivityHost.Tap(101);
                 Phone.WaitUntil(() => ActivityHost.Current != first && Screen.Logs.Contains("D/MainActivity: Key: shipmentNo Value: SH26120001"), "the tap did not restart MainActivity with the message's data");
+
+                // A data-only message (no notification payload) still carries its data to the tap.
+                ActivityHost.Deliver<FCMMessagingService>(new RemoteMessage("server", new Dictionary<string, string> { { "shipmentNo", "SH26120003" } }, null));
+                first = ActivityHost.Current;
+                ActivityHost.Tap(101);
+                Phone.WaitUntil(() => ActivityHost.Current != first && Screen.Logs.Contains("D/MainActivity: Key: shipmentNo Value: SH26120003"), "the data-only message's data did not reach MainActivity");
             }
         }
 

@@ -21,9 +21,9 @@ namespace NORTALIX.Droid.Natives
         public override void OnMessageReceived(RemoteMessage message)
         {
             Log.Debug(TAG, "From: " + message.From);
-            // Expects a notification payload, since title and body are read from it.
-            var title = message.GetNotification().Title;
-            var notificationBody = message.GetNotification().Body;
+            // A data-only message has no notification payload: no title or body, only its data.
+            var title = message.GetNotification()?.Title;
+            var notificationBody = message.GetNotification()?.Body;
 
             Log.Debug(TAG, "Notification Message Body: " + notificationBody);
             SendNotification(title, notificationBody, message.Data);
