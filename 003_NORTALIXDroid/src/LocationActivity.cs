@@ -18,7 +18,7 @@ namespace NORTALIX.Droid
     {
         public void OpenSettings()
         {
-            var context = CrossCurrentActivity.Current.AppContext;
+            var context = CrossCurrentActivity.Current.Activity;
             var locationManager = (LocationManager)context.GetSystemService(Context.LocationService);
             if (!locationManager.IsProviderEnabled(LocationManager.GpsProvider))
             {

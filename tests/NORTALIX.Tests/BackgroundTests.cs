@@ -107,6 +107,17 @@ namespace NORTALIX.Tests
         }
 
         [Fact]
+        public void OpeningTheLocationSettingsWithTheGpsOnFinishesTheActivity()
+        {
+            using (new Phone().Start())
+            {
+                Phone.WaitFor<Login>();
+                Phone.Ui(() => DependencyService.Get<ILocSettings>().OpenSettings());
+                Assert.True(ActivityHost.Ended);
+            }
+        }
+
+        [Fact]
         public void BackClosesTheOpenPopupBeforeThePageWhichThenClosesTheApp()
         {
             using (new Phone().Start())
