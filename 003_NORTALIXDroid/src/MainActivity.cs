@@ -65,6 +65,7 @@ namespace NORTALIX.Droid
         private static readonly string TAG = "MainActivity";
         private TextView msgText;
         Android.Content.Intent serviceIntent;
+        EventHandler<ServiceConnectedEventArgs> locationServiceConnected;
         /// <summary>
         /// Pins the font scale to 1 so the system text-size setting does not resize the layouts.
         /// </summary>
@@ -115,7 +116,7 @@ namespace NORTALIX.Droid
 
             // Handlers are attached only after the service connects, because LocationService is
             // not available before then.
-            ServiceActivity.Current.LocationServiceConnected += (object sender, ServiceConnectedEventArgs e) =>
+            ServiceActivity.Current.LocationServiceConnected += locationServiceConnected = (object sender, ServiceConnectedEventArgs e) =>
             {
                 ServiceActivity.Current.LocationService.LocationChanged += HandleLocationChanged;
                 ServiceActivity.Current.LocationService.ProviderDisabled += HandleProviderDisabled;
@@ -178,6 +179,7 @@ namespace NORTALIX.Droid
         protected override void OnDestroy()
         {
             base.OnDestroy();
+            ServiceActivity.Current.LocationServiceConnected -= locationServiceConnected;
             ServiceActivity.StopLocationService();
         }
 
@@ -418,9 +420,8 @@ namespace NORTALIX.Droid
             var picturesdir =
            Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryPictures).AbsolutePath;
             var targetFile = System.IO.Path.Combine(_dir.ToString(), filename);
-            // OpenWrite does not truncate, so a shorter file written over a longer one leaves old
-            // bytes at the end.
-            using (FileStream dest = System.IO.File.OpenWrite(targetFile))
+            System.IO.Directory.CreateDirectory(_dir.ToString());
+            using (FileStream dest = System.IO.File.Create(targetFile))
             {
                 await bitmap.CopyToAsync(dest);
                 if (dest != null)
