@@ -28,7 +28,7 @@ namespace NORTALIX.Views
         protected override bool OnBackButtonPressed()
         {
             Navigation.PopAsync(true);
-            return base.OnBackButtonPressed();
+            return true;
         }
 
         public static string encodeUri(string plainText)

@@ -40,9 +40,9 @@ namespace NORTALIX.Views
 
         protected override bool OnBackButtonPressed()
         {
-            // The page is popped here and the base handling still runs afterwards.
+            // The page is popped here and the back press is consumed, so it pops only once.
             Navigation.PopAsync();
-            return base.OnBackButtonPressed();
+            return true;
         }
     }
 }

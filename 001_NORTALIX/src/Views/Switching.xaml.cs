@@ -84,7 +84,7 @@ namespace NORTALIX.Views
         protected override bool OnBackButtonPressed()
         {
             Navigation.PopAsync(true);
-            return base.OnBackButtonPressed();
+            return true;
         }
 
     }
