@@ -39,6 +39,10 @@ namespace NORTALIX.Tests
                 var reasons = Phone.Find<Picker>(page, "pckSelectCause");
                 Phone.Ui(() => reasons.SelectedIndex = reasons.Items.IndexOf("รถเสีย"));
                 Assert.Contains(Phone.Ui(() => Elements.Walk(page).OfType<Label>().Select(l => l.Text).ToList()), t => t == "Reason : รถเสีย");
+                // A cleared reason leaves the reason line empty; the reason is then chosen again.
+                Phone.Ui(() => reasons.SelectedIndex = -1);
+                Assert.Contains(Phone.Ui(() => Elements.Walk(page).OfType<Label>().Select(l => l.Text).ToList()), t => t == "Reason : ");
+                Phone.Ui(() => reasons.SelectedIndex = reasons.Items.IndexOf("รถเสีย"));
 
                 var picture = Picture(phone, "axle.jpg");
                 Plugin.Media.DeviceInputs.Pictures.Enqueue(picture);
@@ -98,21 +102,6 @@ namespace NORTALIX.Tests
                 Assert.IsType<Abnormality>(Phone.Ui(() => Screen.TopPage));
                 lock (phone.Store)
                     Assert.Empty(phone.Store.Cases);
-            }
-        }
-
-        [Fact]
-        public void AClearedAbnormalityReasonLeavesTheReasonEmpty()
-        {
-            using (var phone = new Phone())
-            {
-                var home = phone.Home();
-                Toolbar(home, "Abnormality");
-                var page = Phone.WaitFor<Abnormality>();
-                var reasons = Phone.Find<Picker>(page, "pckSelectCause");
-                Phone.Ui(() => reasons.SelectedIndex = reasons.Items.IndexOf("รถเสีย"));
-                Phone.Ui(() => reasons.SelectedIndex = -1);
-                Assert.Contains(Phone.Ui(() => Elements.Walk(page).OfType<Label>().Select(l => l.Text).ToList()), t => t == "Reason : ");
             }
         }
 
