@@ -5,8 +5,8 @@ using NORTALIX.Droid;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
-[assembly: ExportRenderer(typeof(Entry), typeof(Exercise.Droid.CustomEntryRenderer))]
-namespace Exercise.Droid
+[assembly: ExportRenderer(typeof(Entry), typeof(NORTALIX.Droid.Natives.CustomEntryRenderer))]
+namespace NORTALIX.Droid.Natives
 {
     /// <summary>
     /// Registered for every Entry in the app, so each text field is drawn without the native
