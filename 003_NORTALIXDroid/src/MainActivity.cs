@@ -36,7 +36,7 @@ namespace NORTALIX.Droid
     public class MainActivity : global::Xamarin.Forms.Platform.Android.FormsAppCompatActivity
     {
         static readonly int RC_REQUEST_LOCATION_PERMISSION = 1000;
-        static readonly int RC_REQUIRED_WRITE_EXTERNAL_STORAG = 1100;
+        static readonly int RC_REQUIRED_WRITE_EXTERNAL_STORAGE = 1100;
         static readonly int RC_REQUIRED_CAMERA = 1200;
 
         /// <summary>
@@ -50,7 +50,7 @@ namespace NORTALIX.Droid
             Android.Manifest.Permission.AccessBackgroundLocation
         };
 
-        static readonly string[] REQUIRED_WRITE_EXTERNAL_STORAG = new[]
+        static readonly string[] REQUIRED_WRITE_EXTERNAL_STORAGE = new[]
         {
                 Android.Manifest.Permission.WriteExternalStorage
         };
@@ -290,7 +290,7 @@ namespace NORTALIX.Droid
                             Resource.String.ok,
                             new Action<Android.Views.View>(delegate (Android.Views.View obj)
                             {
-                                AndroidX.Core.App.ActivityCompat.RequestPermissions(this, REQUIRED_WRITE_EXTERNAL_STORAG, RC_REQUIRED_WRITE_EXTERNAL_STORAG);
+                                AndroidX.Core.App.ActivityCompat.RequestPermissions(this, REQUIRED_WRITE_EXTERNAL_STORAGE, RC_REQUIRED_WRITE_EXTERNAL_STORAGE);
                             })
                         )
                         .Show();
@@ -298,7 +298,7 @@ namespace NORTALIX.Droid
             }
             else
             {
-                AndroidX.Core.App.ActivityCompat.RequestPermissions(this, REQUIRED_WRITE_EXTERNAL_STORAG, RC_REQUIRED_WRITE_EXTERNAL_STORAG);
+                AndroidX.Core.App.ActivityCompat.RequestPermissions(this, REQUIRED_WRITE_EXTERNAL_STORAGE, RC_REQUIRED_WRITE_EXTERNAL_STORAGE);
             }
         }
         void RequestCameraPermission()
@@ -415,10 +415,8 @@ namespace NORTALIX.Droid
             bool result = false;
 
             // The file goes in a path built from the data directory name under external public
-            // storage; the pictures path is computed but not used.
+            // storage.
             var _dir = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DataDirectory.Path);
-            var picturesdir =
-           Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryPictures).AbsolutePath;
             var targetFile = System.IO.Path.Combine(_dir.ToString(), filename);
             System.IO.Directory.CreateDirectory(_dir.ToString());
             using (FileStream dest = System.IO.File.Create(targetFile))
