@@ -9,7 +9,7 @@ namespace NORTALIX.Crosses
 
         string GetBuildNumber();
 
-        string GetAppContries();
+        string GetAppCountry();
 
         void CloseApplication();
 

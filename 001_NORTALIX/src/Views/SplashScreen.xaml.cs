@@ -43,7 +43,7 @@ namespace NORTALIX.Views
 
             // Language is taken from the platform's country value, upper-cased, before any page
             // that reads Settings is built.
-            Settings.OVLanguage = DependencyService.Get<IBuildVersion>().GetAppContries().ToUpper();
+            Settings.OVLanguage = DependencyService.Get<IBuildVersion>().GetAppCountry().ToUpper();
 
             splashImage = new Image
             {

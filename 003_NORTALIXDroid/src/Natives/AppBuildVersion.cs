@@ -16,7 +16,7 @@ namespace NORTALIX.Droid.Natives
     public class AppBuildVersion : IBuildVersion
     {
         private Android.Content.PM.PackageInfo _appInfo;
-        private string _appContries;
+        private string _appCountry;
 
         public AppBuildVersion()
         {
@@ -24,7 +24,7 @@ namespace NORTALIX.Droid.Natives
             this._appInfo = context.PackageManager.GetPackageInfo(context.PackageName, 0);
             // Last dot-separated segment of the package name, e.g. "a.b.c" gives "c". It is
             // appended to the store id below.
-            this._appContries = _appInfo.PackageName.Split('.').Last();
+            this._appCountry = _appInfo.PackageName.Split('.').Last();
         }
 
         public string GetVersionNumber()
@@ -37,20 +37,20 @@ namespace NORTALIX.Droid.Natives
             return _appInfo.VersionCode.ToString();
         }
 
-        public string GetAppContries()
+        public string GetAppCountry()
         {
-            return _appContries;
+            return _appCountry;
         }
 
         public void CloseApplication()
         {
             try
             {
-                Device.OpenUri(new Uri("market://details?id=com.torrelix.drivel." + _appContries));
+                Device.OpenUri(new Uri("market://details?id=com.torrelix.drivel." + _appCountry));
             }
             catch (global::Android.Content.ActivityNotFoundException ex)
             {
-                Device.OpenUri(new Uri("https://play.google.com/store/apps/details?id=com.torrelix.drivel." + _appContries));
+                Device.OpenUri(new Uri("https://play.google.com/store/apps/details?id=com.torrelix.drivel." + _appCountry));
             }
             // Runs after either branch, so the process always ends once the store page has been
             // requested.
@@ -59,9 +59,9 @@ namespace NORTALIX.Droid.Natives
 
         public void LocationSourceSettings()
         {
-            MainActivity eViewRenderer = (MainActivity)Forms.Context;
+            MainActivity mainActivity = (MainActivity)Forms.Context;
             
-            eViewRenderer.LocationSourceSettings();
+            mainActivity.LocationSourceSettings();
         }
     }
 }
