@@ -12,8 +12,7 @@ namespace NORTALIX.Droid
             // Casts the shared Forms context to an activity, so this only works while that context
             // is an activity with a window.
             var window = ((Android.App.Activity)Forms.Context).Window;
-            float brightness = window.Attributes.ScreenBrightness;
-            return brightness;
+            return window.Attributes.ScreenBrightness;
         }
 
         [Obsolete]

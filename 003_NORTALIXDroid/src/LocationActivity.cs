@@ -47,7 +47,7 @@ namespace NORTALIX.Droid
                 }
                 // A missing timestamp counts as MinValue, so the first call with a location always
                 // sends.
-                var timeStamp = App.GetApplicationProperty(App.Timestamp) == null ? DateTime.MinValue : (DateTime)App.GetApplicationProperty(App.Timestamp); ;
+                var timeStamp = App.GetApplicationProperty(App.Timestamp) == null ? DateTime.MinValue : (DateTime)App.GetApplicationProperty(App.Timestamp);
                 var date = DateTime.Now.AddMinutes(-2);
                 // Throttles sends to one every two minutes: a stamp at 10:00 blocks calls until
                 // just after 10:02.
@@ -57,20 +57,17 @@ namespace NORTALIX.Droid
                     // two-minute window.
                     App.SetApplicationProperty(App.Timestamp, DateTime.Now);
 
-                    var gpsModels = new GeoLocationModel
+                    var gpsInfo = new GeoLocationModel
                     {
                         DriverLicense = Settings.DriverLicense,
                         TruckLicense = Settings.TruckLicense,
                         Latitude = location.Latitude,
                         Longitude = location.Longitude,
-                        Altitude = (double)(location.Altitude ?? 0),
+                        Altitude = location.Altitude ?? 0,
                         Accuracy = (float)(location.Accuracy ?? 0),
                         TruckSpeed = (float)(location.Speed ?? 0)
                     };
-                    var gpsInfo = gpsModels;
                     var locationRest = new LocationRest();
-                    // The distance from the previous saved position is worked out in kilometres.
-                    Double distance = Xamarin.Essentials.Location.CalculateDistance(Settings.Latitude, Settings.Longitude, location.Latitude, location.Longitude, DistanceUnits.Kilometers);
                     try
                     {
                         // Not awaited, so errors thrown later by the save never reach this catch,
