@@ -44,7 +44,7 @@ namespace NORTALIX.Droid.Natives
             // From API 31 a PendingIntent must declare mutability. Older versions get
             // UpdateCurrent alone.
             var pendingIntentFlags =
-                (int)Build.VERSION.SdkInt >= 31 ? PendingIntentFlags.Immutable | PendingIntentFlags.UpdateCurrent : PendingIntentFlags.UpdateCurrent;
+                Build.VERSION.SdkInt >= BuildVersionCodes.S ? PendingIntentFlags.Immutable | PendingIntentFlags.UpdateCurrent : PendingIntentFlags.UpdateCurrent;
             // A fixed request code means UpdateCurrent replaces the extras of the earlier pending
             // intent instead of adding another.
             var pendingIntent = PendingIntent.GetActivity(this, MainActivity.NOTIFICATION_ID, intent, pendingIntentFlags);

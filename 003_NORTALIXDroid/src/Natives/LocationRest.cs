@@ -2,7 +2,7 @@ using NORTALIX.Models;
 using Newtonsoft.Json;
 using System;
 using Xamarin.Essentials;
-using System.Net.Http;  //Needed toHttpClient' cannot be accessed.
+using System.Net.Http;  //Needed for HttpClient
 using System.Linq;  //Use for FirstOrDefault extension method
 using System.Collections.Generic;
 
