@@ -13,13 +13,13 @@ namespace NORTALIX.Views
 
 	public partial class DeliveryConfirm : TabbedPage
 	{
-        private sealed partial class bc
+        private sealed partial class DeliveryCellTemplates
         {
-            internal sealed class bd
+            internal sealed class ItemCellTemplate
             {
                 internal object[] parentValues;
                 internal DeliveryConfirm root;
-                public bd()
+                public ItemCellTemplate()
                 {
                 }
                 /// <summary>
@@ -30,10 +30,10 @@ namespace NORTALIX.Views
                 internal object LoadDataTemplate()
                 {
                     var bindingBase2 = default(global::Xamarin.Forms.BindingBase);
-                    var quantityLabel = new global::Xamarin.Forms.Label();
+                    var itemTextLabel = new global::Xamarin.Forms.Label();
                     var stackPOUnitQty = new global::Xamarin.Forms.StackLayout();
                     var stackOriginalQuantity = new global::Xamarin.Forms.StackLayout();
-                    var grdQuantity = new global::Xamarin.Forms.StackLayout();
+                    var rowLayout = new global::Xamarin.Forms.StackLayout();
                     var cellQuantity = new global::Xamarin.Forms.ViewCell();
                     var nameScope = new global::Xamarin.Forms.Internals.NameScope();
                     // The name scope is attached to the cell, so "stackOriginalQuantity" resolves
@@ -44,18 +44,18 @@ namespace NORTALIX.Views
                     // A StyleId that is already set is kept; only an empty one takes the
                     // registered name.
                     stackOriginalQuantity.StyleId = stackOriginalQuantity.StyleId ?? "stackOriginalQuantity";
-                    grdQuantity.Orientation = global::Xamarin.Forms.StackOrientation.Horizontal;
-					grdQuantity.Margin = new global::Xamarin.Forms.Thickness(0, 5);
+                    rowLayout.Orientation = global::Xamarin.Forms.StackOrientation.Horizontal;
+					rowLayout.Margin = new global::Xamarin.Forms.Thickness(0, 5);
                     stackPOUnitQty.Orientation = global::Xamarin.Forms.StackOrientation.Vertical;
                     // bindingBase2 is reused for each binding in turn, so each SetBinding must run
                     // before the variable gets its next value.
                     bindingBase2 = new global::Xamarin.Forms.Binding("ItemText");
-                    quantityLabel.SetBinding(global::Xamarin.Forms.Label.TextProperty, bindingBase2);
-					quantityLabel.FontSize = 15;
-                    quantityLabel.HorizontalOptions = global::Xamarin.Forms.LayoutOptions.Start;
-                    quantityLabel.LineBreakMode = global::Xamarin.Forms.LineBreakMode.WordWrap;
-                    stackPOUnitQty.Children.Add(quantityLabel);
-                    global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo(quantityLabel, new global::System.Uri("Views\\DeliveryConfirm.xaml" + ";assembly=" + "NORTALIX", global::System.UriKind.RelativeOrAbsolute), (int)160, (int)78);
+                    itemTextLabel.SetBinding(global::Xamarin.Forms.Label.TextProperty, bindingBase2);
+					itemTextLabel.FontSize = 15;
+                    itemTextLabel.HorizontalOptions = global::Xamarin.Forms.LayoutOptions.Start;
+                    itemTextLabel.LineBreakMode = global::Xamarin.Forms.LineBreakMode.WordWrap;
+                    stackPOUnitQty.Children.Add(itemTextLabel);
+                    global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo(itemTextLabel, new global::System.Uri("Views\\DeliveryConfirm.xaml" + ";assembly=" + "NORTALIX", global::System.UriKind.RelativeOrAbsolute), (int)160, (int)78);
                     // The fixed width of 180 keeps the quantity column aligned from row to row,
                     // whatever the length of the description.
                     stackOriginalQuantity.WidthRequest = 180;
@@ -74,37 +74,37 @@ namespace NORTALIX.Views
                     // The unit sits under the quantity in the same vertical stack, and is
                     // end-aligned so it lines up with the quantity above it.
                     bindingBase2 = new global::Xamarin.Forms.Binding("QuantityUnit");
-                    var label = new global::Xamarin.Forms.Label();
-                    label.SetBinding(global::Xamarin.Forms.Label.TextProperty, bindingBase2);
-                    label.FontSize = 14;
-                    label.HorizontalOptions = global::Xamarin.Forms.LayoutOptions.End;
-                    stackOriginalQuantity.Children.Add(label);
-                    global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo(label, new global::System.Uri("Views\\DeliveryConfirm.xaml" + ";assembly=" + "NORTALIX", global::System.UriKind.RelativeOrAbsolute), (int)163, (int)82);
+                    var unitLabel = new global::Xamarin.Forms.Label();
+                    unitLabel.SetBinding(global::Xamarin.Forms.Label.TextProperty, bindingBase2);
+                    unitLabel.FontSize = 14;
+                    unitLabel.HorizontalOptions = global::Xamarin.Forms.LayoutOptions.End;
+                    stackOriginalQuantity.Children.Add(unitLabel);
+                    global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo(unitLabel, new global::System.Uri("Views\\DeliveryConfirm.xaml" + ";assembly=" + "NORTALIX", global::System.UriKind.RelativeOrAbsolute), (int)163, (int)82);
                     stackPOUnitQty.Children.Add(stackOriginalQuantity);
                     global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo(stackOriginalQuantity, new global::System.Uri("Views\\DeliveryConfirm.xaml" + ";assembly=" + "NORTALIX", global::System.UriKind.RelativeOrAbsolute), (int)161, (int)78);
-                    grdQuantity.Children.Add(stackPOUnitQty);
+                    rowLayout.Children.Add(stackPOUnitQty);
                     global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo(stackPOUnitQty, new global::System.Uri("Views\\DeliveryConfirm.xaml" + ";assembly=" + "NORTALIX", global::System.UriKind.RelativeOrAbsolute), (int)159, (int)74);
                     // The outer horizontal stack becomes the cell's content. Its margin of 0, 5
                     // puts 5 units above and below each row and none at the sides.
-                    cellQuantity.View = grdQuantity;
-                    global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo(grdQuantity, new global::System.Uri("Views\\DeliveryConfirm.xaml" + ";assembly=" + "NORTALIX", global::System.UriKind.RelativeOrAbsolute), (int)158, (int)70);
+                    cellQuantity.View = rowLayout;
+                    global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo(rowLayout, new global::System.Uri("Views\\DeliveryConfirm.xaml" + ";assembly=" + "NORTALIX", global::System.UriKind.RelativeOrAbsolute), (int)158, (int)70);
                     return cellQuantity;
                 }
             }
         }
         /// <summary>
-        /// One row of a delivery note's item list (CreateDeliveryCell): the row bc.bd builds.
+        /// One row of a delivery note's item list (CreateDeliveryCell): the row DeliveryCellTemplates.ItemCellTemplate builds.
         /// </summary>
         private object CreateItemCell()
         {
-            return new bc.bd { root = this }.LoadDataTemplate();
+            return new DeliveryCellTemplates.ItemCellTemplate { root = this }.LoadDataTemplate();
         }
 
-        private sealed partial class be
+        private sealed partial class UnusedTemplate
         {
             internal object[] parentValues;
             internal DeliveryConfirm root;
-            public be()
+            public UnusedTemplate()
             {
             }
         }
