@@ -168,7 +168,7 @@ namespace NORTALIX.Views
         }
         #region Signature
 
-        private void ks(DeliveryNoteModel dn)
+        private void SetReceiverName(DeliveryNoteModel dn)
         {
             // Stores the typed signer name on the given delivery note as its receiver.
             dn.ReceiverName = txtSignerName.Text;

@@ -223,7 +223,7 @@ namespace NORTALIX.Views
                 // gets the signer's name.
                 imageStore.ImageList = imageStore.ImageList.Where(p => p.FileName != "signature.png").ToList();
                 imageStore.ImageList.Add(new ImageDataModel { IsSign = true, ImageType = "SIG", ContentType = "image/png", FileName = "signature.png", ImageBytes = sigByte, FileSize = sigByte.Length });
-                deliveryConfirmVM.SelectedDNs.ForEach(ks);
+                deliveryConfirmVM.SelectedDNs.ForEach(SetReceiverName);
                 Children[2].Icon = "signature_check.png";
                 sigIsActive = true;
                 CurrentPage = Children[3];
