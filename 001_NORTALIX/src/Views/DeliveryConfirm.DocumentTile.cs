@@ -16,12 +16,12 @@ namespace NORTALIX.Views
     {
         private async void btnRemoveDocument_Tapped(object sender, EventArgs e)
         {
-            var imageStack = (Button)sender;
+            var removeButton = (Button)sender;
             // Assumes the button sits two levels inside the AbsoluteLayout that holds one document
             // photo; removing that layout removes the whole tile.
-            var absoluteDelete = (AbsoluteLayout)imageStack.Parent.Parent;
+            var documentTile = (AbsoluteLayout)removeButton.Parent.Parent;
             // Index 1 of the command parameter holds the file name used to find the stored image.
-            string[] commParams = (string[])imageStack.CommandParameter;
+            string[] commParams = (string[])removeButton.CommandParameter;
 
             await PopupNavigation.Instance.PushAsync(new ConfirmDialog(deliveryConfirmVM.Resources["Delete"], deliveryConfirmVM.Resources["MsgConfirmDelete"], "DELETE"));
             MessagingCenter.Subscribe<ConfirmDialog, bool>(App.Current, "IsConfirm", (senderX, arg) =>
@@ -30,7 +30,7 @@ namespace NORTALIX.Views
                 {
                     // Nothing is removed unless the dialog returns true; the subscription is
                     // dropped either way.
-                    this.stackDoc.Children.Remove(absoluteDelete);
+                    this.stackDoc.Children.Remove(documentTile);
 
                     // FirstOrDefault yields null when no image has that file name, and that null
                     // is then passed to Remove.

@@ -17,7 +17,7 @@ namespace NORTALIX.Views
 {
     public partial class DeliveryConfirm : TabbedPage
     {
-        private async void takePicture(Image sender, string filename,string imageType)
+        private async void takePicture(Image tileImage, string filename,string imageType)
         {
             // Document photos get a "Document_" prefix, so delivery number 123 becomes
             // "Document_123.jpg", while other types stay "123.jpg". The tap handler looks photos
@@ -87,7 +87,7 @@ namespace NORTALIX.Views
                         //Remove Duplicate File
                         imageStore.ImageList = imageStore.ImageList.Where(p => p.FileName != _fileName).ToList();
                         imageStore.ImageList.Add(data);
-                        sender.Source = ImageSource.FromStream(() =>
+                        tileImage.Source = ImageSource.FromStream(() =>
                         {
                             // Each load reads this photo's own bytes, not a later photo's file.
                             var streamimg = new MemoryStream(data.ImageBytes);

@@ -151,8 +151,8 @@ namespace NORTALIX.Views
             image.RotateTo(180, 250);
             // The label is expected to be the first child of the tapped image's parent grid; its
             // text selects which delivery is shown.
-            var Label = ((image.Parent as Grid).Children[0] as Label);
-            deliveryConfirmVM.ShowDelivery(Label.Text);
+            var deliveryNoLabel = ((image.Parent as Grid).Children[0] as Label);
+            deliveryConfirmVM.ShowDelivery(deliveryNoLabel.Text);
             // BindingContext is set again so the page rebinds to the view model after ShowDelivery
             // changes it.
             BindingContext = deliveryConfirmVM;
@@ -243,21 +243,21 @@ namespace NORTALIX.Views
             string emptyDocDn = "";
             // Only delivery notes flagged IsTakePhotoDP need a document photo; when none are
             // flagged the document step passes at once.
-            var tempDn = driverShipment.DeliveryNotes.Where(dn => dn.IsTakePhotoDP == true).ToList();
-            if (tempDn.Count() > 0)
+            var docNotes = driverShipment.DeliveryNotes.Where(dn => dn.IsTakePhotoDP == true).ToList();
+            if (docNotes.Count() > 0)
             {
                 // The loop stops at the first note with no matching document image, so the warning
                 // names only that first delivery number.
-                for (int i = 0; i < tempDn.Count(); i++)
+                for (int i = 0; i < docNotes.Count(); i++)
                 {
-                    if (DNdocStore.ImageList.Where(st => st.DeliveryNo == tempDn[i].DeliveryNo).FirstOrDefault() != null)
+                    if (DNdocStore.ImageList.Where(st => st.DeliveryNo == docNotes[i].DeliveryNo).FirstOrDefault() != null)
                     {
                         isTakeDoc = true;
                     }
                     else
                     {
                         isTakeDoc = false;
-                        emptyDocDn = tempDn[i].DeliveryNo;
+                        emptyDocDn = docNotes[i].DeliveryNo;
                         break;
                     }
                 }
