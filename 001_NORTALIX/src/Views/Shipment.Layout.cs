@@ -268,7 +268,7 @@ namespace NORTALIX.Views
             tblQueueShipments.Header = header;
 
             var itemTemplate = new DataTemplate();
-            var templateLoader = new eh
+            var templateLoader = new QueueTemplateLoader
             {
                 parentValues = new object[] { itemTemplate, tblQueueShipments, stkQueueX, this },
                 root = this
@@ -284,7 +284,7 @@ namespace NORTALIX.Views
         /// Loads the queue's item template: a row of one shipment, as CreateShipmentTemplate
         /// builds it.
         /// </summary>
-        class eh
+        class QueueTemplateLoader
         {
             public object[] parentValues;
             public Shipment root;
