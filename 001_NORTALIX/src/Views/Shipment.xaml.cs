@@ -29,7 +29,7 @@ namespace NORTALIX.Views
 
             MessagingCenter.Subscribe<App>(this, "OnRefreshShipment", (App sender) =>
             {
-                GetOnHandAsync();
+                ReloadOnHand();
             });
         }
 
@@ -60,7 +60,7 @@ namespace NORTALIX.Views
             }
         }
 
-        private void GetOnHandAsync()
+        private void ReloadOnHand()
         {
             try
             {
