@@ -55,7 +55,7 @@ namespace NORTALIX.Views
                     itemTextLabel.HorizontalOptions = global::Xamarin.Forms.LayoutOptions.Start;
                     itemTextLabel.LineBreakMode = global::Xamarin.Forms.LineBreakMode.WordWrap;
                     stackPOUnitQty.Children.Add(itemTextLabel);
-                    global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo(itemTextLabel, new global::System.Uri("Views\\DeliveryConfirm.xaml" + ";assembly=" + "NORTALIX", global::System.UriKind.RelativeOrAbsolute), (int)160, (int)78);
+                    global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo(itemTextLabel, new global::System.Uri("Views\\DeliveryConfirm.xaml" + ";assembly=" + "NORTALIX", global::System.UriKind.RelativeOrAbsolute), 160, 78);
                     // The fixed width of 180 keeps the quantity column aligned from row to row,
                     // whatever the length of the description.
                     stackOriginalQuantity.WidthRequest = 180;
@@ -70,7 +70,7 @@ namespace NORTALIX.Views
                     poQtyLabel.FontSize = 15;
 					poQtyLabel.HorizontalOptions = LayoutOptions.EndAndExpand;
                     stackOriginalQuantity.Children.Add(poQtyLabel);
-                    global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo(poQtyLabel, new global::System.Uri("Views\\DeliveryConfirm.xaml" + ";assembly=" + "NORTALIX", global::System.UriKind.RelativeOrAbsolute), (int)162, (int)82);
+                    global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo(poQtyLabel, new global::System.Uri("Views\\DeliveryConfirm.xaml" + ";assembly=" + "NORTALIX", global::System.UriKind.RelativeOrAbsolute), 162, 82);
                     // The unit sits under the quantity in the same vertical stack, and is
                     // end-aligned so it lines up with the quantity above it.
                     bindingBase2 = new global::Xamarin.Forms.Binding("QuantityUnit");
@@ -79,15 +79,15 @@ namespace NORTALIX.Views
                     unitLabel.FontSize = 14;
                     unitLabel.HorizontalOptions = global::Xamarin.Forms.LayoutOptions.End;
                     stackOriginalQuantity.Children.Add(unitLabel);
-                    global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo(unitLabel, new global::System.Uri("Views\\DeliveryConfirm.xaml" + ";assembly=" + "NORTALIX", global::System.UriKind.RelativeOrAbsolute), (int)163, (int)82);
+                    global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo(unitLabel, new global::System.Uri("Views\\DeliveryConfirm.xaml" + ";assembly=" + "NORTALIX", global::System.UriKind.RelativeOrAbsolute), 163, 82);
                     stackPOUnitQty.Children.Add(stackOriginalQuantity);
-                    global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo(stackOriginalQuantity, new global::System.Uri("Views\\DeliveryConfirm.xaml" + ";assembly=" + "NORTALIX", global::System.UriKind.RelativeOrAbsolute), (int)161, (int)78);
+                    global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo(stackOriginalQuantity, new global::System.Uri("Views\\DeliveryConfirm.xaml" + ";assembly=" + "NORTALIX", global::System.UriKind.RelativeOrAbsolute), 161, 78);
                     rowLayout.Children.Add(stackPOUnitQty);
-                    global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo(stackPOUnitQty, new global::System.Uri("Views\\DeliveryConfirm.xaml" + ";assembly=" + "NORTALIX", global::System.UriKind.RelativeOrAbsolute), (int)159, (int)74);
+                    global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo(stackPOUnitQty, new global::System.Uri("Views\\DeliveryConfirm.xaml" + ";assembly=" + "NORTALIX", global::System.UriKind.RelativeOrAbsolute), 159, 74);
                     // The outer horizontal stack becomes the cell's content. Its margin of 0, 5
                     // puts 5 units above and below each row and none at the sides.
                     cellQuantity.View = rowLayout;
-                    global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo(rowLayout, new global::System.Uri("Views\\DeliveryConfirm.xaml" + ";assembly=" + "NORTALIX", global::System.UriKind.RelativeOrAbsolute), (int)158, (int)70);
+                    global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo(rowLayout, new global::System.Uri("Views\\DeliveryConfirm.xaml" + ";assembly=" + "NORTALIX", global::System.UriKind.RelativeOrAbsolute), 158, 70);
                     return cellQuantity;
                 }
             }
