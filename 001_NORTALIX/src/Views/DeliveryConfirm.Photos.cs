@@ -27,7 +27,7 @@ namespace NORTALIX.Views
             string _fileType = imageType == "DNDOC" ? "DOC" : imageType;
             if (!Plugin.Media.CrossMedia.Current.IsCameraAvailable || !Plugin.Media.CrossMedia.Current.IsTakePhotoSupported)
             {
-                await DisplayAlert(deliveryConfirmVM.Resources["NoCamera"] as string, deliveryConfirmVM.Resources["MessegeNoCamera"] as string, deliveryConfirmVM.Resources["OK"] as string);
+                await DisplayAlert(deliveryConfirmVM.Resources["NoCamera"], deliveryConfirmVM.Resources["MessegeNoCamera"], deliveryConfirmVM.Resources["OK"]);
                 return;
             }
             Image img = new Image();
@@ -101,7 +101,7 @@ namespace NORTALIX.Views
 
             catch (Exception ex)
             {
-                await DisplayAlert(deliveryConfirmVM.Resources["SavePictureNotSuccess"] as string, ex.Message, deliveryConfirmVM.Resources["OK"] as string);
+                await DisplayAlert(deliveryConfirmVM.Resources["SavePictureNotSuccess"], ex.Message, deliveryConfirmVM.Resources["OK"]);
             }
         }
 
@@ -139,7 +139,7 @@ namespace NORTALIX.Views
                 {
                     try
                     {
-                        string answer = await DisplayActionSheet(deliveryConfirmVM.Resources["Select"] as string, deliveryConfirmVM.Resources["Cancel"] as string, null, deliveryConfirmVM.Resources["AddPhoto"] as string, deliveryConfirmVM.Resources["Delete"] as string);
+                        string answer = await DisplayActionSheet(deliveryConfirmVM.Resources["Select"], deliveryConfirmVM.Resources["Cancel"], null, deliveryConfirmVM.Resources["AddPhoto"], deliveryConfirmVM.Resources["Delete"]);
 
                         // The action sheet returns the displayed resource text, not a key, so the
                         // answer is matched against the English label and one other fixed literal.
