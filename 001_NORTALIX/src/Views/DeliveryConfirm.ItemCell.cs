@@ -29,7 +29,6 @@ namespace NORTALIX.Views
                 /// </summary>
                 internal object LoadDataTemplate()
                 {
-                    var bindingBase2 = default(global::Xamarin.Forms.BindingBase);
                     var itemTextLabel = new global::Xamarin.Forms.Label();
                     var stackPOUnitQty = new global::Xamarin.Forms.StackLayout();
                     var stackOriginalQuantity = new global::Xamarin.Forms.StackLayout();
@@ -47,10 +46,7 @@ namespace NORTALIX.Views
                     rowLayout.Orientation = global::Xamarin.Forms.StackOrientation.Horizontal;
 					rowLayout.Margin = new global::Xamarin.Forms.Thickness(0, 5);
                     stackPOUnitQty.Orientation = global::Xamarin.Forms.StackOrientation.Vertical;
-                    // bindingBase2 is reused for each binding in turn, so each SetBinding must run
-                    // before the variable gets its next value.
-                    bindingBase2 = new global::Xamarin.Forms.Binding("ItemText");
-                    itemTextLabel.SetBinding(global::Xamarin.Forms.Label.TextProperty, bindingBase2);
+                    itemTextLabel.SetBinding(global::Xamarin.Forms.Label.TextProperty, new global::Xamarin.Forms.Binding("ItemText"));
 					itemTextLabel.FontSize = 15;
                     itemTextLabel.HorizontalOptions = global::Xamarin.Forms.LayoutOptions.Start;
                     itemTextLabel.LineBreakMode = global::Xamarin.Forms.LineBreakMode.WordWrap;
@@ -64,18 +60,16 @@ namespace NORTALIX.Views
                     stackOriginalQuantity.HorizontalOptions = global::Xamarin.Forms.LayoutOptions.EndAndExpand;
                     // "0.###" keeps at most three decimals and drops trailing zeros, so 2.5 shows
                     // as "2.5", 3 as "3" and 1.23456 as "1.235".
-                    bindingBase2 = new global::Xamarin.Forms.Binding("UnitQuantity", stringFormat: "{0:0.###}");
 					var poQtyLabel = new Label();
-                    poQtyLabel.SetBinding(global::Xamarin.Forms.Label.TextProperty, bindingBase2);
+                    poQtyLabel.SetBinding(global::Xamarin.Forms.Label.TextProperty, new global::Xamarin.Forms.Binding("UnitQuantity", stringFormat: "{0:0.###}"));
                     poQtyLabel.FontSize = 15;
 					poQtyLabel.HorizontalOptions = LayoutOptions.EndAndExpand;
                     stackOriginalQuantity.Children.Add(poQtyLabel);
                     global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo(poQtyLabel, new global::System.Uri("Views\\DeliveryConfirm.xaml" + ";assembly=" + "NORTALIX", global::System.UriKind.RelativeOrAbsolute), 162, 82);
                     // The unit sits under the quantity in the same vertical stack, and is
                     // end-aligned so it lines up with the quantity above it.
-                    bindingBase2 = new global::Xamarin.Forms.Binding("QuantityUnit");
                     var unitLabel = new global::Xamarin.Forms.Label();
-                    unitLabel.SetBinding(global::Xamarin.Forms.Label.TextProperty, bindingBase2);
+                    unitLabel.SetBinding(global::Xamarin.Forms.Label.TextProperty, new global::Xamarin.Forms.Binding("QuantityUnit"));
                     unitLabel.FontSize = 14;
                     unitLabel.HorizontalOptions = global::Xamarin.Forms.LayoutOptions.End;
                     stackOriginalQuantity.Children.Add(unitLabel);
