@@ -30,8 +30,6 @@ namespace NORTALIX.Views
                 await DisplayAlert(deliveryConfirmVM.Resources["NoCamera"], deliveryConfirmVM.Resources["MessegeNoCamera"], deliveryConfirmVM.Resources["OK"]);
                 return;
             }
-            Image img = new Image();
-            img.Source = "camera.png";
             try
             {
                 // The plugin is initialized before availability is checked a second time, because
