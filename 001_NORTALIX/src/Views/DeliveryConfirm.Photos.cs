@@ -88,9 +88,7 @@ namespace NORTALIX.Views
                         tileImage.Source = ImageSource.FromStream(() =>
                         {
                             // Each load reads this photo's own bytes, not a later photo's file.
-                            var streamimg = new MemoryStream(data.ImageBytes);
-
-                            return streamimg;
+                            return new MemoryStream(data.ImageBytes);
                         });
 
                     }
