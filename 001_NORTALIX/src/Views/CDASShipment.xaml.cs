@@ -18,17 +18,17 @@ namespace NORTALIX.Views
 
 		IEnumerable<DriverShipmentModel> CDASshipment = new List<DriverShipmentModel>();
 
-		CDASShipmentViewModel smarqShipmentVM;
+		CDASShipmentViewModel cdasShipmentVM;
 
 		public CDASShipment(IEnumerable<DriverShipmentModel> cdasShipment)
 		{
 			InitializeComponent();
 			CDASshipment = cdasShipment;
 
-			smarqShipmentVM = new CDASShipmentViewModel(CDASshipment);
+			cdasShipmentVM = new CDASShipmentViewModel(CDASshipment);
 
 
-			BindingContext = smarqShipmentVM;
+			BindingContext = cdasShipmentVM;
 		}
 
 		/// <summary>
