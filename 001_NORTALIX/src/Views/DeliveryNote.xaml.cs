@@ -18,14 +18,14 @@ namespace NORTALIX.Views
         DeliveryNoteViewModel deliveryNoteVM;
         NORTALIX.Services.IShipmentService shipmentSvc;
 
-        public DeliveryNote(Models.DriverShipmentModel MShipment)
+        public DeliveryNote(Models.DriverShipmentModel shipment)
         {
             InitializeComponent();
             shipmentSvc = new Services.ShipmentService();
 
             // Only an "ASSIGNED" shipment offers accept/reject; every other status shows only the
             // accept-again button.
-            if (MShipment.ShipmentStatus == "ASSIGNED") { stkAcceptShipment.IsVisible = true; }
+            if (shipment.ShipmentStatus == "ASSIGNED") { stkAcceptShipment.IsVisible = true; }
             else { stkReAcceptDrive.IsVisible = true; }
 
             btnReject.IsVisible = Settings.IsDriverReject;
@@ -33,23 +33,22 @@ namespace NORTALIX.Views
             if (!Settings.IsDriverReject)
                 btnAccept.HorizontalOptions = LayoutOptions.FillAndExpand;
 
-            deliveryNoteVM = new DeliveryNoteViewModel(MShipment);
+            deliveryNoteVM = new DeliveryNoteViewModel(shipment);
 
             BindingContext = deliveryNoteVM;
         }
 
         private void Handle_ItemTapped(object sender, ItemTappedEventArgs e)
         {
-            ListView LView = sender as ListView;
-            DeliveryNoteModel deliveryNo = LView.SelectedItem as DeliveryNoteModel;
-            string xdeliveryNo = deliveryNo.DeliveryNo;
+            ListView listView = sender as ListView;
+            DeliveryNoteModel deliveryNote = listView.SelectedItem as DeliveryNoteModel;
 
-            deliveryNoteVM.ShowDelivery(xdeliveryNo);
+            deliveryNoteVM.ShowDelivery(deliveryNote.DeliveryNo);
 
             // Reassigning the same view model forces the bindings to re-read after ShowDelivery.
             BindingContext = deliveryNoteVM;
             // Clearing the selection lets the same row be tapped again to toggle it.
-            LView.SelectedItem = null;
+            listView.SelectedItem = null;
         }
         private async void btnReject_Clicked(object sender, EventArgs e)
         {
