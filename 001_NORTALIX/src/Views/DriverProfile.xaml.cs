@@ -23,7 +23,7 @@ namespace NORTALIX.Views
         private UserLoginModel userLogin;
         private byte[] picByte;
         private byte[] citizenByte;
-        private byte[] driverIdByte;
+        private byte[] drivingLicenseByte;
         private byte[] sigByte;
         private Stream streamViewDisp;
         private Stream streamSigDisp;
@@ -134,7 +134,7 @@ namespace NORTALIX.Views
 
         private async void btnConfirm_Clicked(object sender, EventArgs e)
         {
-            IAuthorizService fc = new AuthorizService();
+            IAuthorizService authorizService = new AuthorizService();
 
             userLogin = new UserLoginModel
             {
@@ -178,10 +178,10 @@ namespace NORTALIX.Views
             else
                 userLogin.Signature = new byte[0];
 
-            if (driverIdByte != null)
+            if (drivingLicenseByte != null)
             {
-                userLogin.DrivingLicenseCard = driverIdByte;
-                driverInfoVM.UserInfo.DrivingLicenseCard = driverIdByte;
+                userLogin.DrivingLicenseCard = drivingLicenseByte;
+                driverInfoVM.UserInfo.DrivingLicenseCard = drivingLicenseByte;
             }
             else if (driverInfoVM.UserInfo.DrivingLicenseCard != null && driverInfoVM.UserInfo.DrivingLicenseCard.Length > 0)
             {
@@ -204,7 +204,7 @@ namespace NORTALIX.Views
 
             // RegisterUser is called synchronously on the UI thread, so the screen blocks until it
             // returns.
-            if (fc.RegisterUser(userLogin))
+            if (authorizService.RegisterUser(userLogin))
             {
                 await PopupNavigation.Instance.PushAsync(new Popups.ConfirmDialog(driverInfoVM.Resources["Complete"], driverInfoVM.Resources["UpdateComplete"], "COMPLETE"));
                 MessagingCenter.Subscribe<Popups.ConfirmDialog, bool>((App)App.Current, "IsConfirm", (senderX, arg) =>
@@ -280,7 +280,7 @@ namespace NORTALIX.Views
         /// not with the localized resource values. If the resource text differs from these
         /// literals, neither branch runs.
         /// </summary>
-        private async void takePicture(Image ImageSender, string filename)
+        private async void takePicture(Image image, string filename)
         {
             try
             {
@@ -349,15 +349,15 @@ namespace NORTALIX.Views
                         }
                         else if (filename == "DrivingLicense")
                         {
-                            driverIdByte = ms.ToArray();
+                            drivingLicenseByte = ms.ToArray();
                         }
                     }
                     stream.Dispose();
                     // The image is shown from a stream opened anew on this capture's file at each load.
                     var taken = file;
-                    ImageSender.Source = ImageSource.FromStream(() => { streamUpdate = taken.GetStream(); return streamUpdate; });
-                    ImageSender.HeightRequest = 150;
-                    ImageSender.Margin = new Thickness(10, 10, 10, 10);
+                    image.Source = ImageSource.FromStream(() => { streamUpdate = taken.GetStream(); return streamUpdate; });
+                    image.HeightRequest = 150;
+                    image.Margin = new Thickness(10, 10, 10, 10);
                 }
             }
             catch (Exception ex)
