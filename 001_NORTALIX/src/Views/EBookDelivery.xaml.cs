@@ -93,10 +93,10 @@ namespace NORTALIX.Views
                         return stream;
                     }),
                 };
-                var tabbedGesture = new TapGestureRecognizer();
+                var tapGesture = new TapGestureRecognizer();
 
-                tabbedGesture.Tapped += (s, gest) => { };
-                image.GestureRecognizers.Add(tabbedGesture);
+                tapGesture.Tapped += (s, gest) => { };
+                image.GestureRecognizers.Add(tapGesture);
 
                 StackLayout stackLayout = new StackLayout();
                 stackLayout.HorizontalOptions = LayoutOptions.Center;
