@@ -73,9 +73,9 @@ namespace NORTALIX.Views
             {
                 try
                 {
-                    var devicePush = DependencyService.Get<INotification>().GetDeviceToken();
+                    var deviceToken = DependencyService.Get<INotification>().GetDeviceToken();
                     IAuthorizService reqAPI = new AuthorizService();
-                    UserLoginModel modelUser = await reqAPI.GetUserInfo(txtUserName.Text, txtPassword.Text, devicePush);
+                    UserLoginModel modelUser = await reqAPI.GetUserInfo(txtUserName.Text, txtPassword.Text, deviceToken);
                     modelUser.UserType = modelUser.UserType.TrimStart();
 
                     if (modelUser.IsAuthorize == true && modelUser.UserType.ToUpper().Equals("DRIVER"))
@@ -119,8 +119,6 @@ namespace NORTALIX.Views
 
         private void Connectivity_ConnectivityChanged(object sender, ConnectivityChangedEventArgs e)
         {
-            var access = e.NetworkAccess;
-            var profiles = e.ConnectionProfiles;
         }
 
         private void tabENLabel_Tapped(object sender, EventArgs e)
@@ -143,19 +141,19 @@ namespace NORTALIX.Views
             lblError.Text = "";
         }
 
-        private void OV_Language(string id)
+        private void OV_Language(string langCode)
         {
             lblOV.TextColor = Color.White;
             lblOVFrame.BackgroundColor = Color.LightGray;
             lblEN.TextColor = Color.Black;
             lblENFrame.BackgroundColor = Color.Transparent;
-            switchLanguage(id);
+            switchLanguage(langCode);
             lblError.Text = "";
         }
 
-        private void switchLanguage(string LangCode)
+        private void switchLanguage(string langCode)
         {
-            Settings.Language = LangCode;
+            Settings.Language = langCode;
             loginVM = new LoginViewModel();
             this.BindingContext = loginVM;
         }
