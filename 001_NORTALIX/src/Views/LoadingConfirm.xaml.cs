@@ -23,8 +23,8 @@ namespace NORTALIX.Views
     public partial class LoadingConfirm : ContentPage
     {
         Button btnDelete;
-        int CheckPicture;
-        bool CheckSignatrue;
+        int pictureCount;
+        bool isSigned;
         ImageStoreModel imgStore;
         ResponseModel result;
         WebView webView = new WebView { HeightRequest = 1000, WidthRequest = 1000 };
@@ -72,9 +72,9 @@ namespace NORTALIX.Views
 
             if (status != Plugin.Permissions.Abstractions.PermissionStatus.Granted)
             {
-                var result2 = await CrossPermissions.Current.RequestPermissionsAsync(Plugin.Permissions.Abstractions.Permission.Location);
+                var requestResults = await CrossPermissions.Current.RequestPermissionsAsync(Plugin.Permissions.Abstractions.Permission.Location);
 
-                if (result2[Plugin.Permissions.Abstractions.Permission.Location] != Plugin.Permissions.Abstractions.PermissionStatus.Granted)
+                if (requestResults[Plugin.Permissions.Abstractions.Permission.Location] != Plugin.Permissions.Abstractions.PermissionStatus.Granted)
                 {
                     await DisplayAlert(loadingConfirmVM.Resources["Warning"], loadingConfirmVM.Resources["AllowPosition"], loadingConfirmVM.Resources["Ok"]);
                    
@@ -198,7 +198,6 @@ namespace NORTALIX.Views
                         {
                             Button thisButton = (Button)s;
                             AbsoluteLayout absoluteLayout = (AbsoluteLayout)thisButton.Parent.Parent;
-                            string[] commParams = (string[])thisButton.CommandParameter;
 
                             await PopupNavigation.Instance.PushAsync(new ConfirmDialog(loadingConfirmVM.Resources["Delete"], loadingConfirmVM.Resources["MsgConfirmDelete"], "DELETE"));
                             // The subscription is made after the dialog is pushed. It removes
@@ -209,12 +208,10 @@ namespace NORTALIX.Views
                                 if (arg == true)
                                 {
                                     stackPict.Children.Remove(absoluteLayout);
-                                    var model = imageItem;
-
-                                    imgStore.ImageList.Remove(model);
+                                    imgStore.ImageList.Remove(imageItem);
                                     // The picture count is recomputed from the list, not
                                     // decremented, so it stays in step with what will be uploaded.
-                                    CheckPicture = imgStore.ImageList.Where(im => im.ImageType == "PIC").Count();
+                                    pictureCount = imgStore.ImageList.Where(im => im.ImageType == "PIC").Count();
                                 }
 
                                 MessagingCenter.Unsubscribe<ConfirmDialog, bool>((App)Application.Current, "IsConfirm");
@@ -238,9 +235,9 @@ namespace NORTALIX.Views
                         imageItem.ImageBytes = ReadFully(stream);
                         stream.Dispose();
                         imgStore.ImageList.Add(imageItem);
-                        // The upload is gated on CheckPicture, so it must count only "PIC" entries
+                        // The upload is gated on pictureCount, so it must count only "PIC" entries
                         // and exclude signatures.
-                        CheckPicture = imgStore.ImageList.Where(im => im.ImageType == "PIC").Count();
+                        pictureCount = imgStore.ImageList.Where(im => im.ImageType == "PIC").Count();
                     }
                 }
                 else
@@ -260,7 +257,7 @@ namespace NORTALIX.Views
             Frame frameSignature = (Frame)sender;
             // The tapped frame's AutomationId must hold a number within short range. It becomes
             // the signature's sequence.
-            int autoIdInt = short.Parse(frameSignature.AutomationId);
+            int signatureSeq = short.Parse(frameSignature.AutomationId);
 
             StackLayout stkContent = (StackLayout)frameSignature.Content;
             // The frame content is expected to hold the image at index 0 and the prompt label at
@@ -280,16 +277,16 @@ namespace NORTALIX.Views
                 {
                     if (arg.ImageBytes != null)
                     {
-                        arg.ImageSeq = autoIdInt;
+                        arg.ImageSeq = signatureSeq;
                         // The display name is 1-based while the sequence is not. AutomationId 0
                         // gives ImageSeq 0 and "foreman 1".
-                        arg.FileName = $"foreman {autoIdInt + 1}";
+                        arg.FileName = $"foreman {signatureSeq + 1}";
                         imageSignature.Source = ImageSource.FromStream(() => new MemoryStream(arg.ImageBytes));
 
                         imageSignature.HeightRequest = 150;
                         // Signing the same frame again replaces the earlier signature with that
                         // sequence instead of adding a second one.
-                        ImageDataModel currentSig = imgStore.ImageList.Where(im => im.ImageType == "SIG" && im.ImageSeq == autoIdInt).FirstOrDefault();
+                        ImageDataModel currentSig = imgStore.ImageList.Where(im => im.ImageType == "SIG" && im.ImageSeq == signatureSeq).FirstOrDefault();
 
                         imgStore.ImageList.Remove(currentSig);
                         imgStore.ImageList.Add(arg);
@@ -301,7 +298,7 @@ namespace NORTALIX.Views
 
 
                     labelSignature.IsVisible = false;
-                    CheckSignatrue = true;
+                    isSigned = true;
 
                 }
 
@@ -316,7 +313,7 @@ namespace NORTALIX.Views
             btnConfirm.IsEnabled = false;
             // At least one photo and a checker name are required before the confirm dialog is
             // offered.
-            if (CheckPicture > 0)
+            if (pictureCount > 0)
             {
                 if (string.IsNullOrEmpty(txtSignerName.Text))
                 {
