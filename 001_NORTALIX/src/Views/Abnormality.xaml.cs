@@ -34,7 +34,6 @@ namespace NORTALIX.Views
         {
             if (pckSelectCause.SelectedIndex < 0)
                 return;
-            var row = pckSelectCause.Items[pckSelectCause.SelectedIndex];
         }
 
         [Obsolete]
