@@ -31,7 +31,7 @@ namespace NORTALIX.Views
                 case "Take picture":
                     // The media plugin must be initialized before the support flags are read, or
                     // they may not reflect the device.
-                    bool hasCamera = await CrossMedia.Current.Initialize();
+                    await CrossMedia.Current.Initialize();
                     if (!CrossMedia.Current.IsTakePhotoSupported)
                     {
                         await DisplayAlert("No camera avaialble", "No accessible camera found", "OK");
@@ -45,7 +45,7 @@ namespace NORTALIX.Views
                     });
                     break;
                 case "Gallery":
-                    var gallery = await CrossMedia.Current.Initialize();
+                    await CrossMedia.Current.Initialize();
                     if (!CrossMedia.Current.IsPickPhotoSupported)
                     {
                         await DisplayAlert("Sorry", "Accessing to the gallery is not allowed.", "OK");
