@@ -98,7 +98,7 @@ namespace NORTALIX.Tests
             {
                 CardButton(ToCheckIn(SmartQ(phone)), "SH26120002", "Check in to the queue");
                 var page = Phone.WaitFor<ViewSmartQ>();
-                Assert.Equal(Settings.BaseURL + "SmartQ.html?id=SH26120002|CH01", page.webSmarkQLink);
+                Assert.Equal(Settings.BaseURL + "SmartQ.html?id=SH26120002|CH01", page.webSmartQLink);
                 var web = Phone.Find<WebView>(page, "webView");
                 Phone.WaitUntil(() => WebPages.Content(web)?.Text.Contains("Queue booked") == true, "the booking page did not book");
                 lock (phone.Store)

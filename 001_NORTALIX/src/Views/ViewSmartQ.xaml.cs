@@ -15,7 +15,7 @@ namespace NORTALIX.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ViewSmartQ : ContentPage
     {
-        private ViewSmartQViewModel viewESmartQVM;
+        private ViewSmartQViewModel viewSmartQVM;
         /// <summary>
         /// Start implement the shipments service.
         /// </summary>
@@ -27,7 +27,7 @@ namespace NORTALIX.Views
         /// </summary>
         private SMQBookingModel smqBooking = new SMQBookingModel();
 
-        public string webSmarkQLink;
+        public string webSmartQLink;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="ViewSmartQ"/> class.
@@ -38,10 +38,10 @@ namespace NORTALIX.Views
             this.InitializeComponent();
             // The booking page of the shipment's channel, built as ViewSmartQDetail builds its own:
             // the query value joins shipment number and channel id with a "|".
-            webSmarkQLink = Settings.BaseURL + "SmartQ.html?id=" + shipment.ShipmentNo + "|" + shipment.DeliveryNotes.FirstOrDefault().ChannelId;
-            this.webView.Source = webSmarkQLink;
-            this.viewESmartQVM = new ViewSmartQViewModel();
-            this.BindingContext = this.viewESmartQVM;
+            webSmartQLink = Settings.BaseURL + "SmartQ.html?id=" + shipment.ShipmentNo + "|" + shipment.DeliveryNotes.FirstOrDefault().ChannelId;
+            this.webView.Source = webSmartQLink;
+            this.viewSmartQVM = new ViewSmartQViewModel();
+            this.BindingContext = this.viewSmartQVM;
         }
 
         private void webviewNavigating(System.Object sender, WebNavigatingEventArgs e)
@@ -56,7 +56,7 @@ namespace NORTALIX.Views
             // navigates to; the check is case-sensitive.
             if (e.Url.Contains("FALSE"))
             {
-                PopupNavigation.Instance.PushAsync(new ConfirmDialog(this.viewESmartQVM.Resources["Warning"], this.viewESmartQVM.Resources["NotFineQueue"], "ALERT"), true);
+                PopupNavigation.Instance.PushAsync(new ConfirmDialog(this.viewSmartQVM.Resources["Warning"], this.viewSmartQVM.Resources["NotFineQueue"], "ALERT"), true);
                 IEnumerable<DriverShipmentModel> shipments = new List<DriverShipmentModel>();
                 shipments = this.shipmentSvc.GetSmartQ(Settings.DriverLicense);
                 // After the first removal the stack is one shorter, so Count - 2 now points two
