@@ -14,11 +14,11 @@ namespace NORTALIX.Views
         /// Holds the screen brightness read in OnAppearing so it can be restored when the page is
         /// left.
         /// </summary>
-        ViewSmartQDetailViewModel viewESmartQVM;
-        public string webSmarkQLink;
+        ViewSmartQDetailViewModel viewSmartQDetailVM;
+        public string webSmartQLink;
         public string channelId;
         public string shipmentNo;
-        public float brightnesser;
+        public float savedBrightness;
         public ViewSmartQDetail(DriverShipmentModel shipment )
         {
             InitializeComponent();
@@ -27,13 +27,13 @@ namespace NORTALIX.Views
             shipmentNo = shipment.ShipmentNo;
 
             // The query value joins shipment number and channel id with a "|", e.g. "S100|7".
-            webSmarkQLink = Settings.BaseURL + "SmartqDetail.html?id=" + shipmentNo + "|" + channelId;
+            webSmartQLink = Settings.BaseURL + "SmartqDetail.html?id=" + shipmentNo + "|" + channelId;
 
-            webView.Source = webSmarkQLink;
+            webView.Source = webSmartQLink;
 
-            viewESmartQVM = new ViewSmartQDetailViewModel();
+            viewSmartQDetailVM = new ViewSmartQDetailViewModel();
 
-            this.BindingContext = viewESmartQVM;
+            this.BindingContext = viewSmartQDetailVM;
 
 
         }
@@ -57,7 +57,7 @@ namespace NORTALIX.Views
         protected override bool OnBackButtonPressed()
         {
             Navigation.PopAsync();
-            DependencyService.Get<IBrightnessService>().SetBrightness(brightnesser);
+            DependencyService.Get<IBrightnessService>().SetBrightness(savedBrightness);
             return true;
         }
 
@@ -68,7 +68,7 @@ namespace NORTALIX.Views
         protected override void OnAppearing()
         {
             var brightness = DependencyService.Get<IBrightnessService>();
-            brightnesser = brightness.GetBrightness();
+            savedBrightness = brightness.GetBrightness();
             brightness.SetBrightness(1f);
         }
 
@@ -76,7 +76,7 @@ namespace NORTALIX.Views
         {
             base.OnDisappearing();
             //bring the brightness back to the level back whe started
-            DependencyService.Get<IBrightnessService>().SetBrightness(brightnesser);
+            DependencyService.Get<IBrightnessService>().SetBrightness(savedBrightness);
         }
     }
 }
