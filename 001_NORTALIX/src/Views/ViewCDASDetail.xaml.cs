@@ -10,12 +10,12 @@ namespace NORTALIX.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ViewCDASDetail : ContentPage
     {
-        ViewSmartQDetailViewModel viewECDASQVM;
+        ViewSmartQDetailViewModel viewCDASDetailVM;
         public string webCDASQLink;
         public string plantCode;
         public string shipmentNo;
         public string shippingCode;
-        public float brightnesser;
+        public float savedBrightness;
         /// <summary>
         /// The page id is shipment number, plant code and shipping code joined by "|", taken from
         /// the first delivery note and its first item. For example, "S1", "P2" and "C3" give
@@ -31,8 +31,8 @@ namespace NORTALIX.Views
 
             webCDASQLink = Settings.BaseURL + "CdasqDetail.html?id=" + id;
             webView.Source = webCDASQLink;
-            viewECDASQVM = new ViewSmartQDetailViewModel();
-            BindingContext = viewECDASQVM;
+            viewCDASDetailVM = new ViewSmartQDetailViewModel();
+            BindingContext = viewCDASDetailVM;
         }
 
         void webviewNavigating(object sender, WebNavigatingEventArgs e)
@@ -52,7 +52,7 @@ namespace NORTALIX.Views
         {
             Navigation.PopAsync(); 
             var brightness = DependencyService.Get<IBrightnessService>();
-            brightness.SetBrightness(brightnesser);
+            brightness.SetBrightness(savedBrightness);
             return true;
         }
         /// <summary>
@@ -64,7 +64,7 @@ namespace NORTALIX.Views
             var brightness = DependencyService.Get<IBrightnessService>();
             //current brightness
             //(0f to 1f)
-            brightnesser = brightness.GetBrightness();
+            savedBrightness = brightness.GetBrightness();
             brightness.SetBrightness(1f);
         }
 
@@ -75,7 +75,7 @@ namespace NORTALIX.Views
         {
             base.OnDisappearing();
             var brightness = DependencyService.Get<IBrightnessService>();
-            brightness.SetBrightness(brightnesser);
+            brightness.SetBrightness(savedBrightness);
         }
     }
 }
