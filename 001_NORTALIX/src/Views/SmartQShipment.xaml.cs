@@ -11,7 +11,7 @@ namespace NORTALIX.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SmartQShipment : ContentPage    {
         IShipmentService shipmentSvc;
-        SmartQShipmentViewModel smarqShipmentVM;
+        SmartQShipmentViewModel smartQShipmentVM;
 
         IEnumerable<DriverShipmentModel> ListShipment = new List<DriverShipmentModel>();
         IEnumerable<DriverShipmentModel> SmartQshipment = new List<DriverShipmentModel>();
@@ -24,8 +24,8 @@ namespace NORTALIX.Views
             InitializeComponent();
             SmartQshipment = smartQshipment;
 
-            smarqShipmentVM = new SmartQShipmentViewModel(SmartQshipment);
-            this.BindingContext = smarqShipmentVM;
+            smartQShipmentVM = new SmartQShipmentViewModel(SmartQshipment);
+            this.BindingContext = smartQShipmentVM;
         }
 
         /// <summary>
