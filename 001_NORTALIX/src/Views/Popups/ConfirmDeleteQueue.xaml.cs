@@ -12,7 +12,7 @@ namespace NORTALIX.Views.Popups
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ConfirmDeleteQueue : PopupPage
     {
-        ConfirmDeleteQueueViewModel cdasVM;
+        ConfirmDeleteQueueViewModel confirmDeleteQueueVM;
         string shipmentNo;
         string plantNo;
         public ConfirmDeleteQueue(string ShipmentNo,string PlantNo)
@@ -24,12 +24,12 @@ namespace NORTALIX.Views.Popups
 
 
             // Both values go to the view model, which is also the binding context for the dialog.
-            cdasVM = new ConfirmDeleteQueueViewModel(ShipmentNo, PlantNo);
+            confirmDeleteQueueVM = new ConfirmDeleteQueueViewModel(ShipmentNo, PlantNo);
              
             imageWarning.Source = "AlertWarning";
     
           
-            BindingContext = cdasVM;
+            BindingContext = confirmDeleteQueueVM;
         }
 
 
