@@ -17,14 +17,14 @@ namespace NORTALIX.Views.Popups
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SwitchingPopup : PopupPage
     {
-        private SwitchingPopupViewModel swichingVM;
+        private SwitchingPopupViewModel switchingPopupVM;
         private DriverShipmentModel _driverShipment;
 
         #region Pop
         public SwitchingPopup(DriverShipmentModel Shipment, List<ShipToAltModel> ShipTo, double Latitude, double Longitude)
         {
             _driverShipment = Shipment;
-            this.swichingVM = new SwitchingPopupViewModel(Shipment, ShipTo, Latitude, Longitude);
+            this.switchingPopupVM = new SwitchingPopupViewModel(Shipment, ShipTo, Latitude, Longitude);
             this.initPage();
         }
 
@@ -34,14 +34,14 @@ namespace NORTALIX.Views.Popups
         /// </summary>
         public SwitchingPopup(List<DriverShipmentModel> Shipments)
         {
-            this.swichingVM = new SwitchingPopupViewModel(Shipments);
+            this.switchingPopupVM = new SwitchingPopupViewModel(Shipments);
             this.initPage();
         }
 
         private void initPage()
         {
             InitializeComponent();
-            this.BindingContext = swichingVM;
+            this.BindingContext = switchingPopupVM;
         }
 
         void Handle_Tapped(
@@ -50,27 +50,27 @@ namespace NORTALIX.Views.Popups
         {
             ListView lView = (ListView)sender;
             CheckedPointModel oCheckPoint = (CheckedPointModel)lView.SelectedItem;
-            DriverShipmentModel oDeliveryNotes = this.swichingVM.Shipment;
+            DriverShipmentModel shipment = this.switchingPopupVM.Shipment;
 
             DriverShipmentModel oShipmentNotes;
 
             // The first note's IsSwitching flag decides the mode for all notes: when set, every
             // note is redirected to the tapped location; otherwise only notes already addressed to
             // it are passed on. An empty note list throws here.
-            if (oDeliveryNotes.DeliveryNotes.FirstOrDefault().IsSwitching == true)
+            if (shipment.DeliveryNotes.FirstOrDefault().IsSwitching == true)
             {
                 #region IF BACKUP
                 oShipmentNotes = new DriverShipmentModel()
                 {
-                    ShipmentNo = oDeliveryNotes.ShipmentNo,
-                    DriverLicense = oDeliveryNotes.DriverLicense,
-                    DriverName = oDeliveryNotes.DriverName,
-                    TruckLicense = oDeliveryNotes.TruckLicense,
-                    PhotoTakings = oDeliveryNotes.PhotoTakings,
-                    ShipmentStatus = oDeliveryNotes.ShipmentStatus,
+                    ShipmentNo = shipment.ShipmentNo,
+                    DriverLicense = shipment.DriverLicense,
+                    DriverName = shipment.DriverName,
+                    TruckLicense = shipment.TruckLicense,
+                    PhotoTakings = shipment.PhotoTakings,
+                    ShipmentStatus = shipment.ShipmentStatus,
                 };
 
-                foreach (DeliveryNoteModel item in oDeliveryNotes.DeliveryNotes)
+                foreach (DeliveryNoteModel item in shipment.DeliveryNotes)
                 {
                     // This mutates the notes held by the view model in place, so the original
                     // ShipToAlt values are lost even if the receiver discards the message.
@@ -82,27 +82,26 @@ namespace NORTALIX.Views.Popups
                     item.ShipToName = oCheckPoint.LocationName;
                 }
 
-                oShipmentNotes.DeliveryNotes = oDeliveryNotes.DeliveryNotes;
+                oShipmentNotes.DeliveryNotes = shipment.DeliveryNotes;
                 #endregion
             }
             else
             {
                 oShipmentNotes = new DriverShipmentModel()
                 {
-                    ShipmentNo = oDeliveryNotes.ShipmentNo,
-                    DriverLicense = oDeliveryNotes.DriverLicense,
-                    DriverName = oDeliveryNotes.DriverName,
-                    TruckLicense = oDeliveryNotes.TruckLicense,
-                    PhotoTakings = oDeliveryNotes.PhotoTakings,
-                    ShipmentStatus = oDeliveryNotes.ShipmentStatus,
+                    ShipmentNo = shipment.ShipmentNo,
+                    DriverLicense = shipment.DriverLicense,
+                    DriverName = shipment.DriverName,
+                    TruckLicense = shipment.TruckLicense,
+                    PhotoTakings = shipment.PhotoTakings,
+                    ShipmentStatus = shipment.ShipmentStatus,
                 };
 
                 // When no note matches the location code, an empty list is sent rather than
                 // nothing.
-                List<DeliveryNoteModel> dns = oDeliveryNotes.DeliveryNotes
+                oShipmentNotes.DeliveryNotes = shipment.DeliveryNotes
                     .Where(dn => dn.ShipToCode == oCheckPoint.LocationCode)
                     .ToList();
-                oShipmentNotes.DeliveryNotes = dns;
             }
             // Subscribers must listen on "SwichingPopup" with this page type as sender; the
             // spelling has to match theirs.
@@ -119,7 +118,7 @@ namespace NORTALIX.Views.Popups
             // The subscription is keyed on the App instance; one left by an input popup that
             // closed without sending is removed first.
             MessagingCenter.Unsubscribe<InputPopup, DriverShipmentModel>(Application.Current, "InputPopup");
-            MessagingCenter.Subscribe<InputPopup, DriverShipmentModel>(Application.Current as App, "InputPopup", (sender2, arg) =>
+            MessagingCenter.Subscribe<InputPopup, DriverShipmentModel>(Application.Current, "InputPopup", (sender2, arg) =>
             {
                 DriverShipmentModel oShipmentNotes = new DriverShipmentModel()
                 {
