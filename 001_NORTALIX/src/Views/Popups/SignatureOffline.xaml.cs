@@ -44,24 +44,24 @@ namespace NORTALIX.Views.Popups
 
         private async void BtnSave_Clicked(object sender, EventArgs e)
         {
-            ImageDataModel itemsChecker = new ImageDataModel();
+            ImageDataModel confirmation = new ImageDataModel();
             #region Open this function if you use offline mode.
             try
             {
                 Image imageSign = new Image();
-                var streamxx = await (signatureView.GetImageStreamAsync(SignatureImageFormat.Png));
-                System.IO.MemoryStream ms = (MemoryStream)streamxx;
+                var signatureStream = await (signatureView.GetImageStreamAsync(SignatureImageFormat.Png));
+                System.IO.MemoryStream ms = (MemoryStream)signatureStream;
                 // The copy gets its own stream for the image source, so the original stream can
                 // still be written to the file below.
                 ms = new MemoryStream(ms.ToArray());
                 imageSign.Source = ImageSource.FromStream(() => { return ms; });
                 var mediaDirectory = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyPictures);
                 var fileName = System.IO.Path.Combine(mediaDirectory, "OfflineSign.png");
-                using (var www = new System.IO.FileStream(fileName, System.IO.FileMode.Create, System.IO.FileAccess.Write))
+                using (var fileStream = new System.IO.FileStream(fileName, System.IO.FileMode.Create, System.IO.FileAccess.Write))
                 {
                     // The stream is copied from its current position, so the file can be empty if
                     // the original stream was left at its end.
-                    streamxx.CopyTo(www);
+                    signatureStream.CopyTo(fileStream);
                 }
              }
             catch (Exception)
@@ -72,45 +72,44 @@ namespace NORTALIX.Views.Popups
             
 
             //Save delivered
-            List<DeliveryOfflineModel> savelist = new List<DeliveryOfflineModel>();
+            List<DeliveryOfflineModel> offlineNotes = new List<DeliveryOfflineModel>();
             // Stored notes are records ending in '^', each with six '|' fields: shipment,
             // delivery, status, ship-to code, name, address. The trailing '^' leaves an empty last
             // entry, which the check below skips.
-            string[] dnOffApps = Settings.DeliveryNoteOffline.Split('^');
-            for (int i = 0; i < dnOffApps.Length; i++)
+            string[] storedRecords = Settings.DeliveryNoteOffline.Split('^');
+            for (int i = 0; i < storedRecords.Length; i++)
             {
-                if (dnOffApps[i] != "")
+                if (storedRecords[i] != "")
                 {
                     // A record with fewer than six fields throws here, and this part has no try
                     // block.
-                    string[] strSpt = dnOffApps[i].Split('|');
-                    savelist.Add(new DeliveryOfflineModel
+                    string[] fields = storedRecords[i].Split('|');
+                    offlineNotes.Add(new DeliveryOfflineModel
                     {
-                        ShipmentNo = strSpt[0],
-                        DeliveryNo = strSpt[1],
-                        DeliveryStatus = strSpt[2],
-                        ShipToCode = strSpt[3],
-                        ShipToName = strSpt[4],
-                        ShipToAddr = strSpt[5]
+                        ShipmentNo = fields[0],
+                        DeliveryNo = fields[1],
+                        DeliveryStatus = fields[2],
+                        ShipToCode = fields[3],
+                        ShipToName = fields[4],
+                        ShipToAddr = fields[5]
                     });
                 }
             }
 
-            List<string> strsaveOff = new List<string>();
-            foreach (DeliveryOfflineModel delOff in savelist)
+            List<string> records = new List<string>();
+            foreach (DeliveryOfflineModel delOff in offlineNotes)
             {
                 // Every record whose delivery number matches the current one is marked complete,
                 // whatever its shipment.
                 if (delOff.DeliveryNo == Settings.DeliveryNo)
                     delOff.DeliveryStatus = "COMPLETE";
 
-                strsaveOff.Add(delOff.ShipmentNo + "|" + delOff.DeliveryNo + "|" + delOff.DeliveryStatus + "|" + delOff.ShipToCode + "|" + delOff.ShipToName + "|" + delOff.ShipToAddr);
+                records.Add(delOff.ShipmentNo + "|" + delOff.DeliveryNo + "|" + delOff.DeliveryStatus + "|" + delOff.ShipToCode + "|" + delOff.ShipToName + "|" + delOff.ShipToAddr);
             }
-            string[] str = strsaveOff.ToArray();
 
-            Settings.DeliveryNoteOffline = ConvertStringArrayToString(str);
+            Settings.DeliveryNoteOffline = ConvertStringArrayToString(records.ToArray());
             #endregion
-            MessagingCenter.Send(this, "ConfirmSignature", itemsChecker);
+            MessagingCenter.Send(this, "ConfirmSignature", confirmation);
             await PopupNavigation.Instance.PopAsync(true);
         }
         /// <summary>
