@@ -25,10 +25,10 @@ namespace NORTALIX.Views.Popups
             // The close button stays hidden for 15.5 seconds after the popup appears.
             await WaitAndExecute(15500);
         }
-        protected async Task WaitAndExecute(int milisec)
+        protected async Task WaitAndExecute(int milliseconds)
         {
            
-            await Task.Delay(milisec);
+            await Task.Delay(milliseconds);
             btnFrCloseVideo.IsVisible = true;
         }
         private void webviewNavigated(object sender, WebNavigatedEventArgs e)
@@ -52,10 +52,10 @@ namespace NORTALIX.Views.Popups
 
             // Top and bottom margins are each a quarter of the height, leaving half for the video;
             // at height 800 each margin is 200 and the video gets 400.
-            var heightSize = height / 100 * 25; //controls padding around dialog
-            var value2 = height / 100 * 25; //controls padding around dialog
+            var topMargin = height / 100 * 25; //controls padding around dialog
+            var bottomMargin = height / 100 * 25; //controls padding around dialog
 
-            stackVideo.Margin = new Thickness(0, heightSize, 0, value2);
+            stackVideo.Margin = new Thickness(0, topMargin, 0, bottomMargin);
 
         }
     }
