@@ -33,7 +33,7 @@ namespace NORTALIX.Views
 
         StackLayout stackNotConnect;
 
-        AbsoluteLayout sub = new AbsoluteLayout();
+        AbsoluteLayout splashLayout = new AbsoluteLayout();
 
         public SplashScreen(bool autoLogin)
         {
@@ -62,10 +62,10 @@ namespace NORTALIX.Views
             AbsoluteLayout.SetLayoutBounds(splashImage, new Rectangle(0.5,
             0.5, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 
-            sub.Children.Add(splashImage);
+            splashLayout.Children.Add(splashImage);
 
             BackgroundColor = Color.FromHex("#0077A2");
-            Content = sub;
+            Content = splashLayout;
 
             // Stored but not read by OnAppearing, which signs in automatically whenever stored
             // credentials exist.
@@ -86,9 +86,9 @@ namespace NORTALIX.Views
             if (loginVM.IsNotConnected)
             {
                 // Already shown: its timer is still polling.
-                if (sub.Children.Contains(stackNotConnect))
+                if (splashLayout.Children.Contains(stackNotConnect))
                     return;
-                sub.Children.Add(stackNotConnect);
+                splashLayout.Children.Add(stackNotConnect);
                
                 // Polls every two seconds; returning true keeps the timer alive until the
                 // connection returns.
@@ -100,7 +100,7 @@ namespace NORTALIX.Views
                         // Replaces the whole page with a fresh splash, which re-runs the startup
                         // checks from the start.
                         App.Current.MainPage = new SplashScreen(false);
-                        sub.Children.Remove(stackNotConnect);  
+                        splashLayout.Children.Remove(stackNotConnect);  
                         return false;
                     }
 
@@ -112,9 +112,9 @@ namespace NORTALIX.Views
             {
                 var correctVersion = authorizSvc.GetAppVersion();
 
-                var bversion = DependencyService.Get<IBuildVersion>();
+                var buildVersion = DependencyService.Get<IBuildVersion>();
 
-                var currentVersion = bversion.GetVersionNumber();
+                var currentVersion = buildVersion.GetVersionNumber();
 
                 // Any difference between the server version string and the build version counts as
                 // outdated, whether older or newer.
@@ -128,7 +128,7 @@ namespace NORTALIX.Views
                     {
                         MessagingCenter.Unsubscribe<ConfirmDialog, bool>(App.Current, "IsConfirm");
                     
-                        bversion.CloseApplication();
+                        buildVersion.CloseApplication();
                     });
 
                 } else {
