@@ -22,7 +22,7 @@ namespace NORTALIX.Views.Popups
         /// </summary>
         int sumAddImg = 1;
         int sumRemoveImg = 0;
-        ReturnDeliveryViewModel returnDeliveryConfirmVM;
+        ReturnDeliveryViewModel returnDeliveryVM;
         MediaFile file;
 
         Models.DeliveryNoteModel deliveryNote;
@@ -32,15 +32,15 @@ namespace NORTALIX.Views.Popups
             InitializeComponent();
 
             deliveryNote = DeliveryNote;
-            returnDeliveryConfirmVM = new ReturnDeliveryViewModel(deliveryNote);
+            returnDeliveryVM = new ReturnDeliveryViewModel(deliveryNote);
 
-            foreach (var i in returnDeliveryConfirmVM.DeliveryNote.Items)
+            foreach (var i in returnDeliveryVM.DeliveryNote.Items)
             {
                 // Rows with no unit yet show the localized SelectUnit prompt as the picker title.
-                i.ReturnUnit = i.ReturnUnit == null ? returnDeliveryConfirmVM.Resources["SelectUnit"] : i.ReturnUnit;
+                i.ReturnUnit = i.ReturnUnit == null ? returnDeliveryVM.Resources["SelectUnit"] : i.ReturnUnit;
             }
 
-            this.BindingContext = returnDeliveryConfirmVM;
+            this.BindingContext = returnDeliveryVM;
         }
 
         protected override void OnSizeAllocated(double width, double height)
@@ -93,8 +93,7 @@ namespace NORTALIX.Views.Popups
                 Source = ImageSource.FromStream(() =>
                 {
                     // Runs each time the image loads and opens this thumbnail's own photo.
-                    var stream = photo.GetStream();
-                    return stream;
+                    return photo.GetStream();
                 }),
                 WidthRequest = 69,
                 HeightRequest = 69,
@@ -121,14 +120,14 @@ namespace NORTALIX.Views.Popups
                 CommandParameter = new string[] { deliveryNote.DeliveryNo, file.Path.Split('/').Last() }
             };
 
-            var absoluteLayout = new StackLayout();
+            var thumbnailHolder = new StackLayout();
 
-            removeButton.Clicked += async (s, EventArgs) =>
+            removeButton.Clicked += async (s, args) =>
             {
                 var confirm = (await DisplayAlert("ต้องการลบรูปใช่ไหม", "", "ลบ", "ยกเลิก"));
                 if (confirm)
                 {
-                    absoluteLayout.Children.Remove(stackLayoutImg);
+                    thumbnailHolder.Children.Remove(stackLayoutImg);
 
                     var btn = (Button)s;
                     string[] commParams = (string[])btn.CommandParameter;
@@ -136,9 +135,9 @@ namespace NORTALIX.Views.Popups
                     // FirstOrDefault may give null when nothing matches; the entry is removed by
                     // reference, so the stored record must keep the same DeliveryNo and FileName
                     // as this parameter.
-                    var imgRemove = this.returnDeliveryConfirmVM.DeliveryNote.imageStores.Where(cl => cl.DeliveryNo == commParams[0] && cl.FileName == commParams[1]).FirstOrDefault();
+                    var imgRemove = this.returnDeliveryVM.DeliveryNote.imageStores.Where(cl => cl.DeliveryNo == commParams[0] && cl.FileName == commParams[1]).FirstOrDefault();
 
-                    this.returnDeliveryConfirmVM.DeliveryNote.imageStores.Remove(imgRemove);
+                    this.returnDeliveryVM.DeliveryNote.imageStores.Remove(imgRemove);
 
                     this.sumRemoveImg = this.sumRemoveImg + 1;
 
@@ -154,20 +153,20 @@ namespace NORTALIX.Views.Popups
             
             stackLayoutImg.Children.Add(removeButton);
 
-            absoluteLayout.Children.Add(stackLayoutImg);
+            thumbnailHolder.Children.Add(stackLayoutImg);
             // Inserted just before the camera frame so the take-photo tile always stays last in
             // the wrap layout.
-            this.stackPict.Children.Insert(this.stackPict.Children.IndexOf(this.frameTakePic), absoluteLayout);
+            this.stackPict.Children.Insert(this.stackPict.Children.IndexOf(this.frameTakePic), thumbnailHolder);
 
             // Copies the photo bytes now so the stored record keeps its content.
-            var pickerSource = new System.IO.MemoryStream();
-            using (var photoStream = file.GetStream()) photoStream.CopyTo(pickerSource);
+            var photoCopy = new System.IO.MemoryStream();
+            using (var photoStream = file.GetStream()) photoStream.CopyTo(photoCopy);
 
-            this.returnDeliveryConfirmVM.DeliveryNote.imageStores.Add(new Models.ImageDataModel
+            this.returnDeliveryVM.DeliveryNote.imageStores.Add(new Models.ImageDataModel
             {
                 FileName = file.Path.Split('/').Last(),
                 DeliveryNo = deliveryNote.DeliveryNo,
-                Content = pickerSource.ToArray()
+                Content = photoCopy.ToArray()
             });
 
             this.sumAddImg = this.sumAddImg + 1;
@@ -178,7 +177,7 @@ namespace NORTALIX.Views.Popups
             var picker = (Picker)sender;
             // Takes the second field of the selected item's text, split on ',', '[' and ']'.
             var selectedUnit = picker.SelectedItem.ToString().Split(new char[] { ',', '[', ']' })[1];
-            foreach(var i in returnDeliveryConfirmVM.DeliveryNote.Items)
+            foreach(var i in returnDeliveryVM.DeliveryNote.Items)
             {
                 // The picker's AutomationId is bound to DeliveryItem, which ties the picker to its
                 // row.
@@ -192,11 +191,11 @@ namespace NORTALIX.Views.Popups
 
         private async void btnOk_Clicked(object sender, EventArgs e)
         {
-            deliveryNote = returnDeliveryConfirmVM.DeliveryNote;
+            deliveryNote = returnDeliveryVM.DeliveryNote;
             deliveryNote.ReturnRemark = txtItemRemark.Text;
 
-            string warningDesc = returnDeliveryConfirmVM.Resources["Return"] + " DN: " + deliveryNote.DeliveryNo;
-            foreach (var i in returnDeliveryConfirmVM.DeliveryNote.Items)
+            string warningDesc = returnDeliveryVM.Resources["Return"] + " DN: " + deliveryNote.DeliveryNo;
+            foreach (var i in returnDeliveryVM.DeliveryNote.Items)
             {
                 i.IsWarning = false;
                 // A row is flagged when it is ticked with a quantity of zero or less, or unticked
@@ -207,20 +206,20 @@ namespace NORTALIX.Views.Popups
                 }
             }
 
-            if(returnDeliveryConfirmVM.DeliveryNote.Items.Where(i => i.IsReturnItem == true).Count() == 0)
+            if(returnDeliveryVM.DeliveryNote.Items.Where(i => i.IsReturnItem == true).Count() == 0)
             {
                 Device.BeginInvokeOnMainThread(async () =>
                 {
-                    await PopupNavigation.Instance.PushAsync(new ConfirmDialog("IsWarning", returnDeliveryConfirmVM.Resources["MsgNoneSelect"], "ALERT"), true);
+                    await PopupNavigation.Instance.PushAsync(new ConfirmDialog("IsWarning", returnDeliveryVM.Resources["MsgNoneSelect"], "ALERT"), true);
                 });
                 return;
             }
 
-            if(returnDeliveryConfirmVM.DeliveryNote.Items.Where(i => i.IsWarning == true).Count() > 0)
+            if(returnDeliveryVM.DeliveryNote.Items.Where(i => i.IsWarning == true).Count() > 0)
             {
                 Device.BeginInvokeOnMainThread(async () =>
                 {
-                    await PopupNavigation.Instance.PushAsync(new AlertMessage(returnDeliveryConfirmVM.Resources["MsgFieldRequired"], "AlertWarning", warningDesc), true);
+                    await PopupNavigation.Instance.PushAsync(new AlertMessage(returnDeliveryVM.Resources["MsgFieldRequired"], "AlertWarning", warningDesc), true);
                 });
                 return;
             }
@@ -242,7 +241,7 @@ namespace NORTALIX.Views.Popups
                 {
                     Device.BeginInvokeOnMainThread(async () =>
                     {
-                        await PopupNavigation.Instance.PushAsync(new AlertMessage(returnDeliveryConfirmVM.Resources["MsgUnableSave"], "AlertError", warningDesc), true);
+                        await PopupNavigation.Instance.PushAsync(new AlertMessage(returnDeliveryVM.Resources["MsgUnableSave"], "AlertError", warningDesc), true);
                     });
                     return;
                 }
@@ -251,7 +250,7 @@ namespace NORTALIX.Views.Popups
             {
                 Device.BeginInvokeOnMainThread(async () =>
                 {
-                    await PopupNavigation.Instance.PushAsync(new AlertMessage(returnDeliveryConfirmVM.Resources["MsgTackPhoto"], "AlertPic", warningDesc), true);
+                    await PopupNavigation.Instance.PushAsync(new AlertMessage(returnDeliveryVM.Resources["MsgTackPhoto"], "AlertPic", warningDesc), true);
                 });
             }
 
