@@ -145,7 +145,7 @@ namespace NORTALIX.Views
                 var stckDeleteOutlineTap = new TapGestureRecognizer();
                 // Deleting asks for confirmation and removes the tile from its layout and its
                 // bytes from the image store.
-                stckDeleteOutlineTap.Tapped += async (s, EventArgs) => 
+                stckDeleteOutlineTap.Tapped += async (s, args) => 
                 {
                     var confirm = await DisplayAlert(takePicturesVM.Resources["DeletePicture"], "", takePicturesVM.Resources["Delete"], takePicturesVM.Resources["Cancle"]);
                     if (confirm)
@@ -177,7 +177,7 @@ namespace NORTALIX.Views
         async void btnSignature_Tapped(object sender, EventArgs e)
         {
             await PopupNavigation.Instance.PushAsync(new DriverSignature(), true);
-            MessagingCenter.Subscribe<DriverSignature, ImageDataModel>((App)Application.Current, "IsConfirm", (senderX, arg) =>
+            MessagingCenter.Subscribe<DriverSignature, ImageDataModel>(Application.Current, "IsConfirm", (senderX, arg) =>
             {
                 // A null result adds nothing; a signature is shown in place of its label and
                 // stored alongside the photos.
@@ -191,7 +191,7 @@ namespace NORTALIX.Views
                     lblSig.IsVisible = false;
                 }
 
-                MessagingCenter.Unsubscribe<DriverSignature, ImageDataModel>((App)Application.Current, "IsConfirm");
+                MessagingCenter.Unsubscribe<DriverSignature, ImageDataModel>(Application.Current, "IsConfirm");
             });
         }
 
@@ -202,14 +202,14 @@ namespace NORTALIX.Views
         async void btnCancle_Clicked(object sender, EventArgs e)
         {
             await PopupNavigation.Instance.PushAsync(new ConfirmDialog(takePicturesVM.Resources["CancelExitOrigin"], takePicturesVM.Resources["CancelExitOrigin"], "CONFIRM"), true);
-            MessagingCenter.Subscribe<ConfirmDialog, bool>((App)Application.Current, "IsConfirm", (senderX, arg) =>
+            MessagingCenter.Subscribe<ConfirmDialog, bool>(Application.Current, "IsConfirm", (senderX, arg) =>
             {
                 if (arg)
                 {
                    Application.Current.MainPage = new NavigationPage(new DriverHome());
                 }
 
-                MessagingCenter.Unsubscribe<ConfirmDialog, bool>((App)Application.Current, "IsConfirm");
+                MessagingCenter.Unsubscribe<ConfirmDialog, bool>(Application.Current, "IsConfirm");
             });
         }
         /// <summary>
@@ -218,7 +218,7 @@ namespace NORTALIX.Views
         /// </summary>
         async void btnConfirm_Clicked(object sender, EventArgs e)
         {
-            MessagingCenter.Subscribe<ConfirmDialog, bool>((App)Application.Current, "IsConfirm", (senderX, arg) =>
+            MessagingCenter.Subscribe<ConfirmDialog, bool>(Application.Current, "IsConfirm", (senderX, arg) =>
             {
                 if (arg)
                 {
@@ -241,7 +241,7 @@ namespace NORTALIX.Views
 
                 // Unsubscribing after the first result stops a later "IsConfirm" from another
                 // dialog from checking out again.
-                MessagingCenter.Unsubscribe<ConfirmDialog, bool>((App)Application.Current, "IsConfirm");
+                MessagingCenter.Unsubscribe<ConfirmDialog, bool>(Application.Current, "IsConfirm");
             });
             await PopupNavigation.Instance.PushAsync(new ConfirmDialog(takePicturesVM.Resources["ConfirmTakePicture"], takePicturesVM.Resources["ConfirmTakePicture"], "CONFIRM"), true);
         }
