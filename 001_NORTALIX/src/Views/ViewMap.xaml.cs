@@ -54,8 +54,8 @@ namespace NORTALIX.Views
             {
                 LaunchMode = BrowserLaunchMode.SystemPreferred,
                 TitleMode = BrowserTitleMode.Show,
-                PreferredToolbarColor = (System.Drawing.Color?)Color.LightBlue,
-                PreferredControlColor = (System.Drawing.Color?)Color.Violet
+                PreferredToolbarColor = Color.LightBlue,
+                PreferredControlColor = Color.Violet
             });
         }
     }
