@@ -143,7 +143,6 @@ namespace NORTALIX.Views
                         Settings.SafetyCheckDate = DateTime.Now.ToString("yyyyMMdd");
                         if (safetySvc.SaveTruckCheckList(saveCheckList))
                         {
-                            var culture = new CultureInfo("en-US");
                             var shipmentSvc = new ShipmentService();
                             var resultUpdateStatus = await shipmentSvc.UpdateStatus(driverShipment.ShipmentNo, "CONFIRM", driverShipment.DeliveryNotes, "");
                             await PopupNavigation.Instance.PopAsync();
