@@ -19,11 +19,11 @@ namespace NORTALIX.Views
         /// <summary>
         /// Initializes a new instance of the <see cref="ViewEShipment"/> class.
         /// </summary>
-        /// <param name="MShipment">DriverShipmentModel.</param>
-        public ViewEShipment(DriverShipmentModel MShipment)
+        /// <param name="shipment">DriverShipmentModel.</param>
+        public ViewEShipment(DriverShipmentModel shipment)
         {
             this.InitializeComponent();
-            this.viewEShipmentVM = new ViewEShipmentViewModel(MShipment);
+            this.viewEShipmentVM = new ViewEShipmentViewModel(shipment);
             // The shipment number from the view model is the id query value, so the page shown
             // depends only on that number.
             this.eShipmentLink =  Settings.BaseURL + "EShipmentEN.html?id=" + this.viewEShipmentVM.ShipmentNo;
