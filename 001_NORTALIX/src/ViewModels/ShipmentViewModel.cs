@@ -65,7 +65,7 @@ namespace NORTALIX.ViewModels
             ViewEShipmentCommand = new Command<string>(ViewEShipmentCommandFunc);
 
             _onhandShipments = shipments.ToList();
-            _onhandShipments.ForEach(avg);
+            _onhandShipments.ForEach(FillDisplayTotals);
             // The active shipment is the earliest accepted one whose status is not in
             // App.EXCEPT_STATUS; it is null when every shipment is excluded.
             _activeShipment = _onhandShipments.Where(s => !App.EXCEPT_STATUS.Contains(s.ShipmentStatus)).OrderBy(o => o.AcceptedDate).FirstOrDefault();
@@ -147,7 +147,7 @@ namespace NORTALIX.ViewModels
                     // the reload is abandoned.
                     sm.StatusDescription = Resources[sm.ShipmentStatus];
                 });
-                _onhandShipments.ForEach(avg);
+                _onhandShipments.ForEach(FillDisplayTotals);
 
                 _activeShipment = _onhandShipments.Where(s => !App.EXCEPT_STATUS.Contains(s.ShipmentStatus)).OrderBy(o => o.AcceptedDate).FirstOrDefault();
                 _queueShipments = _onhandShipments.Where(s => s.ShipmentStatus != "COMPLETE" && s.ShipmentNo != _activeShipment?.ShipmentNo)?.ToList();
@@ -173,7 +173,7 @@ namespace NORTALIX.ViewModels
         /// Fills display totals from the delivery notes, reusing fields: WeightUnit holds the note
         /// count, TotalWeight the distinct shipping codes, TotalVolume the distinct ship-to codes.
         /// </summary>
-        private void avg(DriverShipmentModel sm)
+        private void FillDisplayTotals(DriverShipmentModel sm)
         {
             sm.StatusDescription = Resources[sm.ShipmentStatus];
 
