@@ -66,51 +66,51 @@ namespace NORTALIX.ViewModels
             CheckInSmartQCommand = new Command<string>(CheckInSmartQ);
             
             _onhandShipments = SmartQshipment.ToList();
-            _onhandShipments.ForEach(awb);
+            _onhandShipments.ForEach(FillDisplayTotals);
             
             var Checkin = new List<DriverShipmentModel>();
             var Onhand = new List<DriverShipmentModel>();
-            foreach (var x in _onhandShipments)
+            foreach (var original in _onhandShipments)
             {
                 // Only shipments whose first note has a channel or truck type are listed.
-                if (x.DeliveryNotes.FirstOrDefault()?.ChannelId != null || x.DeliveryNotes.FirstOrDefault()?.TruckTypeId != null)
+                if (original.DeliveryNotes.FirstOrDefault()?.ChannelId != null || original.DeliveryNotes.FirstOrDefault()?.TruckTypeId != null)
                 {
                     // A copy is built so that one shipment can appear in both lists, each with its
                     // own subset of delivery notes.
                     DriverShipmentModel ship = new DriverShipmentModel();
-                    var ck = new List<DeliveryNoteModel>();
-                    var on = new List<DeliveryNoteModel>();
-                    ship.ShipmentNo = x.ShipmentNo;
-                    ship.ShippingCode = x.ShippingCode;
-                    ship.ShippingName = x.ShippingName;
-                    ship.CarrierCode = x.CarrierCode;
-                    ship.CarrierName = x.CarrierName;
-                    ship.TruckLicense = x.TruckLicense;
-                    ship.DriverLicense = x.DriverLicense;
-                    ship.StatusDescription = x.StatusDescription;
-                    ship.TotalQuantity = x.TotalQuantity;
-                    ship.QuantityUnit = x.QuantityUnit;
-                    ship.TmsMemo = x.TmsMemo;
+                    var onhandNotes = new List<DeliveryNoteModel>();
+                    var checkinNotes = new List<DeliveryNoteModel>();
+                    ship.ShipmentNo = original.ShipmentNo;
+                    ship.ShippingCode = original.ShippingCode;
+                    ship.ShippingName = original.ShippingName;
+                    ship.CarrierCode = original.CarrierCode;
+                    ship.CarrierName = original.CarrierName;
+                    ship.TruckLicense = original.TruckLicense;
+                    ship.DriverLicense = original.DriverLicense;
+                    ship.StatusDescription = original.StatusDescription;
+                    ship.TotalQuantity = original.TotalQuantity;
+                    ship.QuantityUnit = original.QuantityUnit;
+                    ship.TmsMemo = original.TmsMemo;
                     //จัด data sort by deliveryNote เพื่อ single channel
 
-                    ck = x.DeliveryNotes.Where(dn => dn.IsSmartQ == 0).ToList();
-                    on = x.DeliveryNotes.Where(dn => dn.IsSmartQ == 1).ToList();
+                    onhandNotes = original.DeliveryNotes.Where(dn => dn.IsSmartQ == 0).ToList();
+                    checkinNotes = original.DeliveryNotes.Where(dn => dn.IsSmartQ == 1).ToList();
                     
                     // Notes with IsSmartQ 0 go to the on-hand copy, notes with IsSmartQ 1 stay on
                     // the original, which is changed in place and listed as checked in.
-                    if (ck.Count() > 0)
+                    if (onhandNotes.Count() > 0)
                     {
-                        ship.DeliveryNotes = ck;
+                        ship.DeliveryNotes = onhandNotes;
                         // The list title becomes the channel name of the first note in that
                         // subset.
-                        ship.ShippingName = ck.FirstOrDefault().ChannelName;
+                        ship.ShippingName = onhandNotes.FirstOrDefault().ChannelName;
                         Onhand.Add(ship);
                     }
-                    if (on.Count() > 0)
+                    if (checkinNotes.Count() > 0)
                     {
-                        x.DeliveryNotes = on;
-                        x.ShippingName = on.FirstOrDefault().ChannelName;
-                        Checkin.Add(x);
+                        original.DeliveryNotes = checkinNotes;
+                        original.ShippingName = checkinNotes.FirstOrDefault().ChannelName;
+                        Checkin.Add(original);
                     }
 
                 }
@@ -258,7 +258,7 @@ namespace NORTALIX.ViewModels
         /// Fills status text and totals for display; the item-quantity sum is overwritten at once
         /// by the weight in thousands, e.g. 3000 + 2000 gives 5.
         /// </summary>
-        private void awb(DriverShipmentModel sm)
+        private void FillDisplayTotals(DriverShipmentModel sm)
         {
             sm.StatusDescription = Resources[sm.ShipmentStatus];
             sm.TotalQuantity = sm.DeliveryNotes.Sum(w => w.Items.Sum(wit => wit.UnitQuantity));
