@@ -197,7 +197,6 @@ namespace NORTALIX.ViewModels
         private async void cancleBooking(DriverShipmentModel shipment)
         {
             await PopupNavigation.Instance.PopAsync(animate: true);
-            var CheckSelected = "";
 
             
             try
@@ -208,8 +207,7 @@ namespace NORTALIX.ViewModels
 
                 MessagingCenter.Subscribe<SelectSmartQ, string>((App)Xamarin.Forms.Application.Current, "IsConfirm", (senderX, arg) =>
                 {
-                    CheckSelected = arg;
-                    if (CheckSelected == "Yes")
+                    if (arg == "Yes")
                     {
                         deleteSmartQueue(shipment.ShipmentNo, shipment.DeliveryNotes[0].ChannelId, shipment.DeliveryNotes[0].ReservedNo);
                     }
