@@ -62,17 +62,17 @@ namespace NORTALIX
             saveSignatureDelegate = saveSignature;
             // Remove any caching objects.
             DependencyService.Get<ICookiesManager>().Clear();
-            var isConnected = Connectivity.NetworkAccess;
+            var networkAccess = Connectivity.NetworkAccess;
             Connectivity.ConnectivityChanged += Connectivity_ConnectivityChanged;
             // A WiFi profile counts as online even when NetworkAccess is not Internet.
             if (Connectivity.ConnectionProfiles.Contains(ConnectionProfile.WiFi) ||
-                isConnected == NetworkAccess.Internet)
+                networkAccess == NetworkAccess.Internet)
             {
                 if(Settings.DeliveryNo != "")
                 {
                     var shipmentService = new ShipmentService();
-                    var file = new ImageStoreService();
-                    var objectDList = new List<DeliveryOfflineModel>();
+                    var imageStoreService = new ImageStoreService();
+                    var offlineDeliveries = new List<DeliveryOfflineModel>();
                     // Records are separated by '^' and fields by '|'. For example,
                     // "S1|D1|ASSIGNED|C1|Name|Addr^" gives one model, and the empty piece after
                     // the trailing '^' is skipped.
@@ -85,7 +85,7 @@ namespace NORTALIX
                             // read.
                             string[] OfflineDelValueSplit = OfflineDelDataArray[i].Split(new char[] { '|' });
 
-                            objectDList.Add(new DeliveryOfflineModel
+                            offlineDeliveries.Add(new DeliveryOfflineModel
                             {
                                 ShipmentNo = OfflineDelValueSplit[0],
                                 DeliveryNo = OfflineDelValueSplit[1],
@@ -104,11 +104,11 @@ namespace NORTALIX
                     {
                         try
                         {
-                            foreach (var dn in objectDList.Where(od => od.DeliveryStatus == "COMPLETE"))
+                            foreach (var dn in offlineDeliveries.Where(od => od.DeliveryStatus == "COMPLETE"))
                             {
                                 var imageStore = new ImageStoreModel { ShipmentNo = dn.ShipmentNo, LocationCode = dn.ShipToCode };
                                 imageStore.ImageList.Add(new ImageDataModel { IsSign = true, ImageType = "SIG", ContentType = "image/png", FileName = "OfflineSign.png", ImageBytes = File.ReadAllBytes(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyPictures), "OfflineSign.png")) });
-                                if (!(await file.ConfirmDestination(imageStore)).Success ||
+                                if (!(await imageStoreService.ConfirmDestination(imageStore)).Success ||
                                     !(await shipmentService.UpdateStatus(dn.ShipmentNo, "COMPLETE", new List<DeliveryNoteModel> { new DeliveryNoteModel { DeliveryNo = dn.DeliveryNo } }, "")).Success)
                                 {
                                     return;
