@@ -137,8 +137,6 @@ namespace NORTALIX
 
         private void Connectivity_ConnectivityChanged(object sender, ConnectivityChangedEventArgs e)
         {
-            var access = e.NetworkAccess;
-            var profiles = e.ConnectionProfiles;
         }
 
         protected override void OnStart()
@@ -222,8 +220,7 @@ namespace NORTALIX
         /// </summary>
         public static Task<bool> SaveSignature(Stream bitmap, string filename)
         {
-            var t = (App)Current;
-            return t.saveSignatureDelegate(bitmap, filename);
+            return ((App)Current).saveSignatureDelegate(bitmap, filename);
         }
 
         /// <summary>
@@ -234,11 +231,8 @@ namespace NORTALIX
             try
             {
                 
-                var localAppData = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-                var data = Environment.GetFolderPath(Environment.SpecialFolder.LocalizedResources);
                 var picture = Environment.GetFolderPath(Environment.SpecialFolder.CommonPictures);
-                Stream streamIn = new FileStream(System.IO.Path.Combine(picture, filename), FileMode.Open, FileAccess.Read);
-                return streamIn;
+                return new FileStream(System.IO.Path.Combine(picture, filename), FileMode.Open, FileAccess.Read);
             }
             catch (Exception e)
             {
