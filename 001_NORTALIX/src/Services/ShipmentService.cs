@@ -49,8 +49,7 @@ namespace NORTALIX.Services
         /// </summary>
         public async Task<ResponseModel> UpdateStatus(string ShipmentNo, string Status, string RejectReason)
         {
-            List<DeliveryNoteModel> tempDelivery = new List<DeliveryNoteModel>();
-            return await UpdateStatus(ShipmentNo, Status, tempDelivery, RejectReason);
+            return await UpdateStatus(ShipmentNo, Status, new List<DeliveryNoteModel>(), RejectReason);
         }
         /// <summary>
         /// Posts a shipment carrying only its number, status, notes and reject reason. On an
