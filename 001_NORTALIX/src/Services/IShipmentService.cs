@@ -18,9 +18,9 @@ namespace NORTALIX.Services
         /// </summary>
         Task<ResponseModel> UpdateStatus(string ShipmentNo, string Status, List<DeliveryNoteModel> DeliveryNotes, string RejectReason);
 
-        Task<ResponseModel> ReAcceptDriver(DriverShipmentModel ShipmentNo);
+        Task<ResponseModel> ReAcceptDriver(DriverShipmentModel Shipment);
 
-        bool UpdateRetureProduct(DriverShipmentModel driverShipment);
+        bool UpdateReturnProduct(DriverShipmentModel driverShipment);
 
         TruckGPSDataModel GetLatLngTruckAPI(string truckLicense);
 
@@ -38,7 +38,7 @@ namespace NORTALIX.Services
         /// Cancels by reserved number and returns a string result rather than a bool.
         /// </summary>
         string DeleteSmartQ(string reservedNo);
-        SMQBookingModel GetSmartQDetail(string ShipmentNo, string ChannalID);
+        SMQBookingModel GetSmartQDetail(string ShipmentNo, string ChannelId);
 
         IEnumerable<DriverShipmentModel> GetCDASQ(string DriverLicense);
         bool InsertCDASBooking(CDASBookingModel cdasBooking);

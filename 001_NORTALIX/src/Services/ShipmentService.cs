@@ -112,7 +112,7 @@ namespace NORTALIX.Services
         /// <summary>
         /// True only for a success status with a body of true. Failures are logged and give false.
         /// </summary>
-        public bool UpdateRetureProduct(DriverShipmentModel driverShipment)
+        public bool UpdateReturnProduct(DriverShipmentModel driverShipment)
         {
             bool result = false;
             try
@@ -313,10 +313,10 @@ namespace NORTALIX.Services
         /// <summary>
         /// Returns an empty model on failure. The "shipment|channel" key is sent without encoding.
         /// </summary>
-        public SMQBookingModel GetSmartQDetail(string ShipmentNo, string ChannalID)
+        public SMQBookingModel GetSmartQDetail(string ShipmentNo, string ChannelId)
         {
             SMQBookingModel Response = new SMQBookingModel();
-            var param = ShipmentNo + "|" + ChannalID;
+            var param = ShipmentNo + "|" + ChannelId;
 
             // This clears the Accept headers on the shared client, so every later request on that
             // client goes out without them until they are added again.
