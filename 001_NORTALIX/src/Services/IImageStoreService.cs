@@ -9,6 +9,6 @@ namespace NORTALIX.Services
     public interface IImageStoreService
     {
         Task<ResponseModel> CheckOutOrigin(ImageStoreModel ImageStore);
-        Task<ResponseModel> ConfirmDestination(ImageStoreModel CheckedPoint);
+        Task<ResponseModel> ConfirmDestination(ImageStoreModel ImageStore);
     }
 }
