@@ -43,21 +43,21 @@ namespace NORTALIX.Services
         /// </summary>
         public bool SaveTruckCheckList(SaveCheckListModel model)
         {
-            bool response = false;
+            bool result = false;
             try
             {
                 var content = new StringContent(JsonConvert.SerializeObject(model), Encoding.UTF8, "application/json");
                 var httpResponse = client.PostAsync("Safety/InsertCheckList", content).Result;
                 if (httpResponse.IsSuccessStatusCode)
                 {
-                    response = JsonConvert.DeserializeObject<bool>(httpResponse.Content.ReadAsStringAsync().Result);
+                    result = JsonConvert.DeserializeObject<bool>(httpResponse.Content.ReadAsStringAsync().Result);
                 }
             }
             catch (Exception e)
             {
                 Console.WriteLine(e.Message);
             }
-            return response;
+            return result;
         }
     }
 }

@@ -260,7 +260,7 @@ namespace NORTALIX.Services
         /// </summary>
         public bool DeleteSMQBooking(string ShipmentNo, string ChannelId)
         {
-            bool response = false;
+            bool result = false;
             SMQBookingModel cancelSMQ = new SMQBookingModel();
             cancelSMQ.ShipmentNo = ShipmentNo;
             cancelSMQ.ChannelId = ChannelId;
@@ -273,18 +273,18 @@ namespace NORTALIX.Services
 
                 if (httpResponse.IsSuccessStatusCode)
                 {
-                    response = JsonConvert.DeserializeObject<bool>(httpResponse.Content.ReadAsStringAsync().Result);
+                    result = JsonConvert.DeserializeObject<bool>(httpResponse.Content.ReadAsStringAsync().Result);
                 }
                 else
                 {
-                    response = false;
+                    result = false;
                 }
             }
             catch (Exception)
             {
-                response = false;
+                result = false;
             }
-            return response;
+            return result;
         }
 
         /// <summary>
@@ -315,7 +315,7 @@ namespace NORTALIX.Services
         /// </summary>
         public SMQBookingModel GetSmartQDetail(string ShipmentNo, string ChannelId)
         {
-            SMQBookingModel Response = new SMQBookingModel();
+            SMQBookingModel result = new SMQBookingModel();
             var param = ShipmentNo + "|" + ChannelId;
 
             // This clears the Accept headers on the shared client, so every later request on that
@@ -328,14 +328,14 @@ namespace NORTALIX.Services
                                                                 HttpCompletionOption.ResponseHeadersRead).Result;
                 if (response.IsSuccessStatusCode)
                 {
-                    Response = JsonConvert.DeserializeObject<SMQBookingModel>(response.Content.ReadAsStringAsync().Result);
+                    result = JsonConvert.DeserializeObject<SMQBookingModel>(response.Content.ReadAsStringAsync().Result);
                 }
             }
             catch (Exception e)
             {
                 Console.WriteLine(e.Message);
             }
-            return Response;
+            return result;
         }
 
         /// <summary>
@@ -401,7 +401,7 @@ namespace NORTALIX.Services
         /// </summary>
         public bool DeleteCDASBooking(string ShipmentNo, string plantNo)
         {
-            bool response = false;
+            bool result = false;
             CDASBookingModel delCDASBooking = new CDASBookingModel();
             delCDASBooking.ShipmentNo = ShipmentNo;
             delCDASBooking.PlantNo = plantNo;
@@ -414,18 +414,18 @@ namespace NORTALIX.Services
 
                 if (httpResponse.IsSuccessStatusCode)
                 {
-                    response = JsonConvert.DeserializeObject<bool>(httpResponse.Content.ReadAsStringAsync().Result);
+                    result = JsonConvert.DeserializeObject<bool>(httpResponse.Content.ReadAsStringAsync().Result);
                 }
                 else
                 {
-                    response = false;
+                    result = false;
                 }
             }
             catch (Exception)
             {
-                response = false;
+                result = false;
             }
-            return response;
+            return result;
         }
     }
 }
