@@ -90,7 +90,7 @@ namespace NORTALIX
         }
         public static int SetLocationChange
         {
-            get => AppSettings.GetValueOrDefault(nameof(SetLocationChange), Convert.ToInt32(0));
+            get => AppSettings.GetValueOrDefault(nameof(SetLocationChange), 0);
             set => AppSettings.AddOrUpdateValue(nameof(SetLocationChange), value);
         }
         public static bool IsDriverReject
