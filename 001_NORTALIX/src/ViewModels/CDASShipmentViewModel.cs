@@ -102,10 +102,10 @@ namespace NORTALIX.ViewModels
         private void CheckInCDAS(string ShipmentNo)
         {
             var currentShipment = OnHandShipments.Find(s => s.ShipmentNo == ShipmentNo);
-            MessagingCenter.Unsubscribe<SelectPointPopup, DriverShipmentModel>((App)Application.Current, "SelectedPointCDA");
-            MessagingCenter.Subscribe<SelectPointPopup, DriverShipmentModel>((App)Application.Current, "SelectedPointCDA", (senderX, arg) =>
+            MessagingCenter.Unsubscribe<SelectPointPopup, DriverShipmentModel>(Application.Current, "SelectedPointCDA");
+            MessagingCenter.Subscribe<SelectPointPopup, DriverShipmentModel>(Application.Current, "SelectedPointCDA", (senderX, arg) =>
             {
-                MessagingCenter.Unsubscribe<SelectPointPopup, DriverShipmentModel>((App)Application.Current, "SelectedPointCDA");
+                MessagingCenter.Unsubscribe<SelectPointPopup, DriverShipmentModel>(Application.Current, "SelectedPointCDA");
                 checkinBooking(arg);
             });
             PopupNavigation.Instance.PushAsync(new SelectPointPopup(currentShipment, "CDA"));
@@ -138,10 +138,10 @@ namespace NORTALIX.ViewModels
         private void CancleQueue(string ShipmentNo)
         {
             string plantNo = PlantOf(CheckInShipments.Find(s => s.ShipmentNo == ShipmentNo));
-            MessagingCenter.Unsubscribe<ConfirmDeleteQueue, string>((App)Application.Current, "IsConfirm");
-            MessagingCenter.Subscribe<ConfirmDeleteQueue, string>((App)Application.Current, "IsConfirm", (senderX, arg) =>
+            MessagingCenter.Unsubscribe<ConfirmDeleteQueue, string>(Application.Current, "IsConfirm");
+            MessagingCenter.Subscribe<ConfirmDeleteQueue, string>(Application.Current, "IsConfirm", (senderX, arg) =>
             {
-                MessagingCenter.Unsubscribe<ConfirmDeleteQueue, string>((App)Application.Current, "IsConfirm");
+                MessagingCenter.Unsubscribe<ConfirmDeleteQueue, string>(Application.Current, "IsConfirm");
                 if (arg == "Yes")
                 {
                     deleteQueue(ShipmentNo, plantNo);

@@ -140,7 +140,7 @@ namespace NORTALIX.Views
             {
                 var reason = (BaseModel)pckSelectCause.SelectedItem;
                 await PopupNavigation.Instance.PushAsync(new ConfirmDialog(abnormalityVM.Resources["ConfirmSend"], abnormalityVM.Resources["MsgSendAbnormolity"], "CONFIRM"), true);
-                MessagingCenter.Subscribe(Application.Current as App, "IsConfirm", (ConfirmDialog sender, bool arg) =>
+                MessagingCenter.Subscribe(Application.Current, "IsConfirm", (ConfirmDialog sender, bool arg) =>
                 {
                     if (arg)
                     {
@@ -160,7 +160,7 @@ namespace NORTALIX.Views
                             await PopupNavigation.Instance.PopAsync(true);
                         });
                     }
-                    MessagingCenter.Unsubscribe<ConfirmDialog, bool>(Application.Current as App, "IsConfirm");
+                    MessagingCenter.Unsubscribe<ConfirmDialog, bool>(Application.Current, "IsConfirm");
                 }, null);
             }
             else

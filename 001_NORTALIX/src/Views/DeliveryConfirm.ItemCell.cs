@@ -87,7 +87,8 @@ namespace NORTALIX.Views
             }
         }
         /// <summary>
-        /// One row of a delivery note's item list (CreateDeliveryCell): the row DeliveryCellTemplates.ItemCellTemplate builds.
+        /// One row of a delivery note's item list (CreateDeliveryCell): the row
+        /// DeliveryCellTemplates.ItemCellTemplate builds.
         /// </summary>
         private object CreateItemCell()
         {

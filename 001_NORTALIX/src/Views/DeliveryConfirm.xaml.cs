@@ -128,8 +128,8 @@ namespace NORTALIX.Views
 
                 // The signature popup reports back through the "Signature" message; the handler
                 // reads the captured bytes from the view model and moves to the signature tab.
-                MessagingCenter.Unsubscribe<NORTALIX.Views.Popups.SignaturePhoto, string>((App)Application.Current, "Signature");
-                MessagingCenter.Subscribe<NORTALIX.Views.Popups.SignaturePhoto, string>((App)Application.Current, "Signature", (senderX, arg) =>
+                MessagingCenter.Unsubscribe<NORTALIX.Views.Popups.SignaturePhoto, string>(Application.Current, "Signature");
+                MessagingCenter.Subscribe<NORTALIX.Views.Popups.SignaturePhoto, string>(Application.Current, "Signature", (senderX, arg) =>
                 {
                     sigIsActive = true;
                     sigByte = deliveryConfirmVM.Signature;
@@ -170,10 +170,10 @@ namespace NORTALIX.Views
                 // The quantity step is marked done only when the OTP result message arrives, not
                 // when the popup is pushed. Each click replaces the subscription of an earlier
                 // click (or an earlier delivery page), and the handler drops it once it has run.
-                MessagingCenter.Unsubscribe<WaitingIndicator>((App)Application.Current, App.OTPResultVerificationNotification);
-                MessagingCenter.Subscribe<WaitingIndicator>((App)Application.Current, App.OTPResultVerificationNotification, (senderX) =>
+                MessagingCenter.Unsubscribe<WaitingIndicator>(Application.Current, App.OTPResultVerificationNotification);
+                MessagingCenter.Subscribe<WaitingIndicator>(Application.Current, App.OTPResultVerificationNotification, (senderX) =>
                 {
-                    MessagingCenter.Unsubscribe<WaitingIndicator>((App)Application.Current, App.OTPResultVerificationNotification);
+                    MessagingCenter.Unsubscribe<WaitingIndicator>(Application.Current, App.OTPResultVerificationNotification);
                     qtyIsActive = true;
                     CurrentPage = Children[1];
                     Children[0].Icon = "tab_qty_check.png";
@@ -335,7 +335,7 @@ namespace NORTALIX.Views
                         await PopupNavigation.Instance.PushAsync(new ConfirmDialog(deliveryConfirmVM.Resources["Complete"], deliveryConfirmVM.Resources["DeliveryCompleted"], "COMPLETE"), true);
                         // The handler unsubscribes itself after the first confirm so JobComplete
                         // is incremented once per completion, not once per dialog shown.
-                        MessagingCenter.Subscribe<ConfirmDialog, bool>((App)Application.Current, "IsConfirm", (senderX, arg) =>
+                        MessagingCenter.Subscribe<ConfirmDialog, bool>(Application.Current, "IsConfirm", (senderX, arg) =>
                         {
                             var currentUser = (UserLoginModel)App.GetApplicationProperty(App.UserInfo);
                             // The job counter is read from, changed on and written back to the
@@ -347,7 +347,7 @@ namespace NORTALIX.Views
                             {
                                 Application.Current.MainPage = new NavigationPage(new DriverHome());
                             });
-                            MessagingCenter.Unsubscribe<ConfirmDialog, bool>((App)Application.Current, "IsConfirm");
+                            MessagingCenter.Unsubscribe<ConfirmDialog, bool>(Application.Current, "IsConfirm");
                         });
                     }
                     else

@@ -203,7 +203,7 @@ namespace NORTALIX.Views
                             // The subscription is made after the dialog is pushed. It removes
                             // itself after the first reply, so each dialog answer is handled once
                             // and later "IsConfirm" messages do not reach this handler.
-                            MessagingCenter.Subscribe<ConfirmDialog, bool>((App)Application.Current, "IsConfirm", (senderX, arg) =>
+                            MessagingCenter.Subscribe<ConfirmDialog, bool>(Application.Current, "IsConfirm", (senderX, arg) =>
                             {
                                 if (arg == true)
                                 {
@@ -214,7 +214,7 @@ namespace NORTALIX.Views
                                     pictureCount = imgStore.ImageList.Where(im => im.ImageType == "PIC").Count();
                                 }
 
-                                MessagingCenter.Unsubscribe<ConfirmDialog, bool>((App)Application.Current, "IsConfirm");
+                                MessagingCenter.Unsubscribe<ConfirmDialog, bool>(Application.Current, "IsConfirm");
                             });
                         };
                         sLabelAndImage.Children.Add(imageProduct);
@@ -271,7 +271,7 @@ namespace NORTALIX.Views
 
             // The subscription is made after the popup is shown and removed after the first
             // message, whether the driver signed or not.
-            MessagingCenter.Subscribe<DriverSignature, ImageDataModel>((App)Application.Current, "IsConfirm", (senderX, arg) =>
+            MessagingCenter.Subscribe<DriverSignature, ImageDataModel>(Application.Current, "IsConfirm", (senderX, arg) =>
             {
                 if (arg?.IsSign == true)
                 {
@@ -302,7 +302,7 @@ namespace NORTALIX.Views
 
                 }
 
-                MessagingCenter.Unsubscribe<DriverSignature, ImageDataModel>((App)Application.Current, "IsConfirm");
+                MessagingCenter.Unsubscribe<DriverSignature, ImageDataModel>(Application.Current, "IsConfirm");
             });
         }
 
@@ -323,7 +323,7 @@ namespace NORTALIX.Views
                 else
                 {
                     await PopupNavigation.Instance.PushAsync(new ConfirmDialog(loadingConfirmVM.Resources["ConfirmOrigin"], loadingConfirmVM.Resources["ConfirmOrigin"], "CONFIRM"));
-                    MessagingCenter.Subscribe<ConfirmDialog, bool>((App)Application.Current, "IsConfirm", async (senderX, arg) =>
+                    MessagingCenter.Subscribe<ConfirmDialog, bool>(Application.Current, "IsConfirm", async (senderX, arg) =>
                     {
                         if (arg == true)
                         {
@@ -367,7 +367,7 @@ namespace NORTALIX.Views
                             }
                         }
 
-                        MessagingCenter.Unsubscribe<ConfirmDialog, bool>((App)Application.Current, "IsConfirm");
+                        MessagingCenter.Unsubscribe<ConfirmDialog, bool>(Application.Current, "IsConfirm");
                     }, null);
                 }
             }
