@@ -95,7 +95,7 @@ namespace NORTALIX.Views
                 CornerRadius = 10,
             };
             StackLayout stackLayoutImg = null;
-            btnDelete.Clicked += async (s, EventArgs) =>
+            btnDelete.Clicked += async (s, args) =>
             {
                 var answer = await DisplayAlert("ต้องการลบรูปใช่ไหม", "", "ลบ", "ยกเลิก");
                 if (answer)

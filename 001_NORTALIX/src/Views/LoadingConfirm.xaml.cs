@@ -194,7 +194,7 @@ namespace NORTALIX.Views
                         // The first parameter is the photo's path on the device.
                         btnDelete.CommandParameter = new string[] { file.Path, imgStore.ShipmentNo };
 
-                        btnDelete.Clicked += async (s, EventArgs) =>
+                        btnDelete.Clicked += async (s, args) =>
                         {
                             Button thisButton = (Button)s;
                             AbsoluteLayout absoluteLayout = (AbsoluteLayout)thisButton.Parent.Parent;
